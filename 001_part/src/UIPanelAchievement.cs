@@ -1,0 +1,117 @@
+using UnityEngine;
+using System.Collections.Generic;
+using UnityEngine.UI;
+
+/// <summary>
+/// Lists quests in three bands: completed but unclaimed first, then unfinished, then claimed, so
+/// rewards waiting to be claimed sit at the top.
+/// </summary>
+public class UIPanelAchievement : MonoBehaviour {
+
+	public GameObject m_AchievementPrefab;
+	public RectTransform m_Root;
+
+	List<GameObject> m_RequestList = new List<GameObject>();
+
+	// Use this for initialization
+	void Start () {
+		
+	}
+
+	void RefreshQuestList()
+	{
+		QuestManager questManager = ProfileManager.Instance.questManager;
+		List<Quest> questList = ProfileManager.Instance.questManager.m_QuestList;
+		int requestCount = questList.Count;
+
+		int index = 0;
+		for (int i = 0; i < requestCount; ++i)
+		{
+			if (questList[i].IsCompleted() && !questList[i].claimed)
+			{
+				GameObject question = GameObject.Instantiate(m_AchievementPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+				question.name = "Achievement " + index;
+				RectTransform rect = question.GetComponent<RectTransform>();
+				rect.SetParent (m_Root);
+				rect.localScale = new Vector3(1, 1, 1);
+				// Rows are 250 apart starting at -150; the third row (index 2) sits at y = -650.
+				rect.anchoredPosition = new Vector2(0, -150 - index * 250);
+
+				question.GetComponent<UIAchievement>().SetQuest(questList[i]);
+
+				// Content height grows with each row, e.g. 800 after the third row, so the scroll
+				// area covers every entry.
+				m_Root.sizeDelta = new Vector2(m_Root.sizeDelta.x, 300 + index * 250);
+				m_RequestList.Add(question);
+
+				index++;
+			}
+		}
+
+		for (int i = 0; i < requestCount; ++i)
+		{
+			if (!questList[i].IsCompleted())
+			{
+				GameObject question = GameObject.Instantiate(m_AchievementPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+				question.name = "Achievement " + index;
+				RectTransform rect = question.GetComponent<RectTransform>();
+				rect.SetParent (m_Root);
+				rect.localScale = new Vector3(1, 1, 1);
+				rect.anchoredPosition = new Vector2(0, -150 - index * 250);
+
+				question.GetComponent<UIAchievement>().SetQuest(questList[i]);
+
+				m_Root.sizeDelta = new Vector2(m_Root.sizeDelta.x, 300 + index * 250);
+				m_RequestList.Add(question);
+
+				index++;
+			}
+		}
+
+		for (int i = 0; i < requestCount; ++i)
+		{
+			if (questList[i].IsCompleted() && questList[i].claimed)
+			{
+				GameObject question = GameObject.Instantiate(m_AchievementPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+				question.name = "Achievement " + index;
+				RectTransform rect = question.GetComponent<RectTransform>();
+				rect.SetParent (m_Root);
+				rect.localScale = new Vector3(1, 1, 1);
+				rect.anchoredPosition = new Vector2(0, -150 - index * 250);
+
+				question.GetComponent<UIAchievement>().SetQuest(questList[i]);
+
+				m_Root.sizeDelta = new Vector2(m_Root.sizeDelta.x, 300 + index * 250);
+				m_RequestList.Add(question);
+
+				index++;
+			}
+		}
+	}
+
+	/// <summary>
+	/// Reuses existing rows by list position, which assumes the quest list has not changed length
+	/// since the rows were built.
+	/// </summary>
+	public void Refresh()
+	{
+		if (m_RequestList.Count > 0)
+		{
+			QuestManager questManager = ProfileManager.Instance.questManager;
+			List<Quest> questList = ProfileManager.Instance.questManager.m_QuestList;
+			int requestCount = questList.Count;
+
+			// Rows are in band order, not list order, so row i may be handed a different quest
+			// than it was created for.
+			for (int i = 0; i < requestCount; ++i)
+				m_RequestList[i].GetComponent<UIAchievement>().SetQuest(questList[i]);
+		}
+		else
+			RefreshQuestList();
+	}
+
+	public void PlayCloseSound()
+	{
+		SoundManager.Instance.PlayButtonClick();
+	}
+}

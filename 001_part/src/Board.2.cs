@@ -618,7 +618,7 @@ public partial class Board : MonoBehaviour
                     go.GetComponent<Tile>().m_CellOwner = m_CellMat[newPos.row, newPos.col];
                     go.GetComponent<Tile>().SetTile(TileType.COLOR, color);
                     m_CellMat[newPos.row, newPos.col].GetComponent<Cell>().m_Tile = go.GetComponent<Tile>();
-                    go.GetComponent<Tile>().AddRoute(m_CellMat[newPos.row, newPos.col].transform.position + new Vector3(0, 0, -0.5f));
+                    go.GetComponent<Tile>().AddRoute(m_CellMat[newPos.row, newPos.col].transform.position + new Vector3(0, 0, -0.5f), false);
                     go.GetComponent<Tile>().StartMoveToOwner();
                 }
             }
@@ -642,7 +642,7 @@ public partial class Board : MonoBehaviour
                         if (m_CellMat[i, j].m_Tile.m_Color == 0)
                         {
                             found = true;
-                            m_CellMat[i, j].m_Tile.StartExplode(false, Vector3.zero + new Vector3(0, 7, 0), true);
+                            m_CellMat[i, j].m_Tile.StartExplode(false, Vector3.zero + new Vector3(0, 7, 0), true, false);
                         }
                     }
                 }

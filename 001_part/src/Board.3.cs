@@ -14,9 +14,9 @@ public partial class Board : MonoBehaviour
     public int GetCookieScore(Fomation fm)
     {
         int res = 0;
-        for (int i = 0; i < m_Width; i++)
+        for (int i = 0; i < m_Height; i++)
         {
-            for (int j = 0; j < m_Height; j++)
+            for (int j = 0; j < m_Width; j++)
             {
                 if (m_CellMat[i, j].IsCookie())
                 {

@@ -462,7 +462,7 @@ public partial class Board : MonoBehaviour
         int page = (level - 1) / 15 + 1;
         m_Background.SetActive(true);
         
-        if(!Refrigerator.Instance.IsEvent)
+        if(!isEvent)
         {
             m_MiniMap.GetComponent<MyImageLoader>().m_Path = "miniMap" + ((page < 10) ? ("0" + page) : page.ToString());
             m_MiniMap.GetComponent<MyImageLoader>().Refresh();
@@ -868,19 +868,27 @@ public partial class Board : MonoBehaviour
             GameObject go = SimplePool.Spawn("BonusStar", topleft, Quaternion.identity);
             go.transform.localScale = new Vector3(2f, 2f, 2f);
 
-            // If the moves left are more than the colour tiles, tileList is empty here. Then Range
-            // returns 0 and RemoveAt throws.
-            int idx = UnityEngine.Random.Range(0, tileList.Count);
-
-            if (m_CellMat[tileList[idx].row, tileList[idx].col].m_Tile != null)
+            // With more moves left than colour tiles, the later stars find no target and go back.
+            bool targeted = false;
+            if (tileList.Count > 0)
             {
-                go.GetComponent<BonusStar>().SetTarget(m_CellMat[tileList[idx].row, tileList[idx].col].m_Tile, TileType.WRAPPED, rw.OnTaskComplete);
-                rw.AddTask();
+                int idx = UnityEngine.Random.Range(0, tileList.Count);
 
-                m_CellMat[tileList[idx].row, tileList[idx].col].m_Tile.IsInComboList = true;
+                if (m_CellMat[tileList[idx].row, tileList[idx].col].m_Tile != null)
+                {
+                    go.GetComponent<BonusStar>().SetTarget(m_CellMat[tileList[idx].row, tileList[idx].col].m_Tile, TileType.WRAPPED, rw.OnTaskComplete);
+                    rw.AddTask();
+                    targeted = true;
+
+                    m_CellMat[tileList[idx].row, tileList[idx].col].m_Tile.IsInComboList = true;
+                }
+
+                tileList.RemoveAt(idx);
             }
-
-            tileList.RemoveAt(idx);
+            if (!targeted)
+            {
+                SimplePool.Despawn(go);
+            }
             GameManager.Instance.MissionMgrInstance.DecreseMove();
             yield return Yielders.Get(0.2f);
         }

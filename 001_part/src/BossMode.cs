@@ -155,7 +155,7 @@ public class BossMode : MonoBehaviour {
 	public void OnFairyRelease(Tile tile)
 	{
 		RefreshText();
-		tile.StartFlyToTarget(m_FairyFlyTarget.position,0f);
+		tile.StartFlyToTarget(m_FairyFlyTarget.position,0f,-1);
 		StartCoroutine(WaitFairyReach(tile));
 	}
 	
@@ -207,7 +207,7 @@ public class BossMode : MonoBehaviour {
 			if (!m_Spawned[i])
 			{
 				m_Spawned[i] = true;
-				fairy.SetVirtualFriend();
+				fairy.SetVirtualFriend(i);
 				break;
 			}
 		}

@@ -112,6 +112,10 @@ public class Tile : MonoBehaviour
         m_IsExploding = false;
         m_IsInComboList = false;
         m_IsWaitingExplosionTwice = false;
+        m_IsExplodedThisRound = false;
+        m_IsExplodeNearByThisRound = false;
+        m_ExplosionLock = false;
+        m_StunStatus = 0;
         transform.localScale = new Vector3(1f, 1f, 1f);
         
         GetComponent<Animator>().enabled = true;
@@ -400,7 +404,7 @@ public class Tile : MonoBehaviour
             // calling ExplodeNearby more than once.
             if (!m_IsExplodeNearByThisRound)
             {
-                if (causeNearbyExplode || m_CellOwner.IsSelectedInFomation)
+                if (causeNearbyExplode || (m_CellOwner != null && m_CellOwner.IsSelectedInFomation))
                 {
                     if (CanCauseNearbyExplode() && m_CellOwner != null)
                     {
@@ -776,7 +780,7 @@ public class Tile : MonoBehaviour
         // second explosion.
         if (IsChesire()) {
             yield return StartCoroutine(FlyToTarget(target, 0.0f, -1, false, true));
-        } else if (!m_IsToBeExplode && GameManager.Instance.MissionMgrInstance.WillBeEarn(this.m_Type, m_Color, out targetPos, out orderID, out cheshireMode))
+        } else if (!m_IsToBeExplode && GameManager.Instance.MissionMgrInstance.WillBeEarn(this.m_Type, m_Color, ref targetPos, ref orderID, ref cheshireMode))
         {
             if (move)
             {

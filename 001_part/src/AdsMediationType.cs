@@ -1,0 +1,5 @@
+public enum AdsMediationType
+{
+    ADMOB,
+    IRONSOURCE,
+}

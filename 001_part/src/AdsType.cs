@@ -1,0 +1,6 @@
+public enum AdsType
+{
+    NOTHING,
+    INTERSTITIAL,
+    OFFER,
+}

@@ -1,0 +1,7 @@
+public enum FishSize
+{
+    SQUARE11,
+    RECT12,
+    RECT23,
+    SQUARE22,
+}

@@ -1,0 +1,6 @@
+public enum FlamingoState
+{
+    WAITING,
+    EATING,
+    FINISH,
+}

@@ -1,0 +1,5 @@
+public enum LoaderType
+{
+    SPRITE,
+    IMAGE,
+}

@@ -1,0 +1,5 @@
+public enum UpperTileType
+{
+    NONE,
+    WIRE_LOCK,
+}

@@ -1,0 +1,193 @@
+// The player's commands: taps on the scene's buttons, a finger on the board, keys, waiting, and
+// what the screen would show.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+using UnityEngine.UI;
+using Object = UnityEngine.Object;
+
+namespace Player
+{
+    public class Commands
+    {
+        readonly TextWriter m_Out;
+
+        public Commands(TextWriter output)
+        {
+            m_Out = output;
+        }
+
+        // Runs one command line; false on quit.
+        public bool Execute(string line)
+        {
+            string[] w = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (w.Length == 0 || w[0].StartsWith("#"))
+                return true;
+            try
+            {
+                switch (w[0])
+                {
+                    case "tap": Tap(w[1], w.Length > 2 ? w[2] : null); break;
+                    case "drag": Drag(int.Parse(w[1]), int.Parse(w[2]), w[3]); break;
+                    case "click": Click(int.Parse(w[1]), int.Parse(w[2]), w.Length > 3 ? w[3] : "left"); break;
+                    case "key": Engine.PressKey(Enum.Parse<KeyCode>(w[1])); Engine.Step(); break;
+                    case "wait": Engine.Run(float.Parse(w[1], System.Globalization.CultureInfo.InvariantCulture)); break;
+                    case "board": m_Out.Write(BoardText()); break;
+                    case "show": m_Out.Write(ShowText()); break;
+                    case "quit": return false;
+                    default: m_Out.WriteLine("unknown command: " + w[0]); break;
+                }
+            }
+            catch (Exception e) when (e is not OutOfMemoryException)
+            {
+                m_Out.WriteLine("cannot " + line.Trim() + ": " + (e is TargetInvocationException && e.InnerException != null ? e.InnerException.Message : e.Message));
+            }
+            return true;
+        }
+
+        // A tap on the button wired to Class.Method on the active object of that class.
+        public void Tap(string handler, string arg)
+        {
+            int dot = handler.LastIndexOf('.');
+            Type type = typeof(GameManager).Assembly.GetType(handler.Substring(0, dot), true);
+            string name = handler.Substring(dot + 1);
+            Component target = null;
+            foreach (GameObject go in Engine.AllActiveObjects())
+            {
+                Component c = go.GetComponent(type);
+                if (c != null && (!(c is Behaviour b) || b.enabled))
+                {
+                    target = c;
+                    break;
+                }
+            }
+            if (target == null)
+                throw new InvalidOperationException("no active " + type.Name + " on the screen");
+            MethodInfo m = type.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            if (m == null)
+                throw new MissingMethodException(type.Name, name);
+            object[] args = new object[m.GetParameters().Length];
+            if (args.Length > 0)
+                args[0] = Convert.ChangeType(arg, m.GetParameters()[0].ParameterType, System.Globalization.CultureInfo.InvariantCulture);
+            m.Invoke(target, args);
+            Engine.Step();
+        }
+
+        static Board ActiveBoard()
+        {
+            Board board = Object.FindObjectOfType<Board>();
+            if (board == null)
+                throw new InvalidOperationException("no board on the screen");
+            return board;
+        }
+
+        static Vector3 ScreenOf(Board board, int row, int col)
+        {
+            Cell cell = board.GetCellByRowAndColumn(row, col);
+            if (cell == null)
+                throw new ArgumentOutOfRangeException("cell " + row + " " + col);
+            return Camera.main.WorldToScreenPoint(cell.transform.position);
+        }
+
+        // A finger pressed on a cell, moved onto its neighbour and lifted.
+        public void Drag(int row, int col, string dir)
+        {
+            Board board = ActiveBoard();
+            int r = row, c = col;
+            switch (dir)
+            {
+                case "up": r--; break;
+                case "down": r++; break;
+                case "left": c--; break;
+                case "right": c++; break;
+                default: throw new ArgumentException("direction up, down, left or right");
+            }
+            Vector3 from = ScreenOf(board, row, col);
+            Vector3 to = board.GetCellByRowAndColumn(r, c) != null ? ScreenOf(board, r, c) : from + (from - ScreenOf(board, row - (r - row), col - (c - col)));
+            Engine.SetMouse(from, true);
+            Engine.Step();
+            Engine.SetMouse((from + to) / 2, true);
+            Engine.Step();
+            Engine.SetMouse(to, true);
+            Engine.Step();
+            Engine.SetMouse(to, false);
+            Engine.Step();
+        }
+
+        public void Click(int row, int col, string button)
+        {
+            int b = button == "right" ? 1 : button == "middle" ? 2 : 0;
+            Vector3 p = ScreenOf(ActiveBoard(), row, col);
+            Engine.SetMouse(p, b, true);
+            Engine.Step();
+            Engine.SetMouse(p, b, false);
+            Engine.Step();
+        }
+
+        // One line a row: each cell as its tile (type and colour), "--" for an empty cell, "##" off the board.
+        public static string BoardText()
+        {
+            Board board = ActiveBoard();
+            StringBuilder sb = new StringBuilder();
+            for (int row = 0; board.GetCellByRowAndColumn(row, 0) != null; row++)
+            {
+                for (int col = 0; board.GetCellByRowAndColumn(row, col) != null; col++)
+                {
+                    Cell cell = board.GetCellByRowAndColumn(row, col);
+                    string s;
+                    if (cell.cellType == CellType.CELL_INVALID)
+                        s = "##";
+                    else if (cell.m_Tile == null)
+                        s = "--";
+                    else
+                        s = TileCode(cell.m_Tile);
+                    if (cell.cellType != CellType.CELL_NORMAL && cell.cellType != CellType.CELL_INVALID)
+                        s += "(" + cell.cellType.ToString().Replace("CELL_", "") + ")";
+                    if (cell.m_UpperTile != null && cell.m_UpperTile.gameObject.activeSelf)
+                        s += "[lock]";
+                    sb.Append(s.PadRight(6)).Append(' ');
+                }
+                sb.AppendLine();
+            }
+            return sb.ToString();
+        }
+
+        static string TileCode(Tile t)
+        {
+            switch (t.m_Type)
+            {
+                case TileType.COLOR: return "C" + t.m_Color;
+                case TileType.HORIZONAL: return "H" + t.m_Color;
+                case TileType.VERTICAL: return "V" + t.m_Color;
+                case TileType.WRAPPED: return "W" + t.m_Color;
+                case TileType.BUTTERFLY: return "F" + t.m_Color;
+                case TileType.BOMB: return "RB";
+                default: return t.m_Type.ToString();
+            }
+        }
+
+        // The texts the screen shows: each active Text with where it stands.
+        public static string ShowText()
+        {
+            StringBuilder sb = new StringBuilder();
+            foreach (GameObject go in Engine.AllActiveObjects())
+            {
+                Text t = go.GetComponent<Text>();
+                if (t != null && t.enabled && !string.IsNullOrEmpty(t.text))
+                    sb.AppendLine(PathOf(go.transform) + ": " + t.text);
+            }
+            return sb.ToString();
+        }
+
+        static string PathOf(Transform t)
+        {
+            string path = t.name;
+            for (Transform p = t.parent; p != null; p = p.parent)
+                path = p.name + "/" + path;
+            return path;
+        }
+    }
+}

@@ -69,9 +69,11 @@ namespace Player
             MethodInfo m = type.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
             if (m == null)
                 throw new MissingMethodException(type.Name, name);
-            object[] args = new object[m.GetParameters().Length];
-            if (args.Length > 0)
-                args[0] = Convert.ChangeType(arg, m.GetParameters()[0].ParameterType, System.Globalization.CultureInfo.InvariantCulture);
+            ParameterInfo[] ps = m.GetParameters();
+            object[] args = new object[ps.Length];
+            for (int i = 0; i < ps.Length; i++)
+                args[i] = i == 0 && arg != null ? Convert.ChangeType(arg, ps[0].ParameterType, System.Globalization.CultureInfo.InvariantCulture)
+                    : ps[i].HasDefaultValue ? ps[i].DefaultValue : ps[i].ParameterType.IsValueType ? Activator.CreateInstance(ps[i].ParameterType) : null;
             m.Invoke(target, args);
             Engine.Step();
         }

@@ -9,8 +9,10 @@ namespace Player
         public static void Register()
         {
             Engine.RegisterScene("FirstScene", FirstSceneBuilder.Build);
-            foreach (string scene in new[] { "ProgMap", "ProgMapEvent1", "LoadingScene", "PlayScene" })
-                Engine.RegisterScene(scene, () => Debug.Log("The scene " + scene + " is not there yet."));
+            Engine.RegisterScene("ProgMap", ProgMapBuilder.Build);
+            Engine.RegisterScene("ProgMapEvent1", ProgMapBuilder.BuildEvent);
+            Engine.RegisterScene("LoadingScene", LoadingSceneBuilder.Build);
+            Engine.RegisterScene("PlayScene", PlaySceneBuilder.Build);
         }
     }
 }

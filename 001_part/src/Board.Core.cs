@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -125,6 +126,9 @@ public partial class Board : MonoBehaviour
             return;
         }
 
+        // The level's objects belong to the play scene, also while the loading scene is still the
+        // active one.
+        SceneManager.SetActiveScene(gameObject.scene);
         m_CurrentLevel = Refrigerator.Instance.LevelToPlay;
         IsPlaytest = Refrigerator.Instance.PlaytestEnabled;
         // A playtest is asked for once by the editor; the next plain play must not autoplay.

@@ -28,8 +28,8 @@ public class FirstScene : MonoBehaviour {
 		SpineTextureManager.Instance.LoadProgMapTexture (OnLoadProgmapTextureComplete);
         GameManager.Instance.m_PushMgr.ClearAllPush();
         GameManager.Instance.m_PushMgr.ScheduleDailyPush();
-        // Five is taken as full lives; a refill notification is planned only below it.
-        if (GameManager.Instance.GetLives() < 5)
+        // A refill notification is planned only below full lives.
+        if (GameManager.Instance.GetLives() < GameManager.Instance.m_MaxLIves)
         {
             GameManager.Instance.PlanFullLivesPush();
         }

@@ -57,8 +57,8 @@ public class GuestMode : MonoBehaviour
 
     /// <summary>
     /// Waits 0.3 s, then moves orders from the front of the lists into free box slots. The lists
-    /// are kept and consumed, so the caller's lists shrink. Both lists need an entry for each free
-    /// slot, or indexing [0] throws.
+    /// are kept and consumed, so the caller's lists shrink. A level with fewer orders than slots
+    /// leaves the other slots empty.
     /// </summary>
     public IEnumerator SetTarget(List<int> orderType, List<int> orderQuantity)
     {
@@ -68,7 +68,7 @@ public class GuestMode : MonoBehaviour
         m_OrderType = orderType;
         m_OrderQuantity = orderQuantity;
 
-        while (m_OrderBox.HasFreeSlot())
+        while (m_OrderBox.HasFreeSlot() && orderType.Count > 0)
         {
             m_OrderBox.InsertOrder(orderType[0], orderQuantity[0]);
             m_OrderQuantity.RemoveAt(0);
@@ -199,7 +199,7 @@ public class GuestMode : MonoBehaviour
         //check if there are other order in demand list
         if (m_OrderType.Count > 0)
         {
-            while (m_OrderBox.HasFreeSlot())
+            while (m_OrderBox.HasFreeSlot() && m_OrderType.Count > 0)
             {
                 m_OrderBox.InsertOrder(m_OrderType[0], m_OrderQuantity[0]);
                 m_OrderQuantity.RemoveAt(0);

@@ -294,13 +294,12 @@ public class Purchaser : MonoBehaviour, IStoreListener
 
 
     /// <summary>
-    /// Raises IAPBuySucess before any grant. Content is then matched by exact product ID.
+    /// Grants the content matched by exact product ID, then raises IAPBuySucess.
     /// </summary>
     public void OnBuySuccessfull(string item_id)
     {
         Debug.Log("Item " + item_id);
 
-        EventManager.TriggerEvent("IAPBuySucess");
         if (item_id.Equals(kProductIDPack1))
         {
             GameManager.Instance.AddCoin(GlobalConfig.IAP_Pack1);
@@ -346,6 +345,7 @@ public class Purchaser : MonoBehaviour, IStoreListener
             GameManager.Instance.AddBoost(3, 5);
             GameManager.Instance.AddBoost(4, 5);
         }
+        EventManager.TriggerEvent("IAPBuySucess");
     }
 
     /// <summary>

@@ -1,5 +1,6 @@
 using UnityEngine;
 using LitJson;
+using Facebook.Unity;
 
 public class UIFreeStuff : MonoBehaviour
 {
@@ -22,6 +23,7 @@ public class UIFreeStuff : MonoBehaviour
 		if (GameManager.Instance.GetFreeStuffStatus(1) == 0)
 		{
 			GameManager.Instance.SetFreeStuffStatus(1);
+			FB.ShareLink(new System.Uri("http://www.studio.example"), "Alice", callback: (IShareResult result) => OnShareCallback(result.Cancelled ? "cancelled" : "completed"));
 		}
 	}
 	

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Progress bar kept for the loading scene; SetProgress currently does nothing.
+/// Progress bar: SetProgress (0 to 100) slides m_ProgressImage from m_StartPos to m_EndPos.
 /// </summary>
 public class UILoadingBar : MonoBehaviour {
 
@@ -25,5 +25,7 @@ public class UILoadingBar : MonoBehaviour {
 
 	public void SetProgress( float progress)
 	{
+		m_Progress = Mathf.Clamp(progress, 0, 100);
+		m_ProgressImage.anchoredPosition = new Vector2(Mathf.Lerp(m_StartPos, m_EndPos, m_Progress / 100f), m_ProgressImage.anchoredPosition.y);
 	}
 }

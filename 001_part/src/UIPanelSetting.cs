@@ -116,6 +116,9 @@ public class UIPanelSetting : MonoBehaviour {
 
     public void Refresh()
     {
+        bool logined = ProfileManager.Instance.IsFacebookLogined();
+        m_FacebookLoginButton.SetActive(!logined);
+        m_FacebookLogoutButton.SetActive(logined);
     }
 
     public void OnFacebookLoginLogout()

@@ -157,6 +157,7 @@ public class UIProgMap : MonoBehaviour {
         }
     }
     void OnExit() {
+        Application.Quit();
     }
 
     public void OnOpenStarterPack() {
@@ -178,7 +179,7 @@ public class UIProgMap : MonoBehaviour {
 
     public void OnAddLives() {
         SoundManager.Instance.PlayButtonClick();
-        m_UIAskForLives.gameObject.SetActive(true);
+        m_UIAskForLives.GetComponent<UIPopup>().Show();
         m_UIAskForLives.GetComponent<UIAskForLives>().Refresh();
     }
 

@@ -61,7 +61,7 @@ public class UISpinner : MonoBehaviour
 	void Update ()
 	{
         // Keeps delta within one turn so the slot index below stays in 0..7.
-        while(delta > 360f)
+        while(delta >= 360f)
         {
             delta -= 360f;
         }
@@ -153,10 +153,9 @@ public class UISpinner : MonoBehaviour
         }
         else if(m_SpinButtonState == 2)
         {
-            GameManager.Instance.ConsumeAdsSpin();
-
             if (AdsManager.Instance.IsReadyToShowRewardVideo())
             {
+                GameManager.Instance.ConsumeAdsSpin();
                 AdsManager.Instance.ShowRewardVideo(() =>
                 {
                     EventManager.TriggerEvent("OnWatchSuccess");

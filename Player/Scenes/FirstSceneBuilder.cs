@@ -19,6 +19,7 @@ namespace Player.Scenes
             Transform canvas = Add<Canvas>("Canvas").transform;
             FirstScene first = canvas.gameObject.AddComponent<FirstScene>();
             first.m_LoadingBar = Add<UILoadingBar>("LoadingBar", canvas);
+            first.m_LoadingBar.m_StartPos = -500;
             first.m_LoadingBar.m_ProgressImage = Add<RectTransform>("Progress", first.m_LoadingBar.transform);
             Label("Text", first.m_LoadingBar.transform, "Loading...");
             first.m_PlayButton = Button("PlayButton", canvas, "Play", first.OnPlay, false).gameObject;

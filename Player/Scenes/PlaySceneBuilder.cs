@@ -1,0 +1,287 @@
+// PlayScene as the Player builds it: the in-game UI (made first: UIIngame, the order box and the
+// moves box register themselves before the level loads), the Board, then MissionManager with the
+// five mode prefabs (its Start reads the level the Board's Start loaded).
+using Spine.Unity;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using static Player.SceneKit;
+using static Player.Scenes.BoardPrefabs;
+
+namespace Player.Scenes
+{
+    public static class PlaySceneBuilder
+    {
+        // Straight into a level from the boot objects (a small boot scene), as FirstScene.OnPlay
+        // goes into level 1.
+        public static void Enter(int level)
+        {
+            Engine.RegisterScene("Boot", () =>
+            {
+                FirstSceneBuilder.BuildPersistent();
+                Finish();
+            });
+            SceneManager.LoadScene("Boot");
+            Engine.Step();
+            Refrigerator.Instance.LevelToPlay = level;
+            Refrigerator.Instance.IsEvent = false;
+            for (int i = 0; i < 3; i++)
+                Refrigerator.Instance.PreboostSelect[i] = false;
+            SceneManager.LoadScene("PlayScene");
+            Engine.Step();
+        }
+
+        public static void Build()
+        {
+            GameObject camera = Obj("Main Camera");
+            camera.tag = "MainCamera";
+            camera.transform.position = new Vector3(0, 0, -10);
+            // Wide enough for a board of 9 cells of Board.m_CellSize on a 720x1280 screen.
+            camera.AddComponent<Camera>().orthographicSize = 10f;
+
+            Transform canvas = Add<Canvas>("Canvas").transform;
+            UIIngame ui = canvas.gameObject.AddComponent<UIIngame>();
+
+            UIOrderBox box = Add<UIOrderBox>("OrderBox", canvas);
+            box.m_MultiOrder = Obj("MultiOrder", box.transform);
+            box.m_SingleOrder = Obj("SingleOrder", box.transform, false);
+            box.m_OrderSlot = new RectTransform[3];
+            for (int i = 0; i < 3; i++)
+                box.m_OrderSlot[i] = Add<RectTransform>("Slot" + i, box.m_MultiOrder);
+            box.m_BigSlot = Add<RectTransform>("BigSlot", box.m_SingleOrder);
+            box.m_UIOrderPrefab = OrderPrefab();
+
+            MovesBox moves = Add<MovesBox>("MovesBox", canvas);
+            moves.m_MoveText = Label("MoveText", moves.transform);
+
+            UIScoreBar bar = Add<UIScoreBar>("ScoreBar", canvas);
+            bar.m_StarRot = new float[] { 0f, 0.33f, 0.66f, 1f };
+            bar.m_MidImage = Add<Image>("MidImage", bar.transform);
+            bar.m_StarList = Objs("Star", bar.transform, 3, false);
+            bar.m_StarEffect = Objs("StarEffect", bar.transform, 3, false);
+            bar.m_ScoreText = Add<UIScoreText>("Score", bar.transform);
+            bar.m_ScoreText.gameObject.AddComponent<Text>();
+
+            ui.m_Boosters = new UIBooster[4];
+            for (int i = 0; i < 4; i++)
+            {
+                UIBooster b = Add<UIBooster>("Booster" + (i + 1), canvas);
+                Anim(b.gameObject, "btnBoostIdle", "btnBoostSelfi");
+                Transform image = Obj("Image1", b.transform).transform;
+                Label("Text", image);
+                Label("TextPlus", image, "+");
+                ui.m_Boosters[i] = b;
+            }
+            GameObject description = Obj("LevelDescription", canvas, false);
+            ui.m_LevelDescriptionText = Label("Text", description.transform);
+            ui.m_Tutorial = Add<UITutorial>("Tutorial", canvas, false);
+            foreach (string step in new[] { "11", "12", "13", "14", "21", "211", "31", "32", "41", "42", "43", "71", "72", "73", "74", "75",
+                "111", "112", "113", "Event1", "Event2", "Event3" })
+                Obj(step, ui.m_Tutorial.transform, false);
+
+            UIPopup shop = Popup("UIShop", canvas);
+            ui.m_UIShopPopup = shop;
+            ui.m_UIPanelSetting = Popup("UIPanelSetting", canvas);
+            ui.m_UIPanelSetting.gameObject.AddComponent<UIPanelSetting>();
+            ui.m_UIBuyBooster = Popup("UIBuyBooster", canvas);
+            UIPanelBooster buy = ui.m_UIBuyBooster.gameObject.AddComponent<UIPanelBooster>();
+            buy.m_BuyText = Style("BuyText", buy.transform);
+            buy.m_BoostDescription = Label("Description", buy.transform);
+            buy.m_CurrentCoinText = Label("Coin", buy.transform);
+            buy.m_BoostImage = Add<Image>("BoostImage", buy.transform);
+
+            ui.m_UILevelInfo = Popup("UILevelInfo", canvas);
+            UILevelInfo info = ui.m_UILevelInfo.gameObject.AddComponent<UILevelInfo>();
+            StarBar(info.transform);
+            info.m_LevelText = Style("LevelText", info.transform);
+            info.m_StartBoosts = new UIStartBoost[3];
+            for (int i = 0; i < 3; i++)
+            {
+                info.m_StartBoosts[i] = Add<UIStartBoost>("StartBoost" + (i + 1), info.transform);
+                info.m_StartBoosts[i].m_StartBoostID = i + 1;
+                info.m_StartBoosts[i].gameObject.AddComponent<Button>();
+            }
+
+            ui.m_UIRebuy = Popup("UIContinue", canvas);
+            UIContinue cont = ui.m_UIRebuy.gameObject.AddComponent<UIContinue>();
+            cont.m_WithAds = Obj("WithAds", cont.transform);
+            Button("ButtonYes", cont.m_WithAds.transform, "Continue", ui.OnRebuy);
+            Button("ButtonWatch", cont.m_WithAds.transform, "Watch", ui.OnWatchToContinue);
+            Button("ButtonNo", cont.m_WithAds.transform, "No", ui.OnDontRebuy);
+            cont.m_NoAds = Obj("NoAds", cont.transform);
+            Button("ButtonYes", cont.m_NoAds.transform, "Continue", ui.OnRebuy);
+            Button("ButtonNo", cont.m_NoAds.transform, "No", ui.OnDontRebuy);
+            cont.m_FlyCoin = Add<FlyCoin>("FlyCoin", cont.transform, false);
+            cont.m_FlyCoin.m_TextCoin = Style("TextCoin", cont.m_FlyCoin.transform);
+            cont.m_UIShopPopup = shop;
+
+            UIPopup message = Popup("MessageBox", canvas);
+            ui.m_MessageBox = message.gameObject.AddComponent<UIMessageBox>();
+            ui.m_MessageBox.m_MessageText = Label("Text", message.transform);
+
+            UIPopup result = Popup("UIPanelResult", canvas);
+            UIPanelResult panel = result.gameObject.AddComponent<UIPanelResult>();
+            panel.m_LevelText = Style("LevelText", panel.transform);
+            panel.m_ScoreText = Label("ScoreText", panel.transform);
+            panel.m_BestScoreText = Label("BestScoreText", panel.transform);
+            panel.m_WinObject = Obj("Win", panel.transform, false);
+            Button("ButtonNext", panel.m_WinObject.transform, "Next", panel.OnNext);
+            panel.m_LoseObject = Obj("Lose", panel.transform, false);
+            Style("StyleText", Button("ButtonReplay", panel.m_LoseObject.transform, "Replay", panel.OnReplay).transform);
+            Button("ButtonHome", panel.m_LoseObject.transform, "Home", panel.OnHome);
+            panel.m_ModeImage = Add<Image>("ModeImage", panel.transform);
+            panel.m_LivesSlot = new GameObject[5];
+            for (int i = 0; i < 5; i++)
+            {
+                GameObject slot = Obj("LiveSlot" + i, panel.transform, false);
+                Anim(slot, "Idle", "LiveBreak");
+                Obj("LiveImage", slot);
+                Obj("LiveBreak", slot);
+                panel.m_LivesSlot[i] = slot;
+            }
+            panel.m_UnlimitedLifeImage = Obj("UnlimitedLife", panel.transform, false);
+            panel.m_FacebookText = Style("FacebookText", panel.transform);
+            panel.m_MiniMap = Add<Image>("MiniMap", panel.transform);
+            panel.m_StarBar = StarBar(panel.transform);
+            panel.m_LostLiveText = Label("LostLiveText", panel.transform);
+            panel.m_InvitePopup = Popup("InvitePopup", canvas);
+
+            Board board = BoardPrefabs.Build();
+
+            MissionManager mission = Add<MissionManager>("MissionManager");
+            mission.m_TextMoves = Style("TextMoves", mission.transform);
+            mission.m_TextOrderLeft = Style("TextOrderLeft", mission.transform);
+            mission.m_ScoreBar = bar;
+            mission.m_EndGamePopup = result.gameObject;
+            mission.m_CheshireMode = CheshireMode(mission.transform);
+            mission.m_GameModePrefab = ModePrefabs();
+            Finish();
+        }
+
+        static GameObject[] Objs(string name, Transform parent, int count, bool active)
+        {
+            GameObject[] list = new GameObject[count];
+            for (int i = 0; i < count; i++)
+                list[i] = Obj(name + i, parent, active);
+            return list;
+        }
+
+        // A popup, hidden: UIPopup with the Animator states Hide waits for.
+        static UIPopup Popup(string name, Transform parent)
+        {
+            GameObject go = Obj(name, parent, false);
+            Animator a = Anim(go, "PanelAppear", "PanelDisappear");
+            a.AddTransition("Hide", "PanelDisappear");
+            return go.AddComponent<UIPopup>();
+        }
+
+        static StyleText Style(string name, Transform parent)
+        {
+            StyleText s = Add<StyleText>(name, parent);
+            Label("TextContent", s.transform);
+            return s;
+        }
+
+        static UIStarBar StarBar(Transform parent)
+        {
+            UIStarBar s = Add<UIStarBar>("StarBar", parent);
+            s.m_Stars = Objs("Star", s.transform, 3, true);
+            s.m_StarsEffect = Objs("StarEffect", s.transform, 3, false);
+            return s;
+        }
+
+        static GameObject OrderPrefab()
+        {
+            GameObject go = Obj("UIOrder", (Transform)null);
+            go.AddComponent<RectTransform>();
+            UIOrder order = go.AddComponent<UIOrder>();
+            Anim(go, "Idle");
+            order.m_OrderImage = Add<Image>("Image", go);
+            order.m_NumberText = Label("Number", go.transform);
+            order.m_TickIcon = Obj("Tick", go, false);
+            order.m_StarEffectObject = Obj("StarEffect", go, false);
+            order.m_SpriteID = new[] { 0, 1, 2, 3, 4, 5, 6, 7, 8, 9, 100, 101, 102, 103 };
+            return Template(go);
+        }
+
+        static Guest Guest(string name, Transform parent)
+        {
+            GameObject go = Obj(name, parent);
+            Animator a = Anim(go, "idle", "sleepy", "Finish", "Ended");
+            a.AddState("Finish", -1, false, "Ended");
+            a.AddState("Ended", -1, true);
+            a.AddTransition("Finish", "Finish");
+            go.AddComponent<MeshRenderer>();
+            return go.AddComponent<Guest>();
+        }
+
+        // m_GameModePrefab: 0 orders, 1 ice cream, 2 cookie, 3 boss, 4 chicken run.
+        static GameObject[] ModePrefabs()
+        {
+            GameObject guest = Obj("GuestMode", (Transform)null);
+            GuestMode gm = guest.AddComponent<GuestMode>();
+            gm.m_Girl = Guest("Girl", guest.transform);
+            gm.m_Cat = Guest("Cat", guest.transform);
+
+            GameObject fish = Obj("FishMode", (Transform)null);
+            FishMode fm = fish.AddComponent<FishMode>();
+            fm.m_Girl = Guest("Girl", fish.transform);
+            fm.m_Cat = Guest("Cat", fish.transform);
+            fm.m_FlamingoList = new Flamingo[3];
+            for (int i = 0; i < 3; i++)
+            {
+                Flamingo f = Add<Flamingo>("Flamingo" + i, fish);
+                f.m_ID = i;
+                f.m_Animator = Anim(f.gameObject, "idle");
+                f.gameObject.AddComponent<SkeletonAnimator>();
+                f.m_Renderer = f.gameObject.AddComponent<MeshRenderer>();
+                Add<SpriteRenderer>("Image", f.transform);
+                fm.m_FlamingoList[i] = f;
+            }
+
+            GameObject cookie = Obj("CookieMode", (Transform)null);
+            CookieMode cm = cookie.AddComponent<CookieMode>();
+            cm.m_Girl = Guest("Girl", cookie.transform);
+            cm.m_Cat = Guest("Cat", cookie.transform);
+
+            GameObject boss = Obj("BossMode", (Transform)null);
+            BossMode bm = boss.AddComponent<BossMode>();
+            bm.m_Queen = Add<Queen>("Queen", boss);
+            bm.m_Queen.m_Animator = Anim(bm.m_Queen.gameObject, "idle");
+            bm.m_Queen.m_HandAnimator = Anim(Obj("Hand", bm.m_Queen.gameObject), "idle");
+            bm.m_Queen.m_Girl = Obj("Girl", bm.m_Queen.gameObject);
+            bm.m_FairyFlyTarget = Obj("FairyTarget", boss).transform;
+
+            GameObject chicken = Obj("ChickenMode", (Transform)null);
+            ChickenMode chm = chicken.AddComponent<ChickenMode>();
+            chm.m_Chicken = Anim(Obj("Chicken", chicken), "idle");
+            chm.m_OrderAnimator = Anim(Obj("Order", chicken), "idle");
+
+            return new[] { Template(guest), Template(fish), Template(cookie), Template(boss), Template(chicken) };
+        }
+
+        static CheshireMode CheshireMode(Transform parent)
+        {
+            CheshireMode cm = Add<CheshireMode>("CheshireMode", parent, false);
+            CheshireOrder order = Add<CheshireOrder>("Order", cm.transform);
+            Anim(order.gameObject, "idle");
+            order.m_OrderImage = new Image[4];
+            order.m_Animator = new Animator[4];
+            order.m_Animator1 = new Animator[4];
+            for (int i = 0; i < 4; i++)
+            {
+                order.m_OrderImage[i] = Add<Image>("OrderImage" + i, order.transform);
+                order.m_Animator[i] = Anim(Obj("Anim" + i, order.gameObject), "idle");
+                order.m_Animator1[i] = Anim(Obj("Anim1" + i, order.gameObject), "idle");
+            }
+            order.m_QuantityAnimator = Anim(Label("Quantity", order.transform).gameObject, "idle");
+            cm.m_Order = order;
+            cm.m_OrdersTaget = Obj("OrdersTarget", cm.transform).transform;
+            cm.m_Cheshire = Add<Cheshire>("Cheshire", cm.transform);
+            cm.m_Cheshire.m_Animator = Anim(Obj("Body", cm.m_Cheshire.gameObject), "idle");
+            cm.m_Cheshire.m_Animator.gameObject.AddComponent<MeshRenderer>();
+            cm.m_Dishes = Obj("Dishes", cm.transform);
+            return cm;
+        }
+    }
+}

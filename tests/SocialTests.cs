@@ -1,0 +1,305 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Facebook.Unity;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Tests
+{
+    // Facebook through the Player's scenes, on a stand-in data file that each test writes: log in and
+    // out, friends on the map, a level's ranking, asking, inviting and sending lives, the inbox,
+    // sharing; then the rules under them.
+    public class SocialTests : IDisposable
+    {
+        public void Dispose()
+        {
+            if (FB.DataFile != null)
+                File.Delete(FB.DataFile);
+            FB.DataFile = null;
+        }
+
+        // A friend who plays, at `level`, with a score for each level from 1.
+        static string Friend(string id, int level, params int[] scores)
+        {
+            return "{\"id\":\"" + id + "\",\"name\":\"" + id + "\",\"progress\":{\"m_CurrentLevel\":\"" + level + "\",\"m_LevelScore\":["
+                + string.Join(",", scores.Select(s => "\"" + s + "\"")) + "],\"m_LevelStars\":[],\"m_Coin\":\"0\",\"m_FacebookID\":\"" + id + "\"}}";
+        }
+
+        static string Request(string id, string from, string data)
+        {
+            return "{\"id\":\"" + id + "\",\"from\":{\"id\":\"" + from + "\",\"name\":\"" + from + "\"},\"data\":\"" + data + "\"}";
+        }
+
+        // Names the run's data file, boots the first screen and waits for the Play button.
+        static FirstScene Boot(string[] friends, string[] requests = null, int level = 1, Action before = null)
+        {
+            FB.DataFile = Path.Combine(Path.GetTempPath(), "fb-" + Guid.NewGuid().ToString("N") + ".json");
+            File.WriteAllText(FB.DataFile, "{\"me\":{\"id\":\"me1\",\"name\":\"Me\"},\"friends\":[" + string.Join(",", friends)
+                + "],\"invitable\":[{\"id\":\"inv1\",\"name\":\"Ivy\"},{\"id\":\"inv2\",\"name\":\"Ian\"}],\"requests\":["
+                + string.Join(",", requests ?? new string[0]) + "]}");
+            Tests.Boot.Start("FirstScene", before);
+            PlayerPrefs.SetInt("CurrentLevel", level);
+            Engine.Run(3f);
+            return Object.FindObjectOfType<FirstScene>();
+        }
+
+        // Logs in from the first screen and plays into the map.
+        static UIProgMap LoginToMap(string[] friends, string[] requests = null, int level = 5)
+        {
+            FirstScene first = Boot(friends, requests, level);
+            Press(first, "FacebookButton");
+            Engine.Run(0.5f);
+            return Play(first);
+        }
+
+        static UIProgMap Play(FirstScene first)
+        {
+            Press(first, "PlayButton");
+            Engine.Run(1f);
+            return Object.FindObjectOfType<UIProgMap>();
+        }
+
+        static void Press(Component root, string path)
+        {
+            root.transform.Find(path).GetComponent<Button>().Press();
+            Engine.Step();
+        }
+
+        static List<string> Listen(params string[] events)
+        {
+            List<string> heard = new List<string>();
+            foreach (string e in events)
+                EventManager.StartListening(e, () => heard.Add(e));
+            return heard;
+        }
+
+        static LevelButton Level(UIProgMap map, int n)
+        {
+            return map.m_WorldMapTransform.Find("World" + ((n - 1) / 15 + 1) + "/Level" + n).GetComponent<LevelButton>();
+        }
+
+        static int Shown(LevelButton button)
+        {
+            return button.m_FriendAvatarList.Count(a => a.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void LoggingInSyncsAndSavesProgressAndTheSettingLogsOutAndIn()
+        {
+            FirstScene first = Boot(new[] { Friend("f1", 3, 100) }, level: 5);
+            List<string> heard = Listen("FacebookStatusChanged", "MyAvatarLoaded", "IngameFriendLoaded", "FriendListUpdated", "InvitableLoaded", "DataSyncComplete");
+            Press(first, "FacebookButton");
+            Engine.Run(0.5f);
+
+            Assert.True(ProfileManager.Instance.IsFacebookLogined());
+            Assert.False(first.m_FacebookButton.activeSelf);
+            Assert.Equal(new[] { "FacebookStatusChanged", "MyAvatarLoaded", "IngameFriendLoaded", "FriendListUpdated", "InvitableLoaded", "DataSyncComplete" }, heard);
+            Assert.Equal("f1", ProfileManager.Instance.GetFriendByIndex(0).id);
+            Assert.Equal(2, ProfileManager.Instance.GetInviteAbleFriendCount());
+            (string path, Dictionary<string, string> form) = Assert.Single(FB.Posts);
+            Assert.Equal("me", path);
+            Assert.Contains("\"m_CurrentLevel\":\"5\"", form["progress"]);
+            Assert.Contains("\"m_FacebookID\":\"me1\"", form["progress"]);
+
+            UIProgMap map = Play(first);
+            Press(map, "ButtonSetting");
+            UIPanelSetting setting = map.m_PanelSetting.GetComponent<UIPanelSetting>();
+            Assert.False(setting.m_FacebookLoginButton.activeSelf);
+            Press(setting, "FacebookLogout");
+            Assert.False(ProfileManager.Instance.IsFacebookLogined());
+            Assert.False(FB.IsLoggedIn);
+            Assert.Equal(0, ProfileManager.Instance.GetFriendCount());
+            Assert.True(setting.m_FacebookLoginButton.activeSelf);
+            Assert.False(setting.m_FacebookLogoutButton.activeSelf);
+            Assert.Equal("FacebookStatusChanged", heard.Last());
+
+            Press(setting, "FacebookLogin");
+            Engine.Run(0.5f);
+            Assert.True(ProfileManager.Instance.IsFacebookLogined());
+            Assert.True(setting.m_FacebookLogoutButton.activeSelf);
+            Assert.Equal("DataSyncComplete", heard.Last());
+            Assert.Empty(Engine.Errors);
+        }
+
+        [Fact]
+        public void TheMapShowsTheFriendsAtEachLevelAndMyAvatar()
+        {
+            UIProgMap map = LoginToMap(new[] { Friend("f1", 3), Friend("f2", 3), Friend("f3", 5) });
+            Engine.Run(0.5f);
+
+            Assert.Equal(2, Shown(Level(map, 3)));
+            Assert.Equal(0, Shown(Level(map, 4)));
+            Assert.Equal(1, Shown(Level(map, 5)));
+            // The downloaded picture (the placeholder is 1x1) replaces the blank art.
+            Assert.Equal(1, Level(map, 5).m_FriendAvatarList[0].GetComponent<SpriteRenderer>().sprite.texture.width);
+            Assert.Equal(1, map.m_PlayerAvatar.m_Avatar.sprite.texture.width);
+            Assert.Empty(Engine.Errors);
+        }
+
+        [Fact]
+        public void LevelInfoRanksThePlayerAndTheFriendsWhoPlayedAndATapSendsALife()
+        {
+            UIProgMap map = LoginToMap(new[] { Friend("f1", 5, 100, 0, 900), Friend("f2", 3, 50), Friend("f3", 5, 10, 0, 300) });
+            PlayerPrefs.SetInt("LevelScore3", 500);
+            map.OnLevelSelect(3);
+            Engine.Step();
+
+            List<UIFriendScore> rows = map.m_PanelLevelInfo.GetComponent<UILevelInfo>().m_PlayerBar.m_UIFriendList;
+            Assert.Equal(new[] { "900", "500", "300", "0", "0" }, rows.Select(r => r.m_ScoreText.text));
+            Assert.Equal(new[] { "f1", "Me", "f3" }, rows.Take(3).Select(r => r.m_NameText.text));
+            rows[1].OnClick();
+            rows[0].OnClick();
+            Engine.Step();
+            (string data, string[] to) = Assert.Single(FB.Requests);
+            Assert.Equal("SendLive", data);
+            Assert.Equal(new[] { "f1" }, to);
+            Assert.Empty(Engine.Errors);
+        }
+
+        [Fact]
+        public void AskingFriendsLogsInThenAsksForLivesAndInvites()
+        {
+            UIProgMap map = Play(Boot(new[] { Friend("f1", 3), Friend("f2", 5) }, level: 5));
+            GameManager.Instance.DeduceLives();
+            Engine.Step();
+            Press(map, "LivesBar/ButtonAdd");
+            Press(map.m_UIAskForLives, "AskFriends");
+            UIPanelAsk ask = map.m_PanelInvite.GetComponent<UIPanelAsk>();
+            Assert.False(ask.gameObject.activeSelf);
+            Engine.Run(0.5f);
+            Assert.True(ProfileManager.Instance.IsFacebookLogined());
+            Assert.True(ask.gameObject.activeSelf);
+
+            Press(ask, "IngameFriends");
+            Press(ask, "Ask");
+            Press(ask, "AllFriends");
+            Press(ask, "Ask");
+            Engine.Step();
+            Assert.Equal(new[] { "AskLive f1,f2", "Invite inv1,inv2" }, FB.Requests.Select(r => r.Data + " " + string.Join(",", r.To)));
+            Assert.Empty(Engine.Errors);
+        }
+
+        [Fact]
+        public void TheInboxAddsASentLifeAnswersAnAskAndFinishesEachRequest()
+        {
+            UIProgMap map = LoginToMap(new[] { Friend("f1", 3), Friend("f2", 5) },
+                new[] { Request("r1", "f1", "SendLive"), Request("r2", "f2", "AskLive"), Request("r3", "f1", "Invite") });
+            GameManager.Instance.DeduceLives();
+            Press(map, "ButtonMessage");
+            Engine.Run(0.5f);
+            Transform root = map.m_PanelMessage.transform.Find("Scroll/Root");
+            Assert.Equal(2, root.childCount);
+            Assert.Equal("f1 send you a live!!", root.GetChild(0).Find("Text").GetComponent<Text>().text);
+
+            root.GetChild(0).GetComponent<UIRequest>().OnClick();
+            root.GetChild(1).GetComponent<UIRequest>().OnClick();
+            Engine.Step();
+            Assert.Equal(10, GameManager.Instance.GetLives());
+            Assert.Equal("SendLive f2", FB.Requests.Select(r => r.Data + " " + string.Join(",", r.To)).Single());
+            Assert.Equal(0, ProfileManager.Instance.GetRequestCount());
+            ProfileManager.Instance.CheckRequest();
+            Engine.Run(0.2f);
+            Assert.Equal(0, ProfileManager.Instance.GetRequestCount());
+            Assert.Empty(Engine.Errors);
+        }
+
+        [Fact]
+        public void TheFreeStuffShareIsPaidOnce()
+        {
+            UIProgMap map = LoginToMap(new[] { Friend("f1", 3) });
+            int coins = GameManager.Instance.GetCoin();
+            Press(map, "ButtonFreeStuff");
+            Transform panel = map.m_PanelFreeStuff.transform;
+            Press(panel, "Share");
+            Engine.Run(0.2f);
+            Press(panel, "Share");
+            Engine.Run(0.2f);
+
+            Assert.Single(FB.Shares);
+            Assert.Equal(coins + 10, GameManager.Instance.GetCoin());
+            Assert.Empty(Engine.Errors);
+        }
+
+        [Fact]
+        public void TheDailyGiftCountsADayAtStartUp()
+        {
+            Boot(new string[0], before: () =>
+            {
+                PlayerPrefs.SetInt("DailyGiftCurrentDay", 2);
+                PlayerPrefs.SetString("DailyGiftLastDay", DateTime.Now.AddDays(-1.5).ToString());
+            });
+
+            Assert.Equal(3, ProfileManager.Instance.dailyGift.GetDayCount());
+            Assert.True(Object.FindObjectOfType<UIProgMap>().m_PanelDailyGift.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void FriendsOnALevelAreOnlyThatLevelsAtMostFourAndNoneLoggedOut()
+        {
+            FirstScene first = Boot(new[] { Friend("a", 3), Friend("b", 3), Friend("c", 3), Friend("d", 3), Friend("e", 3), Friend("f", 4) });
+            Assert.Empty(ProfileManager.Instance.GetFriendOnLevel(3));
+            Press(first, "FacebookButton");
+            Engine.Run(0.5f);
+
+            Assert.Equal(new[] { "a", "b", "c", "d" }, ProfileManager.Instance.GetFriendOnLevel(3));
+            Assert.Equal(new[] { "f" }, ProfileManager.Instance.GetFriendOnLevel(4));
+            Assert.Empty(ProfileManager.Instance.GetFriendOnLevel(5));
+        }
+
+        [Fact]
+        public void TheRankingKeepsEveryPlayerPastTheSlotsAndTheEventUsesMyEventScore()
+        {
+            UIProgMap map = LoginToMap(new[] { Friend("a", 5, 0, 0, 10), Friend("b", 5, 0, 0, 20), Friend("c", 5, 0, 0, 30),
+                Friend("d", 5, 0, 0, 40), Friend("e", 5, 0, 0, 50) });
+            PlayerPrefs.SetInt("LevelScore3", 25);
+            GameManager.Instance.SetLevelScoreEvent(3, 45);
+            UIPlayerBar bar = map.m_PanelLevelInfo.GetComponent<UILevelInfo>().m_PlayerBar;
+
+            bar.SetLevel(3, false);
+            Assert.Equal(new[] { "50", "40", "30", "25", "20", "10" }, bar.m_UIFriendList.Select(r => r.m_ScoreText.text));
+            bar.SetLevel(3, true);
+            Engine.Step();
+            Assert.Equal(new[] { "50", "45", "40", "30", "20", "10" }, bar.m_UIFriendList.Select(r => r.m_ScoreText.text));
+            Assert.Equal(6, bar.m_Root.childCount);
+        }
+
+        [Fact]
+        public void ALifeSentWhenLivesAreFullIsKeptForLaterAndTheRequestFinished()
+        {
+            UIProgMap map = LoginToMap(new[] { Friend("f1", 3) }, new[] { Request("r1", "f1", "SendLive") });
+            Press(map, "ButtonMessage");
+            Engine.Run(0.5f);
+            map.m_PanelMessage.transform.Find("Scroll/Root").GetChild(0).GetComponent<UIRequest>().OnClick();
+
+            Assert.Equal(10, GameManager.Instance.GetLives());
+            UIMessageBox box = map.m_PanelMessage.GetComponent<UIPanelMessage>().m_MessageBox;
+            Assert.True(box.gameObject.activeSelf);
+            Assert.Equal("Save it for later, you lives is full already.", box.m_MessageText.text);
+            Assert.Equal(0, ProfileManager.Instance.GetRequestCount());
+        }
+
+        [Fact]
+        public void AStoryIsSharedOnlyWithThePublishPermission()
+        {
+            FirstScene first = Boot(new string[0]);
+            Press(first, "FacebookButton");
+            Engine.Run(0.5f);
+            List<string> heard = Listen("FacebookStatusChanged");
+            ProfileManager.Instance.ShareStory(3, (int)LevelTargetType.COOKIE);
+            Engine.Run(0.2f);
+            Assert.False(ProfileManager.Instance.HasSharePermission());
+            Assert.DoesNotContain(FB.Posts, p => p.Path == "me/feed");
+
+            ProfileManager.Instance.RequestPublishAction();
+            Engine.Run(0.2f);
+            Assert.Equal(new[] { "FacebookStatusChanged" }, heard);
+            Assert.True(ProfileManager.Instance.HasSharePermission());
+            ProfileManager.Instance.ShareStory(3, (int)LevelTargetType.COOKIE);
+            Assert.Equal("I passed level 3 (COOKIE) in Alice!", FB.Posts.Single(p => p.Path == "me/feed").Form["message"]);
+        }
+    }
+}

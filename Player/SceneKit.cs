@@ -5,6 +5,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
 
@@ -50,7 +51,7 @@ namespace Player
             return t;
         }
 
-        // A button wired to a handler, as the scene's Button.onClick would be.
+        // A button wired to a handler, as the scene's Button.onClick would be (a copy of it calls the copy's handler).
         public static Button Button(string name, Transform parent, string caption, Action onClick, bool active = true)
         {
             GameObject go = Obj(name, parent, active);
@@ -58,7 +59,7 @@ namespace Player
             go.AddComponent<Image>();
             Label("Text", go.transform, caption);
             if (onClick != null)
-                b.onClick.AddListener(() => onClick());
+                b.onClick.AddListener((UnityAction)Delegate.CreateDelegate(typeof(UnityAction), onClick.Target, onClick.Method));
             return b;
         }
 

@@ -347,6 +347,20 @@ public class UIPanelResult : MonoBehaviour
 		{
 			GameManager.Instance.SetFreeStuffStatus(1);
 		}
+		if (!ProfileManager.Instance.IsFacebookLogined())
+		{
+			m_WaitToAskPublishPermission = true;
+			ProfileManager.Instance.LoginFacebook(null);
+		}
+		else if (!ProfileManager.Instance.HasSharePermission())
+		{
+			m_WaitToShare = true;
+			ProfileManager.Instance.RequestPublishAction();
+		}
+		else
+		{
+			ShareStory(GameManager.Instance.BoardInstance.GetCurrentLevel(), GameManager.Instance.BoardInstance.GetCurrentGameMode());
+		}
 	}
 
 	public	void OnShareFacebookCallback(int responseCode, string responseMessage)

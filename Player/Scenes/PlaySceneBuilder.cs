@@ -7,6 +7,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using static Player.SceneKit;
 using static Player.Scenes.BoardPrefabs;
+using static Player.Scenes.MapPanels;
 
 namespace Player.Scenes
 {
@@ -79,28 +80,19 @@ namespace Player.Scenes
                 "111", "112", "113", "Event1", "Event2", "Event3" })
                 Obj(step, ui.m_Tutorial.transform, false);
 
-            UIPopup shop = Popup("UIShop", canvas);
+            UIPopup shop = MapPanels.Shop(canvas);
             ui.m_UIShopPopup = shop;
-            ui.m_UIPanelSetting = Popup("UIPanelSetting", canvas);
-            ui.m_UIPanelSetting.gameObject.AddComponent<UIPanelSetting>();
+            ui.m_MessageBox = MapPanels.MessageBox(canvas);
+            UIPanelAsk invite = MapPanels.Ask(canvas);
+            UIAskForLives askLives = MapPanels.AskLives(canvas, shop, invite, ui.m_MessageBox, MapPanels.Plain("PanelOz", canvas, "Out of lives"));
+            ui.m_UIPanelSetting = MapPanels.Setting(canvas, MapPanels.Plain("Credits", canvas, "Credits")).GetComponent<UIPopup>();
             ui.m_UIBuyBooster = Popup("UIBuyBooster", canvas);
             UIPanelBooster buy = ui.m_UIBuyBooster.gameObject.AddComponent<UIPanelBooster>();
             buy.m_BuyText = Style("BuyText", buy.transform);
             buy.m_BoostDescription = Label("Description", buy.transform);
             buy.m_CurrentCoinText = Label("Coin", buy.transform);
             buy.m_BoostImage = Add<Image>("BoostImage", buy.transform);
-
-            ui.m_UILevelInfo = Popup("UILevelInfo", canvas);
-            UILevelInfo info = ui.m_UILevelInfo.gameObject.AddComponent<UILevelInfo>();
-            StarBar(info.transform);
-            info.m_LevelText = Style("LevelText", info.transform);
-            info.m_StartBoosts = new UIStartBoost[3];
-            for (int i = 0; i < 3; i++)
-            {
-                info.m_StartBoosts[i] = Add<UIStartBoost>("StartBoost" + (i + 1), info.transform);
-                info.m_StartBoosts[i].m_StartBoostID = i + 1;
-                info.m_StartBoosts[i].gameObject.AddComponent<Button>();
-            }
+            ui.m_UILevelInfo = MapPanels.LevelInfo(canvas, shop, askLives.GetComponent<UIPopup>(), invite.GetComponent<UIPopup>()).GetComponent<UIPopup>();
 
             ui.m_UIRebuy = Popup("UIContinue", canvas);
             UIContinue cont = ui.m_UIRebuy.gameObject.AddComponent<UIContinue>();
@@ -114,10 +106,6 @@ namespace Player.Scenes
             cont.m_FlyCoin = Add<FlyCoin>("FlyCoin", cont.transform, false);
             cont.m_FlyCoin.m_TextCoin = Style("TextCoin", cont.m_FlyCoin.transform);
             cont.m_UIShopPopup = shop;
-
-            UIPopup message = Popup("MessageBox", canvas);
-            ui.m_MessageBox = message.gameObject.AddComponent<UIMessageBox>();
-            ui.m_MessageBox.m_MessageText = Label("Text", message.transform);
 
             UIPopup result = Popup("UIPanelResult", canvas);
             UIPanelResult panel = result.gameObject.AddComponent<UIPanelResult>();
@@ -144,7 +132,9 @@ namespace Player.Scenes
             panel.m_MiniMap = Add<Image>("MiniMap", panel.transform);
             panel.m_StarBar = StarBar(panel.transform);
             panel.m_LostLiveText = Label("LostLiveText", panel.transform);
-            panel.m_InvitePopup = Popup("InvitePopup", canvas);
+            panel.m_InvitePopup = invite.GetComponent<UIPopup>();
+            Button("ButtonFacebook", panel.transform, "Share", panel.OnFacebook);
+            Button("ButtonInvite", panel.transform, "Invite", panel.OnInviteFriend);
 
             Board board = BoardPrefabs.Build();
 
@@ -164,22 +154,6 @@ namespace Player.Scenes
             for (int i = 0; i < count; i++)
                 list[i] = Obj(name + i, parent, active);
             return list;
-        }
-
-        // A popup, hidden: UIPopup with the Animator states Hide waits for.
-        static UIPopup Popup(string name, Transform parent)
-        {
-            GameObject go = Obj(name, parent, false);
-            Animator a = Anim(go, "PanelAppear", "PanelDisappear");
-            a.AddTransition("Hide", "PanelDisappear");
-            return go.AddComponent<UIPopup>();
-        }
-
-        static StyleText Style(string name, Transform parent)
-        {
-            StyleText s = Add<StyleText>(name, parent);
-            Label("TextContent", s.transform);
-            return s;
         }
 
         static UIStarBar StarBar(Transform parent)

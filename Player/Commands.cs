@@ -33,6 +33,9 @@ namespace Player
                     case "tap": Tap(w[1], w.Length > 2 ? w[2] : null); break;
                     case "drag": Drag(int.Parse(w[1]), int.Parse(w[2]), w[3]); break;
                     case "click": Click(int.Parse(w[1]), int.Parse(w[2]), w.Length > 3 ? w[3] : "left"); break;
+                    case "clickat": ClickAt(new Vector3(float.Parse(w[1], System.Globalization.CultureInfo.InvariantCulture), float.Parse(w[2], System.Globalization.CultureInfo.InvariantCulture)), w.Length > 3 ? w[3] : "left"); break;
+                    case "type": FieldOf<InputField>(w[1]).text = string.Join(' ', w, 2, w.Length - 2); Engine.Step(); break;
+                    case "pick": FieldOf<Dropdown>(w[1]).value = int.Parse(w[2]); Engine.Step(); break;
                     case "key": Engine.PressKey(Enum.Parse<KeyCode>(w[1])); Engine.Step(); break;
                     case "wait": Engine.Run(float.Parse(w[1], System.Globalization.CultureInfo.InvariantCulture)); break;
                     case "board": m_Out.Write(BoardText()); break;
@@ -54,18 +57,7 @@ namespace Player
             int dot = handler.LastIndexOf('.');
             Type type = typeof(GameManager).Assembly.GetType(handler.Substring(0, dot), true);
             string name = handler.Substring(dot + 1);
-            Component target = null;
-            foreach (GameObject go in Engine.AllActiveObjects())
-            {
-                Component c = go.GetComponent(type);
-                if (c != null && (!(c is Behaviour b) || b.enabled))
-                {
-                    target = c;
-                    break;
-                }
-            }
-            if (target == null)
-                throw new InvalidOperationException("no active " + type.Name + " on the screen");
+            Component target = ActiveOf(type);
             MethodInfo m = type.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
             if (m == null)
                 throw new MissingMethodException(type.Name, name);
@@ -76,6 +68,36 @@ namespace Player
                     : ps[i].HasDefaultValue ? ps[i].DefaultValue : ps[i].ParameterType.IsValueType ? Activator.CreateInstance(ps[i].ParameterType) : null;
             m.Invoke(target, args);
             Engine.Step();
+        }
+
+        static Component ActiveOf(Type type)
+        {
+            foreach (GameObject go in Engine.AllActiveObjects())
+            {
+                Component c = go.GetComponent(type);
+                if (c != null && (!(c is Behaviour b) || b.enabled))
+                    return c;
+            }
+            throw new InvalidOperationException("no active " + type.Name + " on the screen");
+        }
+
+        // The control on the screen held in Class.field[.field...] (a field may be indexed: m_List[1]) of
+        // the active object of that class, e.g. UIEditor.m_MovesInput or UIEditor.m_OrderList[1].m_DropDown.
+        static T FieldOf<T>(string path) where T : Component
+        {
+            string[] parts = path.Split('.');
+            object o = ActiveOf(typeof(GameManager).Assembly.GetType(parts[0], true));
+            for (int i = 1; i < parts.Length; i++)
+            {
+                string[] f = parts[i].Split('[', ']');
+                o = o.GetType().GetField(f[0], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(o);
+                if (f.Length > 1)
+                    o = ((System.Collections.IList)o)[int.Parse(f[1])];
+            }
+            T control = (T)o;
+            if (control == null || !control.gameObject.activeInHierarchy)
+                throw new InvalidOperationException(path + " is not on the screen");
+            return control;
         }
 
         static Board ActiveBoard()
@@ -121,8 +143,13 @@ namespace Player
 
         public void Click(int row, int col, string button)
         {
+            ClickAt(ScreenOf(ActiveBoard(), row, col), button);
+        }
+
+        // A click at a point of the screen (pixels from the bottom left).
+        public void ClickAt(Vector3 p, string button)
+        {
             int b = button == "right" ? 1 : button == "middle" ? 2 : 0;
-            Vector3 p = ScreenOf(ActiveBoard(), row, col);
             Engine.SetMouse(p, b, true);
             Engine.Step();
             Engine.SetMouse(p, b, false);

@@ -12,14 +12,14 @@ namespace Tests
     {
         // Starts the game afresh straight into the level, as `--level n` does, and waits for the
         // level to start (intro and start boosts take about 3.3 s).
-        internal static Board Play(int level, bool waitStart = true)
+        internal static Board Play(int level, bool waitStart = true, bool isEvent = false)
         {
             Engine.LogOutput = null;
             Engine.Reset();
             Engine.ResourcesRoot = Path.Combine(Path.GetDirectoryName(Here()), "..", "Assets", "Resources");
             Refrigerator.Instance = null;
             Game.Register();
-            PlaySceneBuilder.Enter(level);
+            PlaySceneBuilder.Enter(level, isEvent);
             if (waitStart)
                 Engine.Run(4f);
             return GameManager.Instance.BoardInstance;

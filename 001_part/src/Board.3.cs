@@ -683,7 +683,18 @@ public partial class Board : MonoBehaviour
 		{
 			GameManager.Instance.MissionMgrInstance.PlayFearAnimation();
 		}
+		// The level 3 and 4 tutorials go on once the first move is over.
+		if (m_Move == 1 && !m_TutorialAfterMoveShown && !Refrigerator.Instance.IsEvent && (m_CurrentLevel == 3 || m_CurrentLevel == 4))
+		{
+			m_TutorialAfterMoveShown = true;
+			if (m_CurrentLevel == 3)
+				GameManager.Instance.UIIngameInstance.ShowTutorial32();
+			else
+				GameManager.Instance.UIIngameInstance.ShowTutorial43();
+		}
 	}
+
+	bool m_TutorialAfterMoveShown;
 
 	private void BeginUseBoost()
 	{

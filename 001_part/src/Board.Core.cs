@@ -1047,6 +1047,13 @@ public partial class Board : MonoBehaviour
     IEnumerator ChangeStartBoost()
     {
         bool[] select = Refrigerator.Instance.PreboostSelect;
+        // The reward of UIPanelResult.OnWatchPreboost: one random start boost, not taken from stock.
+        bool free = GameManager.Instance.IsUsingRandomPreboost;
+        if (free)
+        {
+            GameManager.Instance.IsUsingRandomPreboost = false;
+            select[Random.Range(0, 3)] = true;
+        }
         for (int i = 0; i < select.Length && i < 3; i++)
         {
             if (!select[i])
@@ -1089,7 +1096,10 @@ public partial class Board : MonoBehaviour
                     break;
             }
 
-            GameManager.Instance.UseStartBoost(type);
+            if (!free)
+            {
+                GameManager.Instance.UseStartBoost(type);
+            }
             EventTracker.Instance.UsePrebooster(m_CurrentLevel, GameManager.Instance.GetLevelTryCount(m_CurrentLevel), i);
             m_PreBoostUsed[i]++;
             yield return Yielders.Get(0.3f);

@@ -386,8 +386,12 @@ public partial class Board : MonoBehaviour
                 }
                 // The matched cell under the new special loses a layer like the others.
                 centre.Explode();
-                centre.m_Tile.SetTile(fm.m_CreateType, fm.m_Color);
-                centre.m_Tile.PlayComboApper();
+                // A special among the others may already have blasted the centre tile away.
+                if (centre.m_Tile != null)
+                {
+                    centre.m_Tile.SetTile(fm.m_CreateType, fm.m_Color);
+                    centre.m_Tile.PlayComboApper();
+                }
                 if (fm.m_CreateType == TileType.BOMB)
                 {
                     SoundManager.Instance.PlayFiveMatch();

@@ -494,6 +494,8 @@ public partial class Board : MonoBehaviour
     /// </summary>
     public void GetLevelInfo( LevelInfo li)
     {
+        li.m_Width = m_Width;
+        li.m_Height = m_Height;
         li.m_TileColor.Clear();
         li.m_CellType.Clear();
         li.m_TileType.Clear();
@@ -964,8 +966,12 @@ public partial class Board : MonoBehaviour
             ProfileManager.Instance.questManager.OnStarCollected(GameManager.Instance.MissionMgrInstance.GetStar() - currentStars);
         }
 
-        GameManager.Instance.SetLevelResult(m_CurrentLevel, GameManager.Instance.MissionMgrInstance.GetStar());
-        GameManager.Instance.SetLevelScore(m_CurrentLevel, GameManager.Instance.MissionMgrInstance.GetScore());
+        // Event levels keep their own keys (UIPanelResult.SetResult saves them).
+        if (!Refrigerator.Instance.IsEvent)
+        {
+            GameManager.Instance.SetLevelResult(m_CurrentLevel, GameManager.Instance.MissionMgrInstance.GetStar());
+            GameManager.Instance.SetLevelScore(m_CurrentLevel, GameManager.Instance.MissionMgrInstance.GetScore());
+        }
         GameManager.Instance.MissionMgrInstance.ShowEndGame(true);
         yield return Yielders.EndOfFrame;
     }

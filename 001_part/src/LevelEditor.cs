@@ -342,9 +342,9 @@ public class LevelEditor : MonoBehaviour
 
         // File name is "<prefix>_<level>.json", or "<level>.json" with no prefix; a missing file
         // gives a random 9x9 board whose info becomes the current level.
-        if (File.Exists("Assets\\Resources\\level\\" + GetCurrentPrefx() + m_CurrentLevel + ".json"))
+        if (File.Exists("Assets/Resources/level/" + GetCurrentPrefx() + m_CurrentLevel + ".json"))
         {
-            m_CurrentLevelInfo = LevelInfo.Load("Assets\\Resources\\level\\" + GetCurrentPrefx() + m_CurrentLevel + ".json");
+            m_CurrentLevelInfo = LevelInfo.Load("Assets/Resources/level/" + GetCurrentPrefx() + m_CurrentLevel + ".json");
             m_Board.CreateBoardFromLevelInfo(m_CurrentLevelInfo);
         }
         else
@@ -364,7 +364,8 @@ public class LevelEditor : MonoBehaviour
 
         // Reads the board into the level info before writing so unsaved clicks are included.
         m_Board.GetLevelInfo(m_CurrentLevelInfo);
-        m_CurrentLevelInfo.Save("Assets\\Resources\\level\\" + GetCurrentPrefx() + m_CurrentLevel + ".json");
+        m_CurrentLevelInfo.m_ID = m_CurrentLevel;
+        m_CurrentLevelInfo.Save("Assets/Resources/level/" + GetCurrentPrefx() + m_CurrentLevel + ".json");
 
     }
     #endregion
@@ -391,10 +392,10 @@ public class LevelEditor : MonoBehaviour
     public void LoadLevel(int level)
     {
         // Uses no prefix, unlike LoadCurrentLevel.
-        if (File.Exists("Assets\\Resources\\level\\" + level + ".json"))
+        if (File.Exists("Assets/Resources/level/" + level + ".json"))
         {
 
-            m_CurrentLevelInfo = LevelInfo.Load("Assets\\Resources\\level\\" + level + ".json");
+            m_CurrentLevelInfo = LevelInfo.Load("Assets/Resources/level/" + level + ".json");
             m_Board.CreateBoardFromLevelInfo(m_CurrentLevelInfo);
         }
         else

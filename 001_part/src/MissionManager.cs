@@ -159,9 +159,9 @@ public class MissionManager : MonoBehaviour
         m_CheshireMode.Enable();
         int[] mostColorIndexes = GameManager.Instance.BoardInstance.GetTheMostColorInBoard();
         // The target is set after a short delay, using the colors sampled now; the goal count is a
-        // random 15 to 19 because the upper bound is exclusive for ints.
-        StartCoroutine(DoActionAfterSeconds(0.57f, () => m_CheshireMode.SetTarget(mostColorIndexes, UnityEngine.Random.Range(15, 20))));
-        m_IsCheshireEnabled = true;
+        // random 15 to 19 because the upper bound is exclusive for ints. Tiles go to the cat only
+        // once its order is set.
+        StartCoroutine(DoActionAfterSeconds(0.57f, () => { m_CheshireMode.SetTarget(mostColorIndexes, UnityEngine.Random.Range(15, 20)); m_IsCheshireEnabled = true; }));
         HideCurrentMode();
     }
 

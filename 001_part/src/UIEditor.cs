@@ -268,7 +268,7 @@ public class UIEditor : MonoBehaviour {
             info.m_LevelTarget.m_Star2 = (int)(score * 2f);
             info.m_LevelTarget.m_Star3 = (int)(score * 5f);
 
-            info.Save("Assets\\Resources\\level\\" + i + ".json");
+            info.Save("Assets/Resources/level/" + i + ".json");
         }
     }
 }

@@ -150,7 +150,7 @@ public class UIIngame : MonoBehaviour {
 
 		}
 		
-		if (GameManager.Instance.BoardInstance.CurrentLevel == 2 &&  !Refrigerator.Instance.IsEvent )
+		else if (GameManager.Instance.BoardInstance.CurrentLevel == 2 &&  !Refrigerator.Instance.IsEvent )
 			m_Tutorial.ShowTutorial(21);
 		
 		else if (GameManager.Instance.BoardInstance.CurrentLevel == 4 &&  !Refrigerator.Instance.IsEvent )

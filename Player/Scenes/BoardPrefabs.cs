@@ -81,7 +81,7 @@ namespace Player.Scenes
             f.m_SkeletonAnimator = f.m_Animator.gameObject.AddComponent<SkeletonAnimator>();
             t.m_FairyPrefab = Template(fairy);
             GameObject cake = Obj("CreamCake", (Transform)null);
-            cake.AddComponent<CreamCake>();
+            cake.AddComponent<CreamCake>().m_CreamCakeSpriteRenderer = Add<SpriteRenderer>("Image", cake);
             cake.AddComponent<MeshRenderer>();
             Anim(cake, "idle");
             t.m_CreamCakePrefab = Template(cake);
@@ -151,6 +151,7 @@ namespace Player.Scenes
             Transform rootBone = Obj("root", root).transform;
             fx.m_BallTransform = Obj("ball", rootBone).transform;
             Obj("ball2", rootBone);
+            boost.AddComponent<BoostBallClip>();
             Prefab("Prefab/BoostFX", boost);
             Prefab("Effect/FxBoost", Obj("FxBoost", (Transform)null));
 
@@ -203,6 +204,27 @@ namespace Player.Scenes
             Pooled<Transform>("Effect/ThunderCloud");
             Pooled<ButterFly>("Effect/ButterFly");
             Pooled<Transform>("Effect/FxCheshireExplosion");
+        }
+    }
+
+    // The BoostFX clip's bone motion: "ball" rolls along the row (left to right) and "ball2" down
+    // the column while "Play" runs, from six cells before the effect to six cells past it.
+    class BoostBallClip : MonoBehaviour
+    {
+        void OnEnable() => Move(0f);
+
+        void Update()
+        {
+            AnimatorStateInfo s = GetComponent<Animator>().GetCurrentAnimatorStateInfo(0);
+            if (s.IsName("Play"))
+                Move(Mathf.Clamp01(s.normalizedTime));
+        }
+
+        void Move(float t)
+        {
+            float d = Mathf.Lerp(-6f, 6f, t) * Board.m_CellSize;
+            transform.Find("SkeletonUtility-Root/root/ball").localPosition = new Vector3(d, 0, 0);
+            transform.Find("SkeletonUtility-Root/root/ball2").localPosition = new Vector3(0, -d, 0);
         }
     }
 }

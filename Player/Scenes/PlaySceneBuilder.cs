@@ -15,7 +15,7 @@ namespace Player.Scenes
     {
         // Straight into a level from the boot objects (a small boot scene), as FirstScene.OnPlay
         // goes into level 1.
-        public static void Enter(int level)
+        public static void Enter(int level, bool isEvent = false)
         {
             Engine.RegisterScene("Boot", () =>
             {
@@ -25,7 +25,7 @@ namespace Player.Scenes
             SceneManager.LoadScene("Boot");
             Engine.Step();
             Refrigerator.Instance.LevelToPlay = level;
-            Refrigerator.Instance.IsEvent = false;
+            Refrigerator.Instance.IsEvent = isEvent;
             for (int i = 0; i < 3; i++)
                 Refrigerator.Instance.PreboostSelect[i] = false;
             SceneManager.LoadScene("PlayScene");
@@ -75,24 +75,26 @@ namespace Player.Scenes
             }
             GameObject description = Obj("LevelDescription", canvas, false);
             ui.m_LevelDescriptionText = Label("Text", description.transform);
-            ui.m_Tutorial = Add<UITutorial>("Tutorial", canvas, false);
-            foreach (string step in new[] { "11", "12", "13", "14", "21", "211", "31", "32", "41", "42", "43", "71", "72", "73", "74", "75",
-                "111", "112", "113", "Event1", "Event2", "Event3" })
-                Obj(step, ui.m_Tutorial.transform, false);
-
             UIPopup shop = MapPanels.Shop(canvas);
             ui.m_UIShopPopup = shop;
             ui.m_MessageBox = MapPanels.MessageBox(canvas);
             UIPanelAsk invite = MapPanels.Ask(canvas);
             UIAskForLives askLives = MapPanels.AskLives(canvas, shop, invite, ui.m_MessageBox, MapPanels.Plain("PanelOz", canvas, "Out of lives"));
             ui.m_UIPanelSetting = MapPanels.Setting(canvas, MapPanels.Plain("Credits", canvas, "Credits")).GetComponent<UIPopup>();
+            UILevelInfo info = MapPanels.LevelInfo(canvas, shop, askLives.GetComponent<UIPopup>(), invite.GetComponent<UIPopup>());
+            ui.m_UILevelInfo = info.GetComponent<UIPopup>();
+            ui.m_Tutorial = Tutorial(canvas, info);
             ui.m_UIBuyBooster = Popup("UIBuyBooster", canvas);
             UIPanelBooster buy = ui.m_UIBuyBooster.gameObject.AddComponent<UIPanelBooster>();
-            buy.m_BuyText = Style("BuyText", buy.transform);
+            buy.m_BuyText = Style("BuyText", Button("Buy", buy.transform, null, buy.OnBuy).transform);
             buy.m_BoostDescription = Label("Description", buy.transform);
             buy.m_CurrentCoinText = Label("Coin", buy.transform);
             buy.m_BoostImage = Add<Image>("BoostImage", buy.transform);
-            ui.m_UILevelInfo = MapPanels.LevelInfo(canvas, shop, askLives.GetComponent<UIPopup>(), invite.GetComponent<UIPopup>()).GetComponent<UIPopup>();
+            buy.m_ShopPopup = shop;
+            buy.m_UILevelInfo = info;
+            buy.m_FlyCoin = FlyCoin(buy.transform);
+            Button("AddCoin", buy.transform, "+", buy.OnAddCoin);
+            Button("Close", buy.transform, "Close", () => { buy.PlayCloseSound(); ui.m_UIBuyBooster.Hide(); });
 
             ui.m_UIRebuy = Popup("UIContinue", canvas);
             UIContinue cont = ui.m_UIRebuy.gameObject.AddComponent<UIContinue>();
@@ -103,8 +105,7 @@ namespace Player.Scenes
             cont.m_NoAds = Obj("NoAds", cont.transform);
             Button("ButtonYes", cont.m_NoAds.transform, "Continue", ui.OnRebuy);
             Button("ButtonNo", cont.m_NoAds.transform, "No", ui.OnDontRebuy);
-            cont.m_FlyCoin = Add<FlyCoin>("FlyCoin", cont.transform, false);
-            cont.m_FlyCoin.m_TextCoin = Style("TextCoin", cont.m_FlyCoin.transform);
+            cont.m_FlyCoin = FlyCoin(cont.transform);
             cont.m_UIShopPopup = shop;
 
             UIPopup result = Popup("UIPanelResult", canvas);
@@ -117,6 +118,7 @@ namespace Player.Scenes
             panel.m_LoseObject = Obj("Lose", panel.transform, false);
             Style("StyleText", Button("ButtonReplay", panel.m_LoseObject.transform, "Replay", panel.OnReplay).transform);
             Button("ButtonHome", panel.m_LoseObject.transform, "Home", panel.OnHome);
+            Button("ButtonWatchPreboost", panel.m_LoseObject.transform, "Watch for a boost", panel.OnWatchPreboost);
             panel.m_ModeImage = Add<Image>("ModeImage", panel.transform);
             panel.m_LivesSlot = new GameObject[5];
             for (int i = 0; i < 5; i++)
@@ -156,6 +158,47 @@ namespace Player.Scenes
             return list;
         }
 
+        static FlyCoin FlyCoin(Transform parent)
+        {
+            FlyCoin f = Add<FlyCoin>("FlyCoin", parent, false);
+            f.m_TextCoin = Style("TextCoin", f.transform);
+            return f;
+        }
+
+        // The map's tutorial (start boosts, 111-113) with the in-level steps: what each says, and
+        // its button, UITutorial.OnEnd<step>.
+        static UITutorial Tutorial(Transform canvas, UILevelInfo info)
+        {
+            UITutorial t = MapPanels.Tutorial(canvas, info);
+            (string step, string text, System.Action next)[] steps = {
+                ("11", "Swap two candies to make a line of three.", t.OnEnd11),
+                ("12", "Lines of the ordered candies fill the orders.", t.OnEnd12),
+                ("13", "Look: these two make a line.", t.OnEnd13),
+                ("14", "Swap them!", t.OnEnd14),
+                ("21", "Swap these two to make a line.", t.OnEnd21),
+                ("211", "Well done!", t.OnEnd211),
+                ("31", "Four in a line make a striped candy.", t.OnEnd31),
+                ("32", "A striped candy clears its whole row or column.", t.OnEnd32),
+                ("41", "Plan your moves.", t.OnEnd41),
+                ("42", "First swap these two.", t.OnEnd42),
+                ("43", "Now swap these two.", t.OnEnd43),
+                ("71", "Boosters are unlocked!", t.OnEnd71),
+                ("72", "A booster works without a move.", t.OnEnd72),
+                ("73", "Pick the hammer.", t.OnEnd73),
+                ("74", "Tap a candy to smash it.", t.OnEnd74),
+                ("75", "Buy more boosters with coins.", t.OnEnd75),
+                ("Event1", "Welcome to the event!", t.OnEndEvent1),
+                ("Event2", "Event levels have their own map.", t.OnEndEvent2),
+                ("Event3", "Beat them all for a prize!", t.OnEndEvent3) };
+            foreach ((string step, string text, System.Action next) in steps)
+            {
+                GameObject go = Obj(step, t.transform, false);
+                Label("Text", go.transform, text);
+                Button("OK", go.transform, "OK", next);
+            }
+            return t;
+        }
+
         static UIStarBar StarBar(Transform parent)
         {
             UIStarBar s = Add<UIStarBar>("StarBar", parent);
@@ -181,12 +224,18 @@ namespace Player.Scenes
         static Guest Guest(string name, Transform parent)
         {
             GameObject go = Obj(name, parent);
-            Animator a = Anim(go, "idle", "sleepy", "Finish", "Ended");
+            Finishing(Anim(go, "idle", "sleepy"));
+            go.AddComponent<MeshRenderer>();
+            return go.AddComponent<Guest>();
+        }
+
+        // The "Finish" trigger plays "Finish", then "Ended" (Guest and Cheshire wait for it).
+        static Animator Finishing(Animator a)
+        {
             a.AddState("Finish", -1, false, "Ended");
             a.AddState("Ended", -1, true);
             a.AddTransition("Finish", "Finish");
-            go.AddComponent<MeshRenderer>();
-            return go.AddComponent<Guest>();
+            return a;
         }
 
         // m_GameModePrefab: 0 orders, 1 ice cream, 2 cookie, 3 boss, 4 chicken run.
@@ -252,7 +301,7 @@ namespace Player.Scenes
             cm.m_Order = order;
             cm.m_OrdersTaget = Obj("OrdersTarget", cm.transform).transform;
             cm.m_Cheshire = Add<Cheshire>("Cheshire", cm.transform);
-            cm.m_Cheshire.m_Animator = Anim(Obj("Body", cm.m_Cheshire.gameObject), "idle");
+            cm.m_Cheshire.m_Animator = Finishing(Anim(Obj("Body", cm.m_Cheshire.gameObject), "idle"));
             cm.m_Cheshire.m_Animator.gameObject.AddComponent<MeshRenderer>();
             cm.m_Dishes = Obj("Dishes", cm.transform);
             return cm;

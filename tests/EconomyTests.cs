@@ -1,0 +1,410 @@
+using System;
+using System.Linq;
+using GoogleMobileAds.Api;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Player;
+using Xunit;
+using Firebase.Analytics;
+using Object = UnityEngine.Object;
+
+namespace Tests
+{
+    // The economy through the map as the Player builds it: the shop and starter pack, the spinner,
+    // reward videos, the daily gift, achievements, analytics; then the rules under them.
+    public class EconomyTests
+    {
+        static UIProgMap BootToMap(int level = 7, Action before = null)
+        {
+            Boot.Start("FirstScene", () => { PlayerPrefs.SetInt("CurrentLevel", level); before?.Invoke(); });
+            Engine.Run(3f);
+            Press(Object.FindObjectOfType<FirstScene>(), "PlayButton");
+            Engine.Run(1f);
+            return Object.FindObjectOfType<UIProgMap>();
+        }
+
+        static void Press(Component root, string path)
+        {
+            root.transform.Find(path).GetComponent<Button>().Press();
+            Engine.Step();
+        }
+
+        static int[] Stock()
+        {
+            GameManager gm = GameManager.Instance;
+            return new[] { gm.GetCoin(), PlayerPrefs.GetInt("UnlimitedTime"), gm.GetBoostLeft(1), gm.GetBoostLeft(2), gm.GetBoostLeft(3),
+                gm.GetBoostLeft(4), gm.GetStartBoostLeft(1), gm.GetStartBoostLeft(2), gm.GetStartBoostLeft(3), gm.GetLives() };
+        }
+
+        static int[] Gained(int[] before)
+        {
+            return Stock().Zip(before, (a, b) => a - b).ToArray();
+        }
+
+        [Fact]
+        public void AnUnpaidPurchaseTakesTheFailurePathAndGrantsNothing()
+        {
+            UIProgMap map = BootToMap();
+            int fails = 0;
+            EventManager.StartListening("IAPBuyFail", () => fails++);
+            int[] before = Stock();
+            Press(map, "ButtonShop");
+            Assert.Equal("0.99$", map.m_PanelShop.transform.Find("Pack1/Price").GetComponent<Text>().text);
+            Press(map.m_PanelShop, "Pack1");
+            Press(map, "ButtonStarterPack");
+            Press(map.m_PanelStarterPack, "Buy");
+            Engine.Run(0.5f);
+
+            Assert.Equal(2, fails);
+            Assert.Equal(new int[10], Gained(before));
+            Assert.Equal(0, PlayerPrefs.GetInt("RemoveAds"));
+            Assert.True(map.m_PanelShop.gameObject.activeSelf);
+            Assert.True(map.m_ButtonStarterPack.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void ATestPaidPurchaseGrantsEachPackAndTheStarterPackHidesItsButton()
+        {
+            UIProgMap map = BootToMap();
+            StandardPurchasingModule.TestAnswerPaid = true;
+            try
+            {
+                // coins, unlimited hours, boosters 1-4, start boosts 1-3, lives
+                int[][] grants = {
+                    new[] { 100, 0, 0, 0, 0, 0, 0, 0, 0, 0 },
+                    new[] { 540, 6, 0, 0, 0, 0, 0, 0, 0, 0 },
+                    new[] { 1100, 12, 0, 0, 0, 0, 0, 0, 0, 0 },
+                    new[] { 2300, 48, 10, 10, 10, 10, 0, 0, 0, 0 },
+                    new[] { 5900, 168, 0, 0, 0, 0, 10, 10, 10, 0 } };
+                for (int i = 0; i < grants.Length; i++)
+                {
+                    int[] before = Stock();
+                    Press(map, "ButtonShop");
+                    Press(map.m_PanelShop, "Pack" + (i + 1));
+                    Engine.Run(0.5f);
+                    Assert.Equal(grants[i], Gained(before));
+                    Assert.False(map.m_PanelShop.gameObject.activeSelf);
+                }
+                Assert.Equal(1, PlayerPrefs.GetInt("RemoveAds"));
+
+                int[] start = Stock();
+                Press(map, "ButtonStarterPack");
+                Press(map.m_PanelStarterPack, "Buy");
+                Engine.Run(0.5f);
+                Assert.Equal(new[] { 400, 24, 5, 5, 5, 5, 5, 5, 5, 0 }, Gained(start));
+                Assert.True(ProfileManager.Instance.GetLocalProfile().IsBoughtStarterPack());
+                Assert.False(map.m_ButtonStarterPack.gameObject.activeSelf);
+                Assert.False(map.m_PanelStarterPack.gameObject.activeSelf);
+            }
+            finally
+            {
+                StandardPurchasingModule.TestAnswerPaid = false;
+            }
+            Assert.Empty(Engine.Errors);
+        }
+
+        // What the wheel pays for the slot it stops on (slot 5 draws one of three).
+        static bool PaysSlot(UISpinner spinner, int[] gained)
+        {
+            int slot = Array.FindIndex(spinner.m_SlotImage, s => s.sprite == spinner.m_HightlightSprite);
+            int[] g = new int[10];
+            switch (slot)
+            {
+                case 0: g[3] = 1; break;
+                case 1: g[6] = 1; break;
+                case 2: g[0] = 10; break;
+                case 3: g[2] = 1; break;
+                case 4: g[0] = 50; break;
+                case 5: return gained.SequenceEqual(new[] { 100, 0, 0, 0, 0, 0, 0, 0, 0, 0 })
+                    || gained.SequenceEqual(new[] { 0, 0, 0, 0, 0, 1, 0, 0, 0, 0 }) || gained.SequenceEqual(new[] { 0, 0, 0, 0, 0, 0, 0, 1, 0, 0 });
+                case 6: g[8] = 1; break;
+                case 7: g[9] = 1; break;
+            }
+            return gained.SequenceEqual(g);
+        }
+
+        [Fact]
+        public void TheWheelSpinsFreeThenForAVideoThenForCoinsAndPaysTheSlotItStopsOn()
+        {
+            UIProgMap map = BootToMap(7, () => PlayerPrefs.SetInt("Lives", 9));
+            MobileAds.Shown.Clear();
+            UISpinner spinner = map.m_UISpinner.GetComponent<UISpinner>();
+            Text timer = map.m_UISpinner.transform.Find("FreeSpinTimer").GetComponent<Text>();
+            Press(map, "ButtonSpin");
+            Assert.Equal("Free Spin Avaiable!", timer.text);
+            Assert.True(spinner.m_SpinButtonType[1].activeSelf);
+
+            for (int kind = 1; kind >= 0; kind--)
+            {
+                int[] before = Stock();
+                Press(spinner, "ButtonSpin");
+                Engine.Run(0.5f);
+                Assert.False(spinner.m_ButtonSpin.GetComponent<Button>().interactable);
+                Engine.Run(12.5f);
+                Assert.True(PaysSlot(spinner, Gained(before)));
+                Assert.True(spinner.m_SpinButtonType[kind == 1 ? 2 : 0].activeSelf);
+            }
+            Assert.Matches("^Next free spin\r\nin (12:00:00|11:59:[0-5][0-9])$", timer.text);
+            Assert.Single(MobileAds.Shown, s => s.StartsWith("reward video"));
+            Assert.Equal(0, GameManager.Instance.GetAdsSpin());
+
+            GameManager.Instance.AddCoin(100);
+            int[] coins = Stock();
+            Press(spinner, "ButtonSpin");
+            Assert.Equal(coins[0] - GlobalConfig.SPIN_COST, GameManager.Instance.GetCoin());
+            coins[0] -= GlobalConfig.SPIN_COST;
+            Engine.Run(13f);
+            Assert.True(PaysSlot(spinner, Gained(coins)));
+            Assert.True(spinner.m_ButtonClose.GetComponent<Button>().interactable);
+            Assert.Empty(Engine.Errors);
+        }
+
+        [Fact]
+        public void ARewardedVideoLoadsShowsAndCallsBackOnceOnALaterFrame()
+        {
+            Boot.Start();
+            Engine.Run(0.5f);
+            Assert.True(AdsManager.Instance.IsReadyToShowRewardVideo());
+            int success = 0;
+            AdsManager.Instance.ShowRewardVideo(() => success++);
+            Assert.Equal(0, success);
+            Assert.False(AdsManager.Instance.IsRewardVideoLoaded());
+            Engine.Run(0.5f);
+
+            Assert.Equal(1, success);
+            Assert.True(AdsManager.Instance.IsRewardVideoLoaded());
+            AdsManager.Instance.ShowRewardVideo(() => success++);
+            Engine.Run(0.5f);
+            Assert.Equal(2, success);
+        }
+
+        // Loads failed: the wheel's ad spin waits for a video instead of being used up; ten seconds
+        // after the failure the ads load again.
+        [Fact]
+        public void AnAdSpinIsKeptWhileNoVideoLoadedAndAdsLoadAgainTenSecondsAfterAFailure()
+        {
+            MobileAds.TestFailLoads = true;
+            UIProgMap map;
+            try
+            {
+                map = BootToMap(7, () => PlayerPrefs.SetInt("FreeSpin", 0));
+            }
+            finally
+            {
+                MobileAds.TestFailLoads = false;
+            }
+            UISpinner spinner = map.m_UISpinner.GetComponent<UISpinner>();
+            Press(map, "ButtonSpin");
+            Press(spinner, "ButtonSpin");
+            Assert.Equal(1, GameManager.Instance.GetAdsSpin());
+            Assert.True(spinner.m_ButtonSpin.GetComponent<Button>().interactable);
+            Assert.False(AdsManager.Instance.IsInterstitialAdLoaded());
+
+            Engine.Run(6.5f);
+            Assert.True(AdsManager.Instance.IsInterstitialAdLoaded());
+            Press(spinner, "ButtonSpin");
+            Engine.Run(0.5f);
+            Assert.Equal(0, GameManager.Instance.GetAdsSpin());
+            Assert.False(spinner.m_ButtonSpin.GetComponent<Button>().interactable);
+        }
+
+        // Level 6 (ads from level 6) lost on its one move: the continue for a video.
+        [Fact]
+        public void ALostLevelContinuesForAVideo()
+        {
+            PlayTests.Play(6);
+            MobileAds.Shown.Clear();
+            Commands player = new Commands(System.IO.TextWriter.Null);
+            player.Drag(7, 3, "down");
+            Engine.Run(4f);
+            player.Tap("UIIngame.OnWatchToContinue", null);
+            Engine.Run(1f);
+
+            Assert.Equal(new[] { "reward video reward_video" }, MobileAds.Shown);
+            Assert.False(GameManager.Instance.UIIngameInstance.m_UIRebuy.gameObject.activeSelf);
+            Assert.True(GameManager.Instance.MissionMgrInstance.IsMovesLeft());
+        }
+
+        // Lost without the continue: the interstitial after the result; a start boost for a video
+        // plays the level again with one start boost chosen.
+        [Fact]
+        public void ALostLevelShowsTheInterstitialAndOffersAStartBoostForAVideo()
+        {
+            PlayTests.Play(6);
+            GameManager.Instance.SetCurrentLevel(6);
+            MobileAds.Shown.Clear();
+            Commands player = new Commands(System.IO.TextWriter.Null);
+            player.Drag(7, 3, "down");
+            Engine.Run(4f);
+            player.Tap("UIIngame.OnDontRebuy", null);
+            Engine.Run(3f);
+            Assert.Equal(new[] { "interstitial interstitial" }, MobileAds.Shown);
+            Assert.Equal(0, GameManager.Instance.endGameCount);
+
+            player.Tap("UIPanelResult.OnWatchPreboost", null);
+            Engine.Run(4f);
+            Assert.Equal("reward video reward_video", MobileAds.Shown[1]);
+            Assert.Equal("PlayScene", SceneManager.GetActiveScene().name);
+            Assert.Single(Refrigerator.Instance.PreboostSelect, b => b);
+        }
+
+        [Fact]
+        public void TheDailyGiftShowsOnceADayAndDaySevenUnlocksAlice()
+        {
+            UIProgMap map = BootToMap(7, () =>
+            {
+                PlayerPrefs.SetInt("DailyGiftCurrentDay", 6);
+                PlayerPrefs.SetString("DailyGiftLastDay", DateTime.Now.AddDays(-1.2).ToString());
+            });
+            Transform panel = map.m_PanelDailyGift.transform;
+            Assert.True(panel.gameObject.activeSelf);
+            Assert.Equal(1, GameManager.Instance.GetAliceSkin());
+            Assert.True(panel.Find("Day6/Check").gameObject.activeSelf);
+            Assert.False(panel.Find("Day7/Check").gameObject.activeSelf);
+            Assert.Equal("Day 7", panel.Find("Day7/DayOn").GetComponent<StyleText>().m_Text);
+            Press(panel, "Close");
+            Engine.Run(1f);
+
+            int coins = GameManager.Instance.GetCoin();
+            SceneManager.LoadScene("ProgMap");
+            Engine.Run(1f);
+            map = Object.FindObjectOfType<UIProgMap>();
+            Assert.False(map.m_PanelDailyGift.gameObject.activeSelf);
+            Assert.Equal(coins, GameManager.Instance.GetCoin());
+            Assert.Equal(7, PlayerPrefs.GetInt("DailyGiftCurrentDay"));
+        }
+
+        [Fact]
+        public void ACompletedAchievementIsClaimedOnceForItsCoinsAndStaysClaimed()
+        {
+            UIProgMap map = BootToMap(7, () => PlayerPrefs.SetInt("QuestCollected0", 30));
+            Assert.True(map.m_NotifIcon.gameObject.activeSelf);
+            Press(map, "ButtonAchievements");
+            Transform row = map.m_PanelAchievements.GetComponent<UIPanelAchievement>().m_Root.GetChild(0);
+            Assert.Equal("Star Collector", row.GetComponent<UIAchievement>().m_TextTitle.text);
+            int coins = GameManager.Instance.GetCoin();
+            Press(row, "Claim");
+            Press(row, "Claim");
+
+            Assert.Equal(coins + 50, GameManager.Instance.GetCoin());
+            Assert.False(map.m_NotifIcon.gameObject.activeSelf);
+            Assert.True(row.Find("Completed").gameObject.activeSelf);
+            Assert.True(new QuestManager().m_QuestList[0].claimed);
+            Assert.False(new QuestManager().AnyToClaim());
+        }
+
+        [Fact]
+        public void BuyingAStartBoostForCoinsIsLoggedToAnalytics()
+        {
+            UIProgMap map = BootToMap(12, () => PlayerPrefs.SetInt("Coin", 100));
+            FirebaseAnalytics.LoggedEvents.Clear();
+            map.m_WorldMapTransform.Find("World1/Level3").GetComponent<LevelButton>().OnClick();
+            UILevelInfo info = map.m_PanelLevelInfo.GetComponent<UILevelInfo>();
+            Press(info, "StartBoost2");
+            UIPanelBooster booster = Object.FindObjectOfType<UIPanelBooster>();
+            Press(booster, "Buy");
+
+            Assert.Equal(40, GameManager.Instance.GetCoin());
+            Assert.Equal(3, GameManager.Instance.GetStartBoostLeft(2));
+            var logged = FirebaseAnalytics.LoggedEvents.Single();
+            Assert.Equal("BuyPreBooster", logged.Name);
+            Assert.Equal(new[] { "Level", "PreBoostID" }, logged.Parameters.Select(p => p.Name));
+            Assert.Equal(2, logged.Parameters[1].Value);
+            Assert.Equal("40", booster.m_CurrentCoinText.text);
+        }
+
+        // AdsManager's choice: nothing within 20 s of an ad, the offer on every seventh request that
+        // passes, an interstitial when one is loaded, only offers once ads are removed, skipped
+        // requests while the skip time lasts.
+        [Fact]
+        public void AdsManagerChoosesBetweenInterstitialOfferAndNothing()
+        {
+            Boot.Start();
+            Engine.Run(0.5f);
+            MobileAds.Shown.Clear();
+            AdsManager ads = AdsManager.Instance;
+            Assert.Equal(AdsType.INTERSTITIAL, ads.JudgeWhatWillbeShown(false));
+            ads.ShowInterstitial();
+            Assert.Single(MobileAds.Shown, s => s.StartsWith("interstitial"));
+            Assert.Equal(AdsType.NOTHING, ads.JudgeWhatWillbeShown(false));
+            Engine.Run(20.5f);
+            Assert.Equal(AdsType.INTERSTITIAL, ads.JudgeWhatWillbeShown(false));
+
+            ads.SetSkipTime(1);
+            Assert.Equal(AdsType.NOTHING, ads.JudgeWhatWillbeShown(false));
+            GameManager.Instance.RemoveAds();
+            Assert.Equal(AdsType.NOTHING, ads.JudgeWhatWillbeShown(false));
+            Assert.Equal(AdsType.NOTHING, ads.JudgeWhatWillbeShown(false));
+            Assert.Equal(AdsType.NOTHING, ads.JudgeWhatWillbeShown(false));
+            Assert.Equal(AdsType.OFFER, ads.JudgeWhatWillbeShown(false));
+            ads.ShowInterstitial();
+            Assert.Equal(AdsType.NOTHING, ads.JudgeWhatWillbeShown(false));
+        }
+
+        [Fact]
+        public void AnInterstitialIsDueAfterEnoughGamesFromTheMinimumLevelWithAdsKept()
+        {
+            Boot.Start();
+            GameManager gm = GameManager.Instance;
+            PlayerPrefs.SetInt("CurrentLevel", 5);
+            Assert.False(gm.IsTimeToShowAds());
+            PlayerPrefs.SetInt("CurrentLevel", 6);
+            Assert.True(gm.IsTimeToShowAds());
+            gm.DisableFirstAdsOverride();
+            Assert.False(gm.IsTimeToShowAds());
+            gm.endGameCount = 1;
+            Assert.True(gm.IsTimeToShowAds());
+            gm.RemoveAds();
+            Assert.False(gm.IsTimeToShowAds());
+        }
+
+        [Fact]
+        public void ASpinRefillsOnlyAfterTwelveFullHoursAndTheClockRestartsWhenLeavingFull()
+        {
+            Boot.Start();
+            TimeRefillUnit spins = new TimeRefillUnit(43200, 1, 1, "Spin");
+            spins.Load();
+            Assert.Equal(1, spins.GetCurrentValue());
+            spins.Consume();
+            spins.Consume();
+            Assert.Equal(0, spins.GetCurrentValue());
+            spins.Update();
+            Assert.Equal("12:00:00", spins.GetTimeToNextAdd(3, "full"));
+
+            PlayerPrefs.SetString("LastTimeAddSpin", DateTime.Now.AddSeconds(-43190).ToString());
+            spins.Load();
+            spins.Update();
+            Assert.Equal(0, spins.GetCurrentValue());
+            Assert.Equal("00:00:10", spins.GetTimeToNextAdd(3, "full"));
+            PlayerPrefs.SetString("LastTimeAddSpin", DateTime.Now.AddDays(-3).ToString());
+            spins.Load();
+            spins.Update();
+            Assert.Equal(1, spins.GetCurrentValue());
+            Assert.Equal("full", spins.GetTimeToNextAdd(3, "full"));
+            Assert.Equal(1, PlayerPrefs.GetInt("Spin"));
+        }
+
+        [Fact]
+        public void QuestsCountOnlyTheirOwnKindAndColourUpToTheTarget()
+        {
+            Boot.Start();
+            QuestManager quests = new QuestManager();
+            quests.OnCandyCollected(4);
+            quests.OnCandyCollected(2);
+            quests.OnStarCollected(40);
+            quests.OnCookieCollected();
+            Func<string, int> count = title => quests.m_QuestList.Single(q => q.title == title).collected;
+
+            Assert.Equal(1, count("Red Candies"));
+            Assert.Equal(2, count("Candy Lover"));
+            Assert.Equal(30, count("Star Collector"));
+            Assert.Equal(1, count("Cookie Cracker"));
+            Assert.Equal(0, count("Ice Cream Rescue") + count("Adventurer") + count("Fairy Friend"));
+            Assert.True(quests.AnyToClaim());
+            quests.Save();
+            Assert.Equal(2, new QuestManager().m_QuestList.Single(q => q.title == "Candy Lover").collected);
+        }
+    }
+}

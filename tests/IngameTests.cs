@@ -1,0 +1,320 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using Player;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Tests
+{
+    // In a level, through PlayScene as the Player builds it: boosters, the continue offer, the
+    // intro and tutorials, the result panel and the end-game bonus.
+    public class IngameTests
+    {
+        static readonly Commands s_Player = new Commands(TextWriter.Null);
+
+        static void Tap(string handler, string arg = null) => s_Player.Tap(handler, arg);
+
+        static MissionManager Mission => GameManager.Instance.MissionMgrInstance;
+
+        static UIIngame Ui => GameManager.Instance.UIIngameInstance;
+
+        static bool Started(Board board) =>
+            (bool)typeof(Board).GetField("m_LevelStarted", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(board);
+
+        static bool Shown(string step) => Ui.m_Tutorial.transform.Find(step).gameObject.activeInHierarchy;
+
+        // Level 6's one move leaves no move: the continue offer is up.
+        static void RunOutOfMoves(int coins)
+        {
+            PlayTests.Play(6);
+            GameManager.Instance.SetCoin(coins);
+            s_Player.Drag(7, 3, "down");
+            Engine.Run(4f);
+            Assert.True(Object.FindObjectOfType<UIContinue>().gameObject.activeInHierarchy);
+        }
+
+        // Runs the booster on (4, 4) of level 5; gives the cells emptied on the way and the cells
+        // of that tile's colour before.
+        static HashSet<(int, int)> UseBooster(int id, List<(int, int)> sameColor)
+        {
+            Board board = PlayTests.Play(5);
+            GameManager.Instance.AddBoost(id, 1);
+            int color = board.GetCellByRowAndColumn(4, 4).m_Tile.m_Color;
+            for (int i = 0; i < 9; i++)
+                for (int j = 0; j < 9; j++)
+                    if (board.GetCellByRowAndColumn(i, j).m_Tile.m_Color == color)
+                        sameColor.Add((i, j));
+            Tap("UIIngame.OnBoosterSelect", id.ToString());
+            s_Player.Click(4, 4, "left");
+            HashSet<(int, int)> emptied = new HashSet<(int, int)>();
+            for (int f = 0; f < 150; f++)
+            {
+                for (int i = 0; i < 9; i++)
+                    for (int j = 0; j < 9; j++)
+                        if (board.GetCellByRowAndColumn(i, j).m_Tile == null)
+                            emptied.Add((i, j));
+                Engine.Step();
+            }
+            return emptied;
+        }
+
+        [Theory]
+        [InlineData(1)]
+        [InlineData(2)]
+        [InlineData(3)]
+        [InlineData(4)]
+        public void BoosterTappedOnTheBoardClearsItsCellsWithoutAMove(int id)
+        {
+            List<(int, int)> expected = new List<(int, int)>();
+            HashSet<(int, int)> emptied = UseBooster(id, expected);
+
+            if (id != 4)
+                expected.Clear();
+            for (int k = 0; k < 9; k++)
+            {
+                expected.Add(id == 2 ? (4, k) : id == 3 ? (k, 4) : (4, 4));
+            }
+            foreach ((int, int) cell in expected)
+                Assert.Contains(cell, emptied);
+            Assert.Equal(0, GameManager.Instance.GetBoostLeft(id));
+            Assert.Equal(5, Mission.GetMovesLeft());
+            Assert.False(GameManager.Instance.BoardInstance.IsBoardLockedDuringMove);
+            Assert.Empty(Engine.Errors);
+        }
+
+        [Fact]
+        public void WithNoneLeftTheBoosterIsBoughtWithCoinsAndSelected()
+        {
+            PlayTests.Play(5);
+            GameManager.Instance.SetCoin(100);
+
+            Tap("UIIngame.OnBoosterSelect", "2");
+            Assert.Equal("Buy 3 for 75", Object.FindObjectOfType<UIPanelBooster>().m_BuyText.m_Text);
+            Tap("UIPanelBooster.OnBuy");
+            Engine.Run(1.5f);
+
+            Assert.Equal(3, GameManager.Instance.GetBoostLeft(2));
+            Assert.Equal(25, GameManager.Instance.GetCoin());
+            Assert.True(Ui.m_Boosters[1].IsSelected);
+            s_Player.Click(4, 4, "left");
+            Engine.Run(4f);
+            Assert.Equal(2, GameManager.Instance.GetBoostLeft(2));
+        }
+
+        [Theory]
+        [InlineData(1, 30, 3)]
+        [InlineData(4, 150, 3)]
+        [InlineData(4, 149, 0)]
+        public void BoosterPriceIsPaidForThreeOrTheShopOpens(int id, int coins, int bought)
+        {
+            PlayTests.Play(5);
+            GameManager.Instance.SetCoin(coins);
+            Tap("UIIngame.OnBoosterSelect", id.ToString());
+            Tap("UIPanelBooster.OnBuy");
+
+            Assert.Equal(bought, GameManager.Instance.GetBoostLeft(id));
+            Assert.Equal(bought > 0 ? coins - GlobalConfig.BOOST[id - 1] : coins, GameManager.Instance.GetCoin());
+            Assert.Equal(bought == 0, Ui.m_UIShopPopup.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void PayingTwentyCoinsContinuesWithFiveMoves()
+        {
+            RunOutOfMoves(25);
+
+            Tap("UIIngame.OnRebuy");
+            Engine.Run(1f);
+
+            Assert.Equal(5, Mission.GetMovesLeft());
+            Assert.Equal(5, GameManager.Instance.GetCoin());
+            Assert.Null(Object.FindObjectOfType<UIPanelResult>());
+        }
+
+        [Fact]
+        public void WatchingAnAdContinuesWithFiveMoves()
+        {
+            RunOutOfMoves(0);
+
+            Tap("UIIngame.OnWatchToContinue");
+            Assert.Equal(0, Mission.GetMovesLeft());
+            Engine.Run(2f);
+
+            Assert.Equal(5, Mission.GetMovesLeft());
+            Assert.Equal(0, GameManager.Instance.GetCoin());
+        }
+
+        [Theory]
+        [InlineData("UIIngame.OnRebuy", 19, false)]
+        [InlineData("UIContinue.OnYes", 19, false)]
+        [InlineData("UIContinue.OnYes", 20, true)]
+        public void ContinueCostsTwentyCoinsElseOpensTheShop(string handler, int coins, bool continued)
+        {
+            RunOutOfMoves(coins);
+
+            Tap(handler);
+            // UIContinue.OnYes takes the coins at once and gives the moves after its coin animation.
+            Assert.Equal(continued ? 0 : coins, GameManager.Instance.GetCoin());
+            Engine.Run(1.5f);
+
+            Assert.Equal(continued ? 5 : 0, Mission.GetMovesLeft());
+            Assert.Equal(!continued, Ui.m_UIShopPopup.gameObject.activeSelf);
+        }
+
+        // Each tutorial's steps by their buttons; a step name alone waits for it to show first.
+        [Theory]
+        [InlineData(1, false, 19, "11", "OnEnd11", "OnEnd12", "OnEnd13", "OnEnd14")]
+        [InlineData(2, false, 19, "21", "OnEnd21")]
+        [InlineData(4, false, 18, "41", "OnEnd41", "OnEnd42", "43", "OnEnd43")]
+        [InlineData(7, false, 25, "71", "OnEnd71", "OnEnd72", "OnEnd73", "74", "OnEnd74", "75", "OnEnd75")]
+        [InlineData(1, true, 20, "Event1", "OnEndEvent1", "OnEndEvent2", "OnEndEvent3")]
+        public void EachTutorialStepDoesWhatItSaysThenThePlayStarts(int level, bool isEvent, int movesLeft, params string[] steps)
+        {
+            Board board = PlayTests.Play(level, false, isEvent);
+            GameManager.Instance.AddBoost(1, 1);
+            Engine.Run(4f);
+
+            foreach (string step in steps)
+            {
+                if (!step.StartsWith("On"))
+                {
+                    Assert.True(Shown(step), step);
+                    // The first step waits for its button before the play starts.
+                    if (step == steps[0])
+                        Assert.False(Started(board));
+                    continue;
+                }
+                Tap("UITutorial." + step);
+                Engine.Run(4f);
+            }
+
+            Assert.False(Ui.IsTutorialOn());
+            Assert.True(Started(board));
+            Assert.Equal(movesLeft, Mission.GetMovesLeft());
+            if (level == 7)
+                Assert.Equal(0, GameManager.Instance.GetBoostLeft(1));
+            Assert.Empty(Engine.Errors);
+        }
+
+        [Fact]
+        public void LevelThreeTutorialFollowsTheFirstMove()
+        {
+            PlayTests.Play(3);
+            Assert.False(Ui.IsTutorialOn());
+
+            s_Player.Drag(7, 1, "left");
+            Engine.Run(10f);
+            Assert.True(Shown("32"));
+            Tap("UITutorial.OnEnd32");
+            Assert.False(Ui.IsTutorialOn());
+        }
+
+        [Fact]
+        public void StartBoostTutorialOnTheMapPlaysLevelElevenWithTheRainbow()
+        {
+            PlayTests.Play(10);
+            GameManager.Instance.SetCurrentLevel(10);
+            GameManager.Instance.AddStartBoost(2, 1);
+            for (int i = 0; i < 10; i++)
+                Tap("Board.OnCheatClick");
+            Engine.Run(10f);
+
+            Tap("UITutorial.OnEnd111");
+            Tap("UITutorial.OnEnd112");
+            Tap("UITutorial.OnEnd113");
+            Engine.Run(10f);
+
+            Assert.Equal(11, GameManager.Instance.BoardInstance.CurrentLevel);
+            Assert.Equal(TileType.BOMB, GameManager.Instance.BoardInstance.GetCellByRowAndColumn(4, 4).m_Tile.m_Type);
+            Assert.Equal(0, GameManager.Instance.GetStartBoostLeft(2));
+        }
+
+        // Level 6 lost, or level 5 won, then a result button.
+        [Theory]
+        [InlineData(5, "UIPanelResult.OnNext", "ProgMap")]
+        [InlineData(6, "UIPanelResult.OnHome", "ProgMap")]
+        [InlineData(6, "UIPanelResult.OnReplay", "PlayScene")]
+        [InlineData(6, "UIPanelResult.OnWatchPreboost", "PlayScene")]
+        public void ResultButtonsLeadThroughTheLoadingScene(int level, string button, string scene)
+        {
+            PlayTests.Play(level);
+            s_Player.Drag(7, 3, "down");
+            Engine.Run(4f);
+            if (level == 6)
+            {
+                Tap("UIIngame.OnDontRebuy");
+            }
+            Engine.Run(25f);
+            Assert.True(Object.FindObjectOfType<UIPanelResult>().gameObject.activeInHierarchy);
+
+            Tap(button);
+            if (button.EndsWith("OnReplay"))
+                Tap("UILevelInfo.OnPlay");
+            bool loading = false;
+            for (int f = 0; f < 60 && !loading; f++)
+            {
+                Engine.Step();
+                loading = SceneManager.GetSceneByName("LoadingScene").isLoaded;
+            }
+            Assert.True(loading);
+            Engine.Run(10f);
+
+            Assert.True(SceneManager.GetSceneByName(scene).isLoaded);
+            if (button.EndsWith("OnWatchPreboost"))
+                Assert.Matches("RB|W|H|V", Commands.BoardText());
+        }
+
+        [Theory]
+        [InlineData(6, "Booster", 4)]
+        [InlineData(10, "StartBoost", 3)]
+        public void WinningTheLevelBeforeSevenOrElevenUnlocksItsBoosts(int level, string key, int count)
+        {
+            PlayTests.Play(level);
+            GameManager.Instance.SetCurrentLevel(level);
+
+            Mission.m_EndGamePopup.GetComponent<UIPanelResult>().SetResult(0, true, 0, 1);
+
+            Assert.Equal(level + 1, GameManager.Instance.GetCurrentLevel());
+            for (int id = 1; id <= count; id++)
+                Assert.Equal(1, PlayerPrefs.GetInt(key + id));
+            Assert.True(level == 6 ? GameManager.Instance.IsBoostUnlocked() : GameManager.Instance.IsStartBoostUnlocked());
+        }
+
+        [Fact]
+        public void EventWinKeepsTheMainLevelsStars()
+        {
+            Board board = PlayTests.Play(1, true, true);
+            Tap("UITutorial.OnEndEvent3");
+
+            BoardRuleTests.Call(board, "OnLevelEnded", true, true);
+            for (int f = 0; f < 3000 && Object.FindObjectOfType<UIPanelResult>() == null; f++)
+                Engine.Step();
+
+            Assert.True(PlayerPrefs.GetInt("LevelStarEvent1") > 0);
+            Assert.Equal(0, PlayerPrefs.GetInt("LevelStar1"));
+            Assert.Equal(0, PlayerPrefs.GetInt("LevelScore1"));
+        }
+
+        [Fact]
+        public void MovesLeftAtAWinBecomeWrappedTilesThatExplode()
+        {
+            Board board = PlayTests.Play(5);
+            s_Player.Drag(7, 3, "down");
+            int score = 0;
+            bool wrapped = false;
+            for (int f = 0; f < 900 && Object.FindObjectOfType<UIPanelResult>() == null; f++)
+            {
+                Engine.Step();
+                if (Mission.GetMovesLeft() == 4)
+                    score = Mission.GetScore();
+                wrapped |= Commands.BoardText().Contains("W");
+            }
+
+            Assert.True(wrapped);
+            Assert.Equal(0, Mission.GetMovesLeft());
+            Assert.True(Mission.GetScore() > score + 4 * ScoreConfig.MOVE_LEFT);
+            Assert.DoesNotContain("W", Commands.BoardText());
+        }
+    }
+}

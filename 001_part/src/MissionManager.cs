@@ -102,6 +102,15 @@ public class MissionManager : MonoBehaviour
     /// </summary>
     public void SetMissionFromLevelInfo(LevelInfo li)
     {
+        // A reload of the level (the playtest's next run) replaces the previous mode and its orders.
+        MonoBehaviour[] modes = { m_GuestMode, m_FishMode, m_CookieMode, m_BossMode, m_ChickenMode };
+        foreach (MonoBehaviour mode in modes)
+        {
+            if (mode != null)
+                Destroy(mode.gameObject);
+        }
+        SharedReference.orderBox.Clear();
+
         if (li.m_LevelTarget.m_TargetType == LevelTargetType.ORDER)
         {
             // Copies so the mode never edits the level data lists.

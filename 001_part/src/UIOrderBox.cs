@@ -74,6 +74,16 @@ public class UIOrderBox : MonoBehaviour {
 		uiOrder.SetOrder( id, quantity );
 	}
 
+	public void Clear()
+	{
+		for ( int i = 0; i < m_UIOrder.Length; i++ )
+		{
+			if ( m_UIOrder[i] != null )
+				Destroy( m_UIOrder[i].gameObject );
+			m_UIOrder[i] = null;
+		}
+	}
+
 	public bool HasFreeSlot()
 	{
 		return GetFreeSlot() != -1;

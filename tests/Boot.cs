@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Runtime.CompilerServices;
 using UnityEngine;
@@ -11,16 +12,40 @@ namespace Tests
     // Starts the game afresh as the Player does: empty PlayerPrefs, the game's scenes registered.
     public static class Boot
     {
+        // The game's Assets/Resources with the tests' fixture levels (tests/levels) laid over it,
+        // copied once a run into a temp folder.
+        public static readonly string Resources = MakeResources();
+
         public static void Start(string scene = "FirstScene", System.Action registerMore = null)
         {
             Engine.LogOutput = null;
             Engine.Reset();
-            Engine.ResourcesRoot = Path.Combine(Path.GetDirectoryName(Here()), "..", "Assets", "Resources");
+            Engine.ResourcesRoot = Resources;
             Refrigerator.Instance = null;
             Player.Game.Register();
             registerMore?.Invoke();
             SceneManager.LoadScene(scene);
             Engine.Step();
+        }
+
+        static string MakeResources()
+        {
+            string tests = Path.GetDirectoryName(Here());
+            string root = Path.Combine(Path.GetTempPath(), "test-resources-" + Guid.NewGuid().ToString("N"));
+            Copy(Path.Combine(tests, "..", "Assets", "Resources"), root);
+            Copy(Path.Combine(tests, "levels"), root);
+            AppDomain.CurrentDomain.ProcessExit += (s, e) => Directory.Delete(root, true);
+            return root;
+        }
+
+        static void Copy(string from, string to)
+        {
+            foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+            {
+                string copy = Path.Combine(to, Path.GetRelativePath(from, file));
+                Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                File.Copy(file, copy, true);
+            }
         }
 
         static string Here([CallerFilePath] string path = "")

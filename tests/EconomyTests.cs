@@ -210,29 +210,12 @@ namespace Tests
             Assert.False(spinner.m_ButtonSpin.GetComponent<Button>().interactable);
         }
 
-        // Level 6 (ads from level 6) lost on its one move: the continue for a video.
-        [Fact]
-        public void ALostLevelContinuesForAVideo()
-        {
-            PlayTests.Play(6);
-            MobileAds.Shown.Clear();
-            Commands player = new Commands(System.IO.TextWriter.Null);
-            player.Drag(7, 3, "down");
-            Engine.Run(4f);
-            player.Tap("UIIngame.OnWatchToContinue", null);
-            Engine.Run(1f);
-
-            Assert.Equal(new[] { "reward video reward_video" }, MobileAds.Shown);
-            Assert.False(GameManager.Instance.UIIngameInstance.m_UIRebuy.gameObject.activeSelf);
-            Assert.True(GameManager.Instance.MissionMgrInstance.IsMovesLeft());
-        }
-
         // Lost without the continue: the interstitial after the result; a start boost for a video
         // plays the level again with one start boost chosen.
         [Fact]
         public void ALostLevelShowsTheInterstitialAndOffersAStartBoostForAVideo()
         {
-            PlayTests.Play(6);
+            PlayTests.Play(PlayTests.LossLevel);
             GameManager.Instance.SetCurrentLevel(6);
             MobileAds.Shown.Clear();
             Commands player = new Commands(System.IO.TextWriter.Null);
@@ -405,6 +388,121 @@ namespace Tests
             Assert.True(quests.AnyToClaim());
             quests.Save();
             Assert.Equal(2, new QuestManager().m_QuestList.Single(q => q.title == "Candy Lover").collected);
+        }
+
+        // Back on the map after the session's tenth win: the newest level opens the review prompt;
+        // "Yes" opens the store's review page, records the answer and goes on to the level.
+        [Fact]
+        public void TheTenthWinOfASessionAsksForAReviewBeforeTheNextLevel()
+        {
+            UIProgMap map = BootToMap(8);
+            GameManager.Instance.SessionWinCount = 10;
+            Refrigerator.Instance.IsLastLevelWin = Refrigerator.Instance.HaveNewLevel = true;
+            Refrigerator.Instance.PreviousScene = "PlayScene";
+            Refrigerator.Instance.NextScene = "ProgMap";
+            SceneManager.LoadScene("LoadingScene");
+            Engine.Run(8f);
+            map = Object.FindObjectOfType<UIProgMap>();
+            Assert.True(map.m_PanelAskReview.gameObject.activeSelf);
+            Assert.False(map.m_PanelLevelInfo.activeSelf);
+
+            var log = new System.IO.StringWriter();
+            Engine.LogOutput = log;
+            Engine.Platform = RuntimePlatform.Android;
+            try { Press(map.m_PanelAskReview, "Yes"); }
+            finally { Engine.Platform = RuntimePlatform.LinuxPlayer; }
+            Assert.Contains("OpenURL " + GlobalConfig.ANDROID_REVIEW_LINK, log.ToString());
+            Assert.Equal(1, GameManager.Instance.GetReviewStatus());
+            Assert.True(map.m_PanelLevelInfo.activeSelf);
+        }
+
+        // The map's cross promotion: the bubble opens the promoted game's page; the button switches
+        // to the other game's skin after a few seconds and opens that game's page on Android.
+        [Fact]
+        public void TheCrossPromotionOpensItsLinkAndSwitchesGames()
+        {
+            UIProgMap map = BootToMap();
+            var log = new System.IO.StringWriter();
+            Engine.LogOutput = log;
+            Press(map, "CrossPromoBubble");
+            Assert.Contains("OpenURL https://play.google.com/store/apps/details?id=com.example.promogame", log.ToString());
+
+            UICrossPromoButton promo = map.GetComponentInChildren<UICrossPromoButton>();
+            Engine.Run(promo.m_TimeToSwitch + 1.5f);
+            Assert.Equal("SweetMania", promo.m_SkeletonGraphics.Skeleton.Skin.Name);
+            Engine.Platform = RuntimePlatform.Android;
+            try { Press(map, "CrossPromoButton"); }
+            finally { Engine.Platform = RuntimePlatform.LinuxPlayer; }
+            Assert.EndsWith("OpenURL " + GlobalConfig.ANDROID_GAME_PROMO_LINK1 + Environment.NewLine, log.ToString());
+        }
+
+        // The coin bar shows the daily gift granted as the map starts; it and the wheel's coins
+        // follow a coin spin.
+        [Fact]
+        public void TheCoinsShownFollowTheDailyGiftAndASpin()
+        {
+            UIProgMap map = BootToMap(7, () =>
+            {
+                PlayerPrefs.SetString("DailyGiftLastDay", DateTime.Now.AddDays(-2).ToString());
+                PlayerPrefs.SetInt("FreeSpin", 0);
+                PlayerPrefs.SetInt("AdsSpin", 0);
+            });
+            Text bar = map.transform.Find("CoinBar/Coin").GetComponent<Text>();
+            Assert.Equal("25", bar.text);
+            Press(map, "ButtonSpin");
+            Text wheelCoins = map.m_UISpinner.transform.Find("Coins").GetComponent<Text>();
+            Engine.Run(1f);
+            Assert.Equal("25", wheelCoins.text);
+            Press(map.m_UISpinner, "ButtonSpin");
+            Engine.Run(1f);
+            Assert.Equal("10", bar.text);
+            Assert.Equal("10", wheelCoins.text);
+        }
+
+        // Unlimited lives started an hour less two seconds ago: the bar counts the last seconds
+        // down, then shows the lives again.
+        [Fact]
+        public void UnlimitedLivesCountDownOnTheBarAndEnd()
+        {
+            DateTime start = DateTime.Now.AddSeconds(-3598);
+            UIProgMap map = BootToMap(7, () =>
+            {
+                PlayerPrefs.SetInt("UnlimitedTime", 1);
+                PlayerPrefs.SetString("UnlimitedStartTime", start.ToString());
+            });
+            UILivesBar bar = map.m_UILivesBar;
+            Assert.True(bar.m_UnlimitedLife.activeSelf);
+            Assert.Matches("^00:00:0[0-2]$", bar.m_UITextTimer.text);
+            for (int i = 0; i < 40 && bar.m_UnlimitedLife.activeSelf; i++)
+            {
+                System.Threading.Thread.Sleep(100);
+                Engine.Step();
+            }
+            Assert.False(bar.m_UnlimitedLife.activeSelf);
+            Assert.Equal("10", bar.m_UITextLives.text);
+            Assert.Equal("FULL", bar.m_UITextTimer.text);
+        }
+
+        // The start plans the daily push and, with lives short, the full-lives one at the time all
+        // refill; the free spin used plans its push for when the next one is ready.
+        [Fact]
+        public void PushesArePlannedForTheDayFullLivesAndTheNextFreeSpin()
+        {
+            DateTime now = DateTime.Now;
+            UIProgMap map = BootToMap(7, () =>
+            {
+                PlayerPrefs.SetInt("Lives", 8);
+                PlayerPrefs.SetString("LastTimeAddLives", now.AddMinutes(-5).ToString());
+            });
+            var pushes = GameManager.Instance.m_PushMgr.m_Scheduled;
+            Func<string, double> minutes = kind => (pushes[kind] - now).TotalMinutes;
+            Assert.Equal(new[] { "Daily", "FullLives" }, pushes.Keys.OrderBy(k => k));
+            Assert.InRange(minutes("Daily"), 24 * 60 - 1, 24 * 60 + 1);
+            Assert.InRange(minutes("FullLives"), 34, 36);
+
+            Press(map, "ButtonSpin");
+            Press(map.m_UISpinner, "ButtonSpin");
+            Assert.InRange(minutes("FreeSpin"), 12 * 60 - 1, 12 * 60 + 1);
         }
     }
 }

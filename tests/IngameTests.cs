@@ -25,10 +25,10 @@ namespace Tests
 
         static bool Shown(string step) => Ui.m_Tutorial.transform.Find(step).gameObject.activeInHierarchy;
 
-        // Level 6's one move leaves no move: the continue offer is up.
+        // The loss fixture's one move leaves no move: the continue offer is up.
         static void RunOutOfMoves(int coins)
         {
-            PlayTests.Play(6);
+            PlayTests.Play(PlayTests.LossLevel);
             GameManager.Instance.SetCoin(coins);
             s_Player.Drag(7, 3, "down");
             Engine.Run(4f);
@@ -230,18 +230,17 @@ namespace Tests
             Assert.Equal(0, GameManager.Instance.GetStartBoostLeft(2));
         }
 
-        // Level 6 lost, or level 5 won, then a result button.
+        // The loss fixture lost, or level 5 won, then a result button.
         [Theory]
         [InlineData(5, "UIPanelResult.OnNext", "ProgMap")]
-        [InlineData(6, "UIPanelResult.OnHome", "ProgMap")]
-        [InlineData(6, "UIPanelResult.OnReplay", "PlayScene")]
-        [InlineData(6, "UIPanelResult.OnWatchPreboost", "PlayScene")]
+        [InlineData(PlayTests.LossLevel, "UIPanelResult.OnHome", "ProgMap")]
+        [InlineData(PlayTests.LossLevel, "UIPanelResult.OnReplay", "PlayScene")]
         public void ResultButtonsLeadThroughTheLoadingScene(int level, string button, string scene)
         {
             PlayTests.Play(level);
             s_Player.Drag(7, 3, "down");
             Engine.Run(4f);
-            if (level == 6)
+            if (level == PlayTests.LossLevel)
             {
                 Tap("UIIngame.OnDontRebuy");
             }

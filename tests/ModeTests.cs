@@ -29,11 +29,12 @@ namespace Tests
             return cell != null && Plain(cell.m_Tile) && !cell.IsBlock() ? cell.m_Tile.m_Color : -1;
         }
 
-        // Whether swapping p and q makes a line of three through p.
+        // Whether swapping p and q (neither blocked) makes a line of three through p.
         static bool Line(Board b, (int, int) p, (int, int) q)
         {
             int k = ColorAt(b, p.Item1, p.Item2, p, q);
-            if (k < 0)
+            Cell from = b.GetCellByRowAndColumn(p.Item1, p.Item2);
+            if (k < 0 || from == null || from.m_Tile == null || from.IsBlock())
                 return false;
             foreach ((int dr, int dc) in new[] { (0, 1), (1, 0) })
             {
@@ -192,6 +193,107 @@ namespace Tests
             PlayTests.Play(level);
             PlayUntil(done, 12);
             Assert.True(done());
+            Assert.Empty(Engine.Errors);
+        }
+
+        // A drag, then frames until the turn is over.
+        static void Move(int row, int col, string dir)
+        {
+            Board b = GameManager.Instance.BoardInstance;
+            new Commands(TextWriter.Null).Drag(row, col, dir);
+            for (int i = 0; i < 900 && (b.IsBoardLockedDuringMove || b.IsRefilling() || i < 10); i++)
+                Engine.Step();
+        }
+
+        static Cell CellAt(int row, int col) => GameManager.Instance.BoardInstance.GetCellByRowAndColumn(row, col);
+
+        // Each blocker group, hit by a move (or a booster) from the Player, does what its class says.
+        public static IEnumerable<object[]> Blockers() => new[]
+        {
+            // A line through a locked tile frees it; matches crack ice cubes beside them and ground ice under them.
+            B(15, () =>
+            {
+                Move(2, 6, "down");
+                Assert.False(CellAt(3, 7).HasNetLock());
+                Func<int> cubes = () => Count(c => Is(c, TileType.ICE_CUBE1)) + 2 * Count(c => Is(c, TileType.ICE_CUBE2)) + 3 * Count(c => Is(c, TileType.ICE_CUBE3)) + 4 * Count(c => Is(c, TileType.ICE_CUBE4));
+                int layers = cubes(), ice = Count(c => c.IsIce());
+                PlayUntil(() => cubes() < layers && Count(c => c.IsIce()) < ice, 12);
+                Assert.True(cubes() < layers && Count(c => c.IsIce()) < ice);
+            }),
+            // Three chocolate balls in a line go off, each leaving nutella in its cell.
+            B(18, () =>
+            {
+                new Commands(TextWriter.Null).Drag(3, 5, "down");
+                Engine.Run(0.5f);
+                for (int c = 3; c <= 5; c++)
+                    Assert.Equal(CellType.CELL_NUTELLA, CellAt(4, c).cellType);
+            }),
+            // A match beside a spider hits it and holds its jam back that turn; a turn without a hit, it shoots jam.
+            B(21, () =>
+            {
+                Move(4, 1, "down");
+                Assert.Equal(0, Count(c => Is(c, TileType.JAM)));
+                Move(0, 5, "down");
+                Assert.Equal(1, Count(c => Is(c, TileType.JAM)));
+            }),
+            // A candy bag hit (by the single booster) spills candies of its colour into its four corners.
+            B(22, () =>
+            {
+                GameManager.Instance.AddBoost(1, 1);
+                new Commands(TextWriter.Null).Tap("UIIngame.OnBoosterSelect", "1");
+                new Commands(TextWriter.Null).Click(3, 3, "left");
+                Engine.Run(0.3f);
+                Assert.False(Is(CellAt(3, 3), TileType.CANDYBAG));
+                foreach ((int r, int c) in new[] { (2, 2), (2, 4), (4, 2), (4, 4) })
+                    Assert.Equal(0, CellAt(r, c).m_Tile.m_Color);
+            }),
+            // Butterflies go off only in a combo: two swapped together each fly to a candy and set it off as a stripe.
+            B(23, () =>
+            {
+                int flying = 0;
+                new Commands(TextWriter.Null).Drag(4, 3, "right");
+                for (int i = 0; i < 120; i++, Engine.Step())
+                    flying = Math.Max(flying, Object.FindObjectsOfType<ButterFly>().Length);
+                Assert.Equal(2, flying);
+                Assert.Equal(0, Count(c => Is(c, TileType.BUTTERFLY)));
+            }),
+            // At the end of a turn the conveyor belt moves all its tiles one cell on at once.
+            B(24, () =>
+            {
+                (int, int)[] belt = { (3, 3), (3, 4), (3, 5), (3, 6), (4, 6), (5, 6), (5, 5), (5, 4), (5, 3), (5, 2), (4, 2), (3, 2) };
+                Func<Tile[]> onBelt = () => Array.ConvertAll(belt, p => CellAt(p.Item1, p.Item2).m_Tile);
+                Tile[] before = onBelt();
+                bool turned = false;
+                new Commands(TextWriter.Null).Drag(8, 2, "right");
+                for (int i = 0; i < 120 && !turned; i++, Engine.Step())
+                {
+                    Tile[] now = onBelt();
+                    int k = 0;
+                    while (k < belt.Length && now[(k + 1) % belt.Length] == before[k])
+                        k++;
+                    turned = k == belt.Length;
+                    before = now;
+                }
+                Assert.True(turned);
+            }),
+            // Tiles falling into a way's exit come out of its entry below the gap.
+            B(25, () =>
+            {
+                Tile[] above = { CellAt(3, 1).m_Tile, CellAt(3, 2).m_Tile, CellAt(3, 3).m_Tile };
+                Move(7, 3, "right");
+                for (int c = 1; c <= 3; c++)
+                    Assert.Same(above[c - 1], CellAt(5, c).m_Tile);
+            }),
+        };
+
+        static object[] B(int level, Action play) => new object[] { level, play };
+
+        [Theory]
+        [MemberData(nameof(Blockers))]
+        public void EachBlockerDoesItsJob(int level, Action play)
+        {
+            PlayTests.Play(level);
+            play();
             Assert.Empty(Engine.Errors);
         }
 

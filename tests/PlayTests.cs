@@ -1,5 +1,4 @@
 using System.IO;
-using System.Runtime.CompilerServices;
 using Player;
 using Player.Scenes;
 using UnityEngine;
@@ -7,16 +6,20 @@ using Xunit;
 
 namespace Tests
 {
-    // A level played through PlayScene as the Player builds it (the levels are in Assets/Resources/level).
+    // A level played through PlayScene as the Player builds it (the levels are in Assets/Resources/level,
+    // the fixtures in tests/levels/level).
     public class PlayTests
     {
+        // Fixtures: one move for 40 tiles (a loss); a 5x5 board without spawners whose one move leaves no move.
+        internal const int LossLevel = 906, NoMoveLevel = 908;
+
         // Starts the game afresh straight into the level, as `--level n` does, and waits for the
         // level to start (intro and start boosts take about 3.3 s).
         internal static Board Play(int level, bool waitStart = true, bool isEvent = false)
         {
             Engine.LogOutput = null;
             Engine.Reset();
-            Engine.ResourcesRoot = Path.Combine(Path.GetDirectoryName(Here()), "..", "Assets", "Resources");
+            Engine.ResourcesRoot = Boot.Resources;
             Refrigerator.Instance = null;
             Game.Register();
             PlaySceneBuilder.Enter(level, isEvent);
@@ -24,8 +27,6 @@ namespace Tests
                 Engine.Run(4f);
             return GameManager.Instance.BoardInstance;
         }
-
-        static string Here([CallerFilePath] string path = "") => path;
 
         static Tile TileAt(Board board, int row, int col) => board.GetCellByRowAndColumn(row, col).m_Tile;
 
@@ -116,7 +117,7 @@ namespace Tests
         [Fact]
         public void BoardWithNoMoveLeftShuffles()
         {
-            Board board = Play(8);
+            Board board = Play(NoMoveLevel);
             new Commands(TextWriter.Null).Drag(3, 2, "down");
             Settle(board);
 
@@ -146,7 +147,7 @@ namespace Tests
         [Fact]
         public void LossAfterTheLastMoveOffersTheContinueThenTheResult()
         {
-            Play(6);
+            Play(LossLevel);
 
             new Commands(TextWriter.Null).Drag(7, 3, "down");
             Engine.Run(4f);
@@ -159,14 +160,14 @@ namespace Tests
 
             UIPanelResult result = Object.FindObjectOfType<UIPanelResult>();
             Assert.True(result.m_LoseObject.activeInHierarchy);
-            Assert.Equal(0, PlayerPrefs.GetInt("LevelStar6"));
+            Assert.Equal(0, PlayerPrefs.GetInt("LevelStar" + LossLevel));
             Assert.Equal(9, GameManager.Instance.GetLives());
         }
 
         [Fact]
         public void StartBoostsChosenBeforeTheLevelArePlaced()
         {
-            Board board = Play(8, false);
+            Board board = Play(NoMoveLevel, false);
             for (int i = 0; i < 3; i++)
                 Refrigerator.Instance.PreboostSelect[i] = true;
             Engine.Run(4f);
@@ -180,7 +181,7 @@ namespace Tests
         [Fact]
         public void WaitingShowsTheSuggestMoveHint()
         {
-            Board board = Play(8);
+            Board board = Play(NoMoveLevel);
 
             string hint = null;
             for (int i = 0; i < 240 && hint == null; i++)

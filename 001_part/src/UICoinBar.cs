@@ -11,13 +11,14 @@ public class UICoinBar : MonoBehaviour
 	{
 		RefreshCoinText();
 		
-		// Stored so one delegate instance is the one registered.
+		// Stored so one delegate instance is the one registered. Listening from Awake, the bar
+		// also follows coins granted in other objects' Start (the daily gift on the map).
 		m_CoinChangeListener = OnCoinChange;
+		EventManager.StartListening("CoinChanged", m_CoinChangeListener);
 	}
 
 	void Start ()
 	{
-		EventManager.StartListening("CoinChanged", m_CoinChangeListener);
 	}
 
 	void Update ()

@@ -262,6 +262,23 @@ namespace Player.Scenes
             return p;
         }
 
+        // Cross promotion: a bubble with the promoted game's link and a button that switches
+        // between two games (Spine skins), starting on JuicyCandy.
+        public static void CrossPromo(Transform parent)
+        {
+            Button bubble = Button("CrossPromoBubble", parent, "Try our game", null);
+            bubble.onClick.AddListener(bubble.gameObject.AddComponent<UICrossPromo>().OnOpenBubble);
+            Button button = Button("CrossPromoButton", parent, "More games", null);
+            UICrossPromoButton promo = button.gameObject.AddComponent<UICrossPromoButton>();
+            button.onClick.AddListener(promo.OnEvent);
+            promo.m_SkeletonGraphics = button.gameObject.AddComponent<Spine.Unity.SkeletonGraphic>();
+            promo.m_SkeletonGraphics.Skeleton.SetSkin("JuicyCandy");
+            promo.m_SkeletonGraphics.AnimationState.SetAnimation(0, "idle", true);
+            promo.m_Switchable = true;
+            promo.m_TimeToSwitch = 5;
+            promo.m_Number = 2;
+        }
+
         public static UIPopup AskReview(Transform parent)
         {
             UIAskForReview review = Panel<UIAskForReview>("PanelAskReview", parent, "Rate us", out UIPopup p);

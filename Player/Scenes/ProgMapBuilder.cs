@@ -90,6 +90,7 @@ namespace Player.Scenes
             Button("ButtonSpin", canvas, "Spin", map.OnSpin);
             Button("ButtonDailyGift", canvas, "Daily gift", map.OnDailyGift);
             map.m_ButtonStarterPack = Button("ButtonStarterPack", canvas, "Starter pack", map.OnOpenStarterPack);
+            MapPanels.CrossPromo(canvas);
             if (isEvent)
                 Button("ButtonBack", canvas, "Back to the map", map.OnBackToProgMap);
             else

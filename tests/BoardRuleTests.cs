@@ -32,7 +32,7 @@ namespace Tests
         [InlineData(8, 1, false, TileType.NONE, 0, new[] { 8, 0, 8, 1, 7, 1 })]
         public void LineFormationThroughACell(int row, int col, bool valid, TileType made, int count, int[] cells)
         {
-            Board board = PlayTests.Play(3, false);
+            Board board = PlayTests.Play(PlayTests.SpecialsLevel, false);
             Paint(board, cells);
 
             object[] args = { row, col, null };
@@ -47,7 +47,7 @@ namespace Tests
         [Fact]
         public void SquareMakesAButterflyAndIsNoLine()
         {
-            Board board = PlayTests.Play(3, false);
+            Board board = PlayTests.Play(PlayTests.SpecialsLevel, false);
             Paint(board, 7, 0, 7, 1, 8, 0, 8, 1);
 
             object[] line = { 8, 1, null };
@@ -70,7 +70,7 @@ namespace Tests
         [InlineData(TileType.COLOR, TileType.COLOR, false)]
         public void IsComboOfTwoTiles(TileType a, TileType b, bool combo)
         {
-            Board board = PlayTests.Play(3, false);
+            Board board = PlayTests.Play(PlayTests.SpecialsLevel, false);
             Tile ta = board.GetCellByRowAndColumn(8, 0).m_Tile;
             Tile tb = board.GetCellByRowAndColumn(8, 1).m_Tile;
             ta.SetTile(a, 1);
@@ -83,7 +83,7 @@ namespace Tests
         [Fact]
         public void PositionsAreValidOnTheBoardOnlyOutsideHoles()
         {
-            Board board = PlayTests.Play(3, false);
+            Board board = PlayTests.Play(PlayTests.SpecialsLevel, false);
 
             Assert.True(board.IsBoardPositionValid(0, 0));
             Assert.True(board.IsBoardPositionValid(8, 8));
@@ -97,7 +97,7 @@ namespace Tests
         [Fact]
         public void CellByWorldPositionIncludesHolesAndNothingOutside()
         {
-            Board board = PlayTests.Play(3, false);
+            Board board = PlayTests.Play(PlayTests.SpecialsLevel, false);
             Cell c = board.GetCellByRowAndColumn(2, 3);
             Cell hole = board.GetCellByRowAndColumn(4, 4);
             Vector3 corner = board.GetCellByRowAndColumn(8, 8).transform.position;

@@ -166,6 +166,7 @@ namespace Tests
         [Theory]
         [InlineData(1, false, 19, "11", "OnEnd11", "OnEnd12", "OnEnd13", "OnEnd14")]
         [InlineData(2, false, 19, "21", "OnEnd21")]
+        [InlineData(3, false, 24, "31", "OnEnd31", "32", "OnEnd32")]
         [InlineData(4, false, 18, "41", "OnEnd41", "OnEnd42", "43", "OnEnd43")]
         [InlineData(7, false, 25, "71", "OnEnd71", "OnEnd72", "OnEnd73", "74", "OnEnd74", "75", "OnEnd75")]
         [InlineData(1, true, 20, "Event1", "OnEndEvent1", "OnEndEvent2", "OnEndEvent3")]
@@ -195,19 +196,6 @@ namespace Tests
             if (level == 7)
                 Assert.Equal(0, GameManager.Instance.GetBoostLeft(1));
             Assert.Empty(Engine.Errors);
-        }
-
-        [Fact]
-        public void LevelThreeTutorialFollowsTheFirstMove()
-        {
-            PlayTests.Play(3);
-            Assert.False(Ui.IsTutorialOn());
-
-            s_Player.Drag(7, 1, "left");
-            Engine.Run(10f);
-            Assert.True(Shown("32"));
-            Tap("UITutorial.OnEnd32");
-            Assert.False(Ui.IsTutorialOn());
         }
 
         [Fact]

@@ -10,8 +10,9 @@ namespace Tests
     // the fixtures in tests/levels/level).
     public class PlayTests
     {
-        // Fixtures: one move for 40 tiles (a loss); a 5x5 board without spawners whose one move leaves no move.
-        internal const int LossLevel = 906, NoMoveLevel = 908;
+        // Fixtures: level 3 before its tutorial layout, with a line for each special tile; one move for
+        // 40 tiles (a loss); a 5x5 board without spawners whose one move leaves no move.
+        internal const int SpecialsLevel = 903, LossLevel = 906, NoMoveLevel = 908;
 
         // Starts the game afresh straight into the level, as `--level n` does, and waits for the
         // level to start (intro and start boosts take about 3.3 s).
@@ -57,7 +58,7 @@ namespace Tests
         [Fact]
         public void SwapWithoutALineSwapsBackAndUsesNoMove()
         {
-            Board board = Play(3);
+            Board board = Play(SpecialsLevel);
             string before = Board(board);
 
             new Commands(TextWriter.Null).Drag(1, 0, "right");
@@ -75,7 +76,7 @@ namespace Tests
         [InlineData(3, 8, "up", 2, 8, TileType.BUTTERFLY)]
         public void EachFormationMakesItsSpecialTile(int row, int col, string dir, int madeRow, int madeCol, TileType made)
         {
-            Board board = Play(3);
+            Board board = Play(SpecialsLevel);
 
             new Commands(TextWriter.Null).Drag(row, col, dir);
             Engine.Run(0.3f);
@@ -86,7 +87,7 @@ namespace Tests
         [Fact]
         public void StripeSwappedWithWrappedClearsThreeRowsAndColumns()
         {
-            Board board = Play(3);
+            Board board = Play(SpecialsLevel);
 
             new Commands(TextWriter.Null).Drag(0, 0, "right");
             Engine.Run(0.5f);
@@ -102,7 +103,7 @@ namespace Tests
         [Fact]
         public void RefillFillsEveryValidCell()
         {
-            Board board = Play(3);
+            Board board = Play(SpecialsLevel);
 
             new Commands(TextWriter.Null).Drag(6, 3, "left");
             Engine.Run(0.5f);

@@ -152,6 +152,9 @@ public class UIIngame : MonoBehaviour {
 		
 		else if (GameManager.Instance.BoardInstance.CurrentLevel == 2 &&  !Refrigerator.Instance.IsEvent )
 			m_Tutorial.ShowTutorial(21);
+
+		else if (GameManager.Instance.BoardInstance.CurrentLevel == 3 &&  !Refrigerator.Instance.IsEvent )
+			m_Tutorial.ShowTutorial(31);
 		
 		else if (GameManager.Instance.BoardInstance.CurrentLevel == 4 &&  !Refrigerator.Instance.IsEvent )
 			m_Tutorial.ShowTutorial(41);

@@ -22,10 +22,9 @@ namespace Facebook.Unity
 
     public interface ILoginResult : IResult { }
     public interface IGraphResult : IResult { Texture2D Texture { get; } }
-    public interface IAppRequestResult : IResult { }
     public interface IShareResult : IResult { }
 
-    class Result : ILoginResult, IGraphResult, IAppRequestResult, IShareResult
+    class Result : ILoginResult, IGraphResult, IShareResult
     {
         public string Error { get; set; }
         public bool Cancelled { get; set; }
@@ -136,21 +135,16 @@ namespace Facebook.Unity
         }
 
         // The request dialog: with no one to send to, the user can only cancel it.
-        public static void AppRequest(string message, IEnumerable<string> to = null, string data = "", string title = "", FacebookDelegate<IAppRequestResult> callback = null)
+        public static void AppRequest(string message, IEnumerable<string> to = null, string data = "", string title = "")
         {
             string[] ids = (to ?? new string[0]).ToArray();
-            Result result = new Result { Cancelled = ids.Length == 0 || !IsLoggedIn };
-            if (!result.Cancelled)
-            {
-                Requests.Add((data, ids));
-                Debug.Log("[Facebook] AppRequest " + data + " to " + string.Join(",", ids) + ": " + message);
-                result.RawResult = "{\"request\":\"" + Requests.Count + "\",\"to\":\"" + string.Join(",", ids) + "\"}";
-            }
-            FBRunner.Later(() => callback?.Invoke(result));
+            if (ids.Length == 0 || !IsLoggedIn) return;
+            Requests.Add((data, ids));
+            Debug.Log("[Facebook] AppRequest " + data + " to " + string.Join(",", ids) + ": " + message);
         }
 
         // The share dialog: the user shares.
-        public static void ShareLink(Uri contentURL = null, string contentTitle = "", string contentDescription = "", Uri photoURL = null, FacebookDelegate<IShareResult> callback = null)
+        public static void ShareLink(Uri contentURL = null, string contentTitle = "", FacebookDelegate<IShareResult> callback = null)
         {
             Shares.Add(contentURL + " " + contentTitle);
             Debug.Log("[Facebook] ShareLink " + contentURL + " " + contentTitle);

@@ -14,16 +14,9 @@ namespace GoogleMobileAds.Api
         }
     }
 
-    public class AdFailedToLoadEventArgs : EventArgs
-    {
-        public string Message;
-    }
+    public class AdFailedToLoadEventArgs : EventArgs { }
 
-    public class Reward : EventArgs
-    {
-        public string Type = "coins";
-        public double Amount = 1;
-    }
+    public class Reward : EventArgs { }
 
     public static class MobileAds
     {
@@ -36,7 +29,7 @@ namespace GoogleMobileAds.Api
             AdsRunner.Later(() =>
             {
                 if (fail)
-                    failed(new AdFailedToLoadEventArgs { Message = "No fill" });
+                    failed(new AdFailedToLoadEventArgs());
                 else
                     loaded();
             });

@@ -9,7 +9,7 @@ using System.Text.Json;
 namespace UnityEngine.Purchasing
 {
     public enum ProductType { Consumable }
-    public enum InitializationFailureReason { PurchasingUnavailable }
+    public enum InitializationFailureReason { }
     public enum PurchaseFailureReason { PurchasingUnavailable }
     public enum PurchaseProcessingResult { Complete }
 
@@ -57,23 +57,21 @@ namespace UnityEngine.Purchasing
         public ConfigurationBuilder AddProduct(string id, ProductType type)
         {
             definitions.RemoveAll(d => d.id == id);
-            definitions.Add(new ProductDefinition(id, id, type));
+            definitions.Add(new ProductDefinition(id, id));
             return this;
         }
     }
 
     public class ProductDefinition
     {
-        internal ProductDefinition(string id, string storeSpecificId, ProductType type)
+        internal ProductDefinition(string id, string storeSpecificId)
         {
             this.id = id;
             this.storeSpecificId = storeSpecificId;
-            this.type = type;
         }
 
         public string id { get; }
         public string storeSpecificId { get; }
-        public ProductType type { get; }
     }
 
     // The stand-in store knows no prices: the strings stay empty, so the game shows its own.
@@ -188,7 +186,6 @@ namespace UnityEngine.Purchasing.Security
 {
     public class IAPSecurityException : Exception
     {
-        public IAPSecurityException() { }
         public IAPSecurityException(string message) : base(message) { }
     }
 

@@ -9,15 +9,13 @@ namespace Spine
 
     public class TrackEntry
     {
-        internal readonly string animationName;
         internal readonly bool loop;
         internal float delay, time;
         internal bool ended;
         internal TrackEntry next;
 
-        internal TrackEntry(string animationName, bool loop, float delay)
+        internal TrackEntry(bool loop, float delay)
         {
-            this.animationName = animationName;
             this.loop = loop;
             this.delay = delay;
         }
@@ -36,7 +34,7 @@ namespace Spine
         {
             while (tracks.Count <= trackIndex) tracks.Add(null);
             TrackEntry old = tracks[trackIndex];
-            var entry = new TrackEntry(animationName, loop, 0f);
+            var entry = new TrackEntry(loop, 0f);
             tracks[trackIndex] = entry;
             if (old != null) Ended(old, trackIndex);
             return entry;
@@ -48,7 +46,7 @@ namespace Spine
             TrackEntry last = trackIndex < tracks.Count ? tracks[trackIndex] : null;
             if (last == null) return SetAnimation(trackIndex, animationName, loop);
             while (last.next != null) last = last.next;
-            var entry = new TrackEntry(animationName, loop, delay <= 0f ? Duration + delay : delay);
+            var entry = new TrackEntry(loop, delay <= 0f ? Duration + delay : delay);
             last.next = entry;
             return entry;
         }

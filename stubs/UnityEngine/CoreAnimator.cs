@@ -8,7 +8,7 @@ namespace UnityEngine
     {
         internal sealed class State
         {
-            public string name, next;
+            public string next;
             public float length;
             public bool loop;
             public readonly List<string> endMessages = new List<string>();
@@ -21,7 +21,7 @@ namespace UnityEngine
         internal State Get(string name)
         {
             if (!m_States.TryGetValue(name, out State s))
-                m_States[name] = s = new State { name = name, length = Animator.DefaultStateLength };
+                m_States[name] = s = new State { length = Animator.DefaultStateLength };
             return s;
         }
     }
@@ -30,8 +30,6 @@ namespace UnityEngine
     {
         internal string m_Name;
         public float normalizedTime { get; internal set; }
-        public float length { get; internal set; }
-        public bool loop { get; internal set; }
 
         public bool IsName(string name) =>
             m_Name != null && (name == m_Name || (name.EndsWith("." + m_Name) && name.Length > m_Name.Length + 1));
@@ -51,12 +49,6 @@ namespace UnityEngine
         float m_Time;
 
         public float speed { get; set; } = 1f;
-
-        public RuntimeAnimatorController runtimeAnimatorController
-        {
-            get => m_Controller;
-            set { m_Controller = value; Rebind(); }
-        }
 
         RuntimeAnimatorController Controller => m_Controller ??= new RuntimeAnimatorController();
 
@@ -97,9 +89,7 @@ namespace UnityEngine
 
         public bool GetBool(string name) => m_Bools.TryGetValue(name, out bool v) && v;
         public void SetInteger(string name, int value) => m_Ints[name] = value;
-        public int GetInteger(string name) => m_Ints.TryGetValue(name, out int v) ? v : 0;
         public void SetFloat(string name, float value) => m_Floats[name] = value;
-        public float GetFloat(string name) => m_Floats.TryGetValue(name, out float v) ? v : 0f;
 
         // Without a time the state starts over unless it is already playing.
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
@@ -118,7 +108,7 @@ namespace UnityEngine
         {
             if (m_State == null) return default;
             RuntimeAnimatorController.State s = Controller.Get(m_State);
-            return new AnimatorStateInfo { m_Name = m_State, length = s.length, loop = s.loop, normalizedTime = s.length > 0f ? m_Time / s.length : 1f };
+            return new AnimatorStateInfo { m_Name = m_State, normalizedTime = s.length > 0f ? m_Time / s.length : 1f };
         }
 
         // As in Unity, an Animator that is disabled (or whose object goes inactive) starts again from its default state and parameters.

@@ -15,10 +15,8 @@ namespace UnityEngine
 
         public Camera() { s_All.Add(this); }
 
-        public bool orthographic { get; set; } = true;
         public float orthographicSize { get; set; } = 5f;
         public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000f;
         public float aspect => (float)Screen.width / Screen.height;
 
         bool Usable => !m_Destroyed && m_Enabled && !m_GameObject.m_Prefab && m_GameObject.activeInHierarchy;

@@ -74,11 +74,7 @@ namespace UnityEngine
             t.m_LocalPosition = st.m_LocalPosition;
             t.m_LocalRotation = st.m_LocalRotation;
             t.m_LocalScale = st.m_LocalScale;
-            if (st is RectTransform sr && t is RectTransform r)
-            {
-                r.m_SizeDelta = sr.m_SizeDelta;
-                r.m_Pivot = sr.m_Pivot;
-            }
+            if (st is RectTransform sr && t is RectTransform r) r.m_SizeDelta = sr.m_SizeDelta;
             if (parent != null)
             {
                 t.m_Parent = parent;

@@ -6,13 +6,8 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Engine.Write("", message);
-        public static void Log(object message, Object context) => Engine.Write("", message);
-        public static void LogFormat(string format, params object[] args) => Engine.Write("", string.Format(format, args));
         public static void LogWarning(object message) => Engine.Write("Warning: ", message);
-        public static void LogWarning(object message, Object context) => Engine.Write("Warning: ", message);
         public static void LogError(object message) => Engine.Error(Convert.ToString(message));
-        public static void LogError(object message, Object context) => Engine.Error(Convert.ToString(message));
-        public static void LogErrorFormat(string format, params object[] args) => Engine.Error(string.Format(format, args));
         public static void LogException(Exception exception) => Engine.Error(exception.ToString());
     }
 }

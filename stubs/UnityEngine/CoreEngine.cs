@@ -59,14 +59,6 @@ namespace UnityEngine
             Resources.Prefabs[path] = go;
         }
 
-        // Objects created while build runs get their messages after it returns (Awake for all, then OnEnable), as in a scene load.
-        public static void Build(Action build)
-        {
-            Lifecycle.BeginHold();
-            try { build(); }
-            finally { Lifecycle.EndHold(); }
-        }
-
         public static void Step()
         {
             s_InFrame = true;
@@ -139,13 +131,6 @@ namespace UnityEngine
         public static void SetMouse(Vector3 screenPosition, bool buttonDown) => Input.SetMouse(screenPosition, 0, buttonDown);
         public static void SetMouse(Vector3 screenPosition, int button, bool buttonDown) => Input.SetMouse(screenPosition, button, buttonDown);
         public static void PressKey(KeyCode key) => Input.PressKey(key);
-        public static void SetKey(KeyCode key, bool held) => Input.SetKey(key, held);
-
-        public static void SetScreenSize(int width, int height)
-        {
-            Screen.width = width;
-            Screen.height = height;
-        }
 
         public static RuntimePlatform Platform { get => Application.platform; set => Application.platform = value; }
         public static string ResourcesRoot { get => Resources.Root; set => Resources.Root = value; }
@@ -157,17 +142,6 @@ namespace UnityEngine
             foreach (GameObject go in Lifecycle.Objects)
                 if (!go.m_Destroyed && !go.m_Prefab && go.activeInHierarchy) list.Add(go);
             return list;
-        }
-
-        // A finger drag on target, as Unity's event system delivers it: OnBeginDrag, OnDrag, OnEndDrag to the handlers on that object.
-        public static void Drag(GameObject target, Vector2 from, Vector2 to)
-        {
-            var data = new PointerEventData(EventSystem.current) { position = from, pressPosition = from, pointerDrag = target };
-            foreach (IBeginDragHandler h in target.GetComponents<IBeginDragHandler>()) h.OnBeginDrag(data);
-            data.delta = to - from;
-            data.position = to;
-            foreach (IDragHandler h in target.GetComponents<IDragHandler>()) h.OnDrag(data);
-            foreach (IEndDragHandler h in target.GetComponents<IEndDragHandler>()) h.OnEndDrag(data);
         }
     }
 }

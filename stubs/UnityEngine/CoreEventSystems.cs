@@ -1,6 +1,4 @@
-// Stand-in for Unity's event system (UnityEngine.EventSystems): EventSystem.current, PointerEventData and the drag handler interfaces; the host delivers drags.
-using UnityEngine;
-
+// Stand-in for Unity's event system (UnityEngine.EventSystems): EventSystem.current, PointerEventData and the drag handler interfaces.
 namespace UnityEngine.EventSystems
 {
     public interface IEventSystemHandler { }
@@ -8,19 +6,9 @@ namespace UnityEngine.EventSystems
     public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
     public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
 
-    public class BaseEventData
+    public class PointerEventData
     {
-        public BaseEventData(EventSystem eventSystem) { }
-    }
-
-    public class PointerEventData : BaseEventData
-    {
-        public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
-
         public Vector2 position { get; set; }
-        public Vector2 pressPosition { get; set; }
-        public Vector2 delta { get; set; }
-        public GameObject pointerDrag { get; set; }
     }
 
     public class EventSystem : MonoBehaviour
@@ -32,7 +20,6 @@ namespace UnityEngine.EventSystems
         public bool pointerOverGameObject { get; set; }
 
         public bool IsPointerOverGameObject() => pointerOverGameObject;
-        public void SetSelectedGameObject(GameObject selected) => currentSelectedGameObject = selected;
 
         internal override void EngineEnable()
         {

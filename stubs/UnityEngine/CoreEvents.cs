@@ -6,17 +6,11 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
-    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
     [Serializable]
     public abstract class UnityEventBase
     {
         internal List<Delegate> m_Listeners = new List<Delegate>();
-
-        // Host API: the listeners, in the order they were added (the Player finds a button's handler here).
-        public IReadOnlyList<Delegate> Listeners => m_Listeners;
-
-        public void RemoveAllListeners() => m_Listeners.Clear();
 
         protected void Add(Delegate d)
         {
@@ -52,7 +46,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) => Add(call);
-        public void RemoveListener(UnityAction<T0> call) => Remove(call);
 
         public void Invoke(T0 arg0)
         {

@@ -62,8 +62,7 @@ namespace UnityEngine
         public Component AddComponent(Type type)
         {
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (Type needed in new[] { req.m_Type0, req.m_Type1 })
-                    if (needed != null && GetComponent(needed) == null) AddComponent(needed);
+                if (GetComponent(req.m_Type0) == null) AddComponent(req.m_Type0);
             if (type.Namespace == "UnityEngine.UI" && m_Transform is not RectTransform)
                 ReplaceTransform(new RectTransform());
             if (type == typeof(RectTransform))
@@ -79,13 +78,6 @@ namespace UnityEngine
         {
             c.m_GameObject = this;
             m_Components.Add(c);
-        }
-
-        internal void SetTransform(Transform t)
-        {
-            t.m_GameObject = this;
-            m_Transform = t;
-            m_Components.Insert(0, t);
         }
 
         RectTransform ReplaceTransform(RectTransform r)
@@ -143,17 +135,6 @@ namespace UnityEngine
                     if (c is T t && !c.m_Destroyed) found.Add(t);
             }
             return found.ToArray();
-        }
-
-        public T GetComponentInParent<T>()
-        {
-            for (Transform t = m_Transform; t != null; t = t.m_Parent)
-            {
-                if (!t.m_GameObject.activeInHierarchy) continue;
-                foreach (Component c in t.m_GameObject.m_Components)
-                    if (c is T found && !c.m_Destroyed) return found;
-            }
-            return default;
         }
 
         public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)

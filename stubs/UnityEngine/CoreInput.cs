@@ -5,17 +5,13 @@ namespace UnityEngine
 {
     public enum KeyCode
     {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        Delete = 127, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276,
-        Mouse0 = 323, Mouse1 = 324, Mouse2 = 325
+        Escape = 27, Space = 32
     }
 
     public static class Input
     {
         static readonly bool[] s_Held = new bool[3], s_PendingDown = new bool[3], s_PendingUp = new bool[3], s_Down = new bool[3], s_Up = new bool[3];
-        static readonly HashSet<KeyCode> s_KeysHeld = new HashSet<KeyCode>(), s_KeysPendingDown = new HashSet<KeyCode>(), s_KeysPendingUp = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> s_KeysPendingDown = new HashSet<KeyCode>(), s_KeysPendingUp = new HashSet<KeyCode>();
         static HashSet<KeyCode> s_KeysDown = new HashSet<KeyCode>(), s_KeysUp = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> s_Pressed = new HashSet<KeyCode>();
 
@@ -24,7 +20,7 @@ namespace UnityEngine
         public static bool GetMouseButton(int button) => button >= 0 && button < 3 && (s_Held[button] || s_Down[button]);
         public static bool GetMouseButtonDown(int button) => button >= 0 && button < 3 && s_Down[button];
         public static bool GetMouseButtonUp(int button) => button >= 0 && button < 3 && s_Up[button];
-        public static bool GetKey(KeyCode key) => s_KeysHeld.Contains(key) || s_KeysDown.Contains(key);
+        public static bool GetKey(KeyCode key) => s_KeysDown.Contains(key);
         public static bool GetKeyDown(KeyCode key) => s_KeysDown.Contains(key);
         public static bool GetKeyUp(KeyCode key) => s_KeysUp.Contains(key);
 
@@ -34,12 +30,6 @@ namespace UnityEngine
             if (button < 0 || button >= 3 || s_Held[button] == down) return;
             s_Held[button] = down;
             if (down) s_PendingDown[button] = true; else s_PendingUp[button] = true;
-        }
-
-        internal static void SetKey(KeyCode key, bool held)
-        {
-            if (held ? !s_KeysHeld.Add(key) : !s_KeysHeld.Remove(key)) return;
-            (held ? s_KeysPendingDown : s_KeysPendingUp).Add(key);
         }
 
         // A press: down in the next frame, up in the one after.
@@ -73,7 +63,6 @@ namespace UnityEngine
         internal static void Reset()
         {
             for (int i = 0; i < 3; i++) s_Held[i] = s_PendingDown[i] = s_PendingUp[i] = s_Down[i] = s_Up[i] = false;
-            s_KeysHeld.Clear();
             s_KeysPendingDown.Clear();
             s_KeysPendingUp.Clear();
             s_KeysDown.Clear();

@@ -32,17 +32,6 @@ namespace UnityEngine
             if (routine != null && routine.m_Owner == this) Coroutines.Stop(routine);
         }
 
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine c in m_Coroutines.ToArray())
-                if (c.m_Routine == routine) Coroutines.Stop(c);
-        }
-
-        public void StopAllCoroutines()
-        {
-            foreach (Coroutine c in m_Coroutines.ToArray()) Coroutines.Stop(c);
-        }
-
         public void Invoke(string methodName, float time) => Lifecycle.AddInvoke(this, methodName, time);
 
         internal override void EngineAwake() => Messages.Call(this, Msg.Awake);

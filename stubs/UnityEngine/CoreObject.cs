@@ -18,8 +18,6 @@ namespace UnityEngine
             set => m_Name = value ?? string.Empty;
         }
 
-        public int GetInstanceID() => m_Id;
-
         static bool IsNull(Object o) => ReferenceEquals(o, null) || o.m_Destroyed;
 
         public static bool operator ==(Object a, Object b)
@@ -40,11 +38,8 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
             (T)Cloner.Clone(original, (position, rotation), null, false);
 
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object =>
-            (T)Cloner.Clone(original, (position, rotation), parent, true);
-
-        public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace = false) where T : Object =>
-            (T)Cloner.Clone(original, null, parent, instantiateInWorldSpace);
+        public static T Instantiate<T>(T original, Transform parent) where T : Object =>
+            (T)Cloner.Clone(original, null, parent, false);
 
         public static void Destroy(Object obj) => Destroy(obj, 0f);
 

@@ -23,24 +23,10 @@ namespace UnityEngine
         }
 
         public static int GetInt(string key, int defaultValue = 0) => Values.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0f) => Values.TryGetValue(key, out object v) && v is float f ? f : defaultValue;
         public static string GetString(string key, string defaultValue = "") => Values.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
-        public static bool HasKey(string key) => Values.ContainsKey(key);
 
         public static void SetInt(string key, int value) => Set(key, value);
-        public static void SetFloat(string key, float value) => Set(key, value);
         public static void SetString(string key, string value) => Set(key, value ?? string.Empty);
-
-        public static void DeleteKey(string key)
-        {
-            if (Values.Remove(key)) Save();
-        }
-
-        public static void DeleteAll()
-        {
-            Values.Clear();
-            Save();
-        }
 
         static void Set(string key, object value)
         {
@@ -53,8 +39,8 @@ namespace UnityEngine
             var sb = new StringBuilder();
             foreach (KeyValuePair<string, object> kv in Values)
             {
-                string type = kv.Value is int ? "int" : kv.Value is float ? "float" : "string";
-                string text = kv.Value is float f ? f.ToString("R", CultureInfo.InvariantCulture) : System.Convert.ToString(kv.Value, CultureInfo.InvariantCulture);
+                string type = kv.Value is int ? "int" : "string";
+                string text = System.Convert.ToString(kv.Value, CultureInfo.InvariantCulture);
                 sb.Append(Escape(kv.Key)).Append('\t').Append(type).Append('\t').Append(Escape(text)).Append('\n');
             }
             string path = FilePath;
@@ -75,7 +61,6 @@ namespace UnityEngine
                 switch (parts[1])
                 {
                     case "int" when int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out int i): s_Values[key] = i; break;
-                    case "float" when float.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out float f): s_Values[key] = f; break;
                     case "string": s_Values[key] = text; break;
                 }
             }

@@ -26,8 +26,6 @@ namespace UnityEngine
             set => s_Root = value;
         }
 
-        public static Object Load(string path) => Load(path, typeof(Object));
-
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
 
         public static Object Load(string path, Type systemTypeInstance)

@@ -1,7 +1,6 @@
 // Stand-in for Unity's scene management (UnityEngine.SceneManagement, AsyncOperation): scenes built by the builders the host registered, loaded and unloaded as Unity does.
 using System;
 using System.Collections.Generic;
-using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
@@ -26,7 +25,6 @@ namespace UnityEngine
     internal sealed class SceneData
     {
         public string name;
-        public int buildIndex = -1;
         public bool isLoaded;
         public bool unloaded;
     }
@@ -42,20 +40,8 @@ namespace UnityEngine.SceneManagement
         internal Scene(SceneData data) { m_Data = data; }
 
         public string name => m_Data?.name;
-        public int buildIndex => m_Data?.buildIndex ?? -1;
         public bool isLoaded => m_Data != null && m_Data.isLoaded && !m_Data.unloaded;
-        public bool IsValid() => m_Data != null && !m_Data.unloaded;
 
-        public GameObject[] GetRootGameObjects()
-        {
-            var roots = new List<GameObject>();
-            foreach (GameObject go in Lifecycle.Objects)
-                if (!go.m_Destroyed && go.m_Scene == m_Data && m_Data != null && go.transform.parent == null) roots.Add(go);
-            return roots.ToArray();
-        }
-
-        public static bool operator ==(Scene a, Scene b) => a.m_Data == b.m_Data;
-        public static bool operator !=(Scene a, Scene b) => a.m_Data != b.m_Data;
         public override bool Equals(object o) => o is Scene s && s.m_Data == m_Data;
         public override int GetHashCode() => m_Data?.GetHashCode() ?? 0;
     }
@@ -103,15 +89,8 @@ namespace UnityEngine.SceneManagement
             if (op != null) op.m_Frames = 1;
         }
 
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) =>
-            LoadScene(NameOf(sceneBuildIndex), mode);
-
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => Begin(sceneName, mode);
 
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) =>
-            Begin(NameOf(sceneBuildIndex), mode);
-
-        static string NameOf(int index) => index >= 0 && index < Builders.Count ? Builders[index].name : "#" + index;
 
         static AsyncOperation Begin(string sceneName, LoadSceneMode mode)
         {
@@ -121,7 +100,7 @@ namespace UnityEngine.SceneManagement
                 Debug.LogError("Scene '" + sceneName + "' couldn't be loaded because it has not been added to the build settings (no builder registered).");
                 return null;
             }
-            var data = new SceneData { name = sceneName, buildIndex = index };
+            var data = new SceneData { name = sceneName };
             s_Scenes.Add(data);
             var op = new AsyncOperation { m_Frames = 2 };
             op.m_Activate = () => Build(data, Builders[index].build, mode);

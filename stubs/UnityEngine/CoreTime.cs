@@ -7,10 +7,7 @@ namespace UnityEngine
         static float s_TimeScale = 1f;
 
         public static float time => (float)s_Time;
-        public static float unscaledTime => (float)s_Unscaled;
-        public static float realtimeSinceStartup => (float)s_Unscaled;
         public static float deltaTime { get; internal set; } = 1f / 30f;
-        public static float unscaledDeltaTime { get; internal set; } = 1f / 30f;
         public static int frameCount { get; internal set; }
 
         public static float timeScale
@@ -22,7 +19,6 @@ namespace UnityEngine
         internal static void Advance(float step)
         {
             frameCount++;
-            unscaledDeltaTime = step;
             deltaTime = step * s_TimeScale;
             s_Time += deltaTime;
             s_Unscaled += step;
@@ -33,7 +29,7 @@ namespace UnityEngine
             s_Time = s_Unscaled = 0;
             s_TimeScale = 1f;
             frameCount = 0;
-            deltaTime = unscaledDeltaTime = step;
+            deltaTime = step;
         }
     }
 }

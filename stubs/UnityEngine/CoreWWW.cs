@@ -3,17 +3,9 @@ namespace UnityEngine
 {
     public class WWW : YieldInstruction
     {
-        public WWW(string url)
-        {
-            this.url = url;
-            Debug.Log("[WWW] " + url + ": no network");
-        }
+        public WWW(string url) => Debug.Log("[WWW] " + url + ": no network");
 
-        public string url { get; }
-        public bool isDone => true;
         public string error => "Cannot connect to destination host (no network in this player)";
         public string text => string.Empty;
-        public byte[] bytes => new byte[0];
-        public void Dispose() { }
     }
 }

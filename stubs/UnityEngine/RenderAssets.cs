@@ -126,8 +126,7 @@ namespace UnityEngine
 
     public class TextAsset : Object
     {
-        public TextAsset() : this(string.Empty) { }
-        public TextAsset(string text) { this.text = text ?? string.Empty; bytes = Encoding.UTF8.GetBytes(this.text); }
+        public TextAsset() { text = string.Empty; bytes = new byte[0]; }
         public TextAsset(byte[] bytes) { this.bytes = bytes ?? new byte[0]; text = new UTF8Encoding(false).GetString(StripBom(this.bytes)); }
 
         public string text { get; }

@@ -9,12 +9,6 @@ namespace UnityEngine
         public bool enabled { get; set; } = true;
         public int sortingOrder { get; set; }
 
-        public Material sharedMaterial
-        {
-            get => shared;
-            set { shared = value; instanced = false; }
-        }
-
         // As in Unity, reading material gives this renderer its own copy of the shared material.
         public Material material
         {
@@ -27,14 +21,13 @@ namespace UnityEngine
                 }
                 return shared;
             }
-            set { sharedMaterial = value; }
+            set { shared = value; instanced = false; }
         }
     }
 
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite { get; set; }
-        public Color color { get; set; } = Color.white;
         public bool flipX { get; set; }
         public bool flipY { get; set; }
     }

@@ -9,9 +9,6 @@ namespace UnityEngine
 
     public class CanvasGroup : Behaviour
     {
-        float a = 1f;
-
-        public float alpha { get => a; set => a = Mathf.Clamp01(value); }
         public bool interactable { get; set; } = true;
         public bool blocksRaycasts { get; set; } = true;
         public bool ignoreParentGroups { get; set; }

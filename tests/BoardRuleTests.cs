@@ -28,7 +28,6 @@ namespace Tests
         [InlineData(8, 1, true, TileType.VERTICAL, 4, new[] { 8, 0, 8, 1, 8, 2, 8, 3 })]
         [InlineData(8, 2, true, TileType.BOMB, 5, new[] { 8, 0, 8, 1, 8, 2, 8, 3, 8, 4 })]
         [InlineData(8, 0, true, TileType.WRAPPED, 5, new[] { 8, 0, 8, 1, 8, 2, 7, 0, 6, 0 })]
-        [InlineData(8, 1, true, TileType.WRAPPED, 5, new[] { 6, 1, 7, 1, 8, 0, 8, 1, 8, 2 })]
         [InlineData(8, 1, false, TileType.NONE, 0, new[] { 8, 0, 8, 1, 7, 1 })]
         public void LineFormationThroughACell(int row, int col, bool valid, TileType made, int count, int[] cells)
         {

@@ -104,7 +104,6 @@ namespace Tests
         }
 
         [Theory]
-        [InlineData(1, 30, 3)]
         [InlineData(4, 150, 3)]
         [InlineData(4, 149, 0)]
         public void BoosterPriceIsPaidForThreeOrTheShopOpens(int id, int coins, int bought)

@@ -34,7 +34,7 @@ namespace Player
                     case "drag": Drag(int.Parse(w[1]), int.Parse(w[2]), w[3]); break;
                     case "click": Click(int.Parse(w[1]), int.Parse(w[2]), w.Length > 3 ? w[3] : "left"); break;
                     case "clickat": ClickAt(new Vector3(float.Parse(w[1], System.Globalization.CultureInfo.InvariantCulture), float.Parse(w[2], System.Globalization.CultureInfo.InvariantCulture)), w.Length > 3 ? w[3] : "left"); break;
-                    case "type": FieldOf<InputField>(w[1]).text = string.Join(' ', w, 2, w.Length - 2); Engine.Step(); break;
+                    case "type": Type(FieldOf<InputField>(w[1]), string.Join(' ', w, 2, w.Length - 2)); break;
                     case "pick": FieldOf<Dropdown>(w[1]).value = int.Parse(w[2]); Engine.Step(); break;
                     case "key": Engine.PressKey(Enum.Parse<KeyCode>(w[1])); Engine.Step(); break;
                     case "wait": Engine.Run(float.Parse(w[1], System.Globalization.CultureInfo.InvariantCulture)); break;
@@ -49,6 +49,14 @@ namespace Player
                 m_Out.WriteLine("cannot " + line.Trim() + ": " + (e is TargetInvocationException && e.InnerException != null ? e.InnerException.Message : e.Message));
             }
             return true;
+        }
+
+        // Typing into a field, then leaving it.
+        static void Type(InputField field, string text)
+        {
+            field.text = text;
+            field.onEndEdit.Invoke(text);
+            Engine.Step();
         }
 
         // A tap on the button wired to Class.Method on the active object of that class.

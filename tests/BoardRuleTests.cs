@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests
 {
-    // The Board's rules, on level 3 as PlayScene loads it (9x9, a hole at row 4, column 4).
+    // The Board's rules, on level 28 as PlayScene loads it (9x9, a hole at row 4, column 4).
     public class BoardRuleTests
     {
         internal static object Call(Board board, string name, params object[] args)

@@ -10,9 +10,9 @@ namespace Tests
     // the fixtures in tests/levels/level).
     public class PlayTests
     {
-        // Fixtures: level 3 before its tutorial layout, with a line for each special tile; one move for
-        // 40 tiles (a loss); a 5x5 board without spawners whose one move leaves no move.
-        internal const int SpecialsLevel = 903, LossLevel = 906, NoMoveLevel = 908;
+        // Level 28 has a line for each special tile; fixture 906 one move for 40 tiles (a loss); level 8
+        // is a 4x4 board without spawners whose one move leaves no move.
+        internal const int SpecialsLevel = 28, LossLevel = 906, NoMoveLevel = 8;
 
         // Starts the game afresh straight into the level, as `--level n` does, and waits for the
         // level to start (intro and start boosts take about 3.3 s).
@@ -119,7 +119,7 @@ namespace Tests
         public void BoardWithNoMoveLeftShuffles()
         {
             Board board = Play(NoMoveLevel);
-            new Commands(TextWriter.Null).Drag(3, 2, "down");
+            new Commands(TextWriter.Null).Drag(2, 0, "down");
             Settle(board);
 
             // Without spawners the three cleared cells stay empty; the tiles left had no move.
@@ -192,7 +192,7 @@ namespace Tests
                     if (t.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("MissDown"))
                         hint = t.m_CellOwner.m_Pos.row + " " + t.m_CellOwner.m_Pos.col;
             }
-            Assert.Equal("3 0", hint);
+            Assert.Equal("2 0", hint);
         }
     }
 }

@@ -46,7 +46,7 @@ namespace Player.Scenes
                 row.m_DropDown = Choice("Type", row.transform, orders.ToArray());
                 row.m_DropDown.onValueChanged.AddListener(row.OnValueChanged);
                 row.m_InputField = Add<InputField>("Quantity", row.transform);
-                row.m_InputField.onValueChanged.AddListener(s => row.OnValueChanged(0));
+                row.m_InputField.onEndEdit.AddListener(s => row.OnValueChanged(0));
                 ui.m_OrderList[i] = row;
             }
             ui.m_IceCreamInput = Field("IceCream", page, ui.UpdateIceCreamNeeded);
@@ -104,7 +104,7 @@ namespace Player.Scenes
         static InputField Field(string name, Transform parent, Action onChanged)
         {
             InputField f = Add<InputField>(name, parent);
-            f.onValueChanged.AddListener(s => onChanged());
+            f.onEndEdit.AddListener(s => onChanged());
             return f;
         }
     }

@@ -41,23 +41,12 @@ namespace UnityEngine.UI
 
     public class InputField : Selectable
     {
-        public class OnChangeEvent : UnityEvent<string> { }
+        public class SubmitEvent : UnityEvent<string> { }
 
-        string t = string.Empty;
+        // Sent when the player ends an edit (not when the code sets text).
+        public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
 
-        public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
-
-        public string text
-        {
-            get => t;
-            set
-            {
-                value = value ?? string.Empty;
-                if (t == value) return;
-                t = value;
-                onValueChanged.Invoke(t);
-            }
-        }
+        public string text { get; set; } = string.Empty;
     }
 
     public class Dropdown : Selectable

@@ -120,6 +120,18 @@ namespace Tests
         }
 
         [Fact]
+        public void AChickenFreedByABoosterEndsTheLevel()
+        {
+            PlayTests.Play(13);
+            GameManager.Instance.AddBoost(2, 1);
+            Commands player = new Commands(TextWriter.Null);
+            player.Tap("UIIngame.OnBoosterSelect", "2");
+            player.Click(8, 4, "left");
+            Engine.Run(10f);
+            AssertWon(13, 0);
+        }
+
+        [Fact]
         public void FreedFairiesBeatTheQueenWhoMovesAfterEachTurn()
         {
             Board board = PlayTests.Play(12);
@@ -127,7 +139,8 @@ namespace Tests
             int moves = PlayUntil(() => Mission.IsMissionComplete(), 40, () => queenMoved |= Field<bool>(board, "m_BossMoving"));
 
             Assert.True(queenMoved);
-            Assert.Equal(3, Field<int>(Field<BossMode>(Mission, "m_BossMode"), "m_Cracked"));
+            Engine.Run(3f);
+            Assert.Equal(3, Field<int>(Field<BossMode>(Mission, "m_BossMode"), "m_DisplayCracked"));
             AssertWon(12, moves);
         }
 

@@ -106,6 +106,11 @@ public partial class Board : MonoBehaviour
 			yield return StartCoroutine(MatchEndFill());
 		}
 		EndUseBoost();
+		// A booster can finish the goal (a chicken run then takes no more moves): the end is
+		// checked once what it sent flying has landed.
+		while (m_FishFlying != 0)
+			yield return null;
+		CheckEndGame();
 	}
 
 	IEnumerator DoBoostSingle(Cell c)

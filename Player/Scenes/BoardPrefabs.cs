@@ -76,7 +76,7 @@ namespace Player.Scenes
             t.m_CandyBagPrefab = Template(Spine<CandyBag>("CandyBag"));
             GameObject fairy = Obj("Fairy", (Transform)null);
             Fairy f = fairy.AddComponent<Fairy>();
-            f.m_Animator = Anim(Obj("Body", fairy), "idle");
+            f.m_Animator = EndsOn(Obj("Body", fairy), "Break");
             f.m_Animator.gameObject.AddComponent<MeshRenderer>();
             f.m_SkeletonAnimator = f.m_Animator.gameObject.AddComponent<SkeletonAnimator>();
             t.m_FairyPrefab = Template(fairy);

@@ -35,11 +35,11 @@ namespace Tests
             Assert.True(Object.FindObjectOfType<UIContinue>().gameObject.activeInHierarchy);
         }
 
-        // Runs the booster on (4, 4) of level 5; gives the cells emptied on the way and the cells
+        // Runs the booster on (4, 4) of level 6 (its orders outlast one booster); gives the cells emptied on the way and the cells
         // of that tile's colour before.
         static HashSet<(int, int)> UseBooster(int id, List<(int, int)> sameColor)
         {
-            Board board = PlayTests.Play(5);
+            Board board = PlayTests.Play(6);
             GameManager.Instance.AddBoost(id, 1);
             int color = board.GetCellByRowAndColumn(4, 4).m_Tile.m_Color;
             for (int i = 0; i < 9; i++)
@@ -79,7 +79,7 @@ namespace Tests
             foreach ((int, int) cell in expected)
                 Assert.Contains(cell, emptied);
             Assert.Equal(0, GameManager.Instance.GetBoostLeft(id));
-            Assert.Equal(5, Mission.GetMovesLeft());
+            Assert.Equal(25, Mission.GetMovesLeft());
             Assert.False(GameManager.Instance.BoardInstance.IsBoardLockedDuringMove);
             Assert.Empty(Engine.Errors);
         }

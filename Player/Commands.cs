@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Text;
 using UnityEngine;
@@ -59,13 +60,31 @@ namespace Player
             Engine.Step();
         }
 
-        // A tap on the button wired to Class.Method on the active object of that class.
+        // A tap on the button wired to Class.Method (pressed as the player would: only when it can be
+        // pressed), else a call of that handler on the active object of that class, or on the one named
+        // after '@' (Class.Method@Object).
         public void Tap(string handler, string arg)
         {
-            int dot = handler.LastIndexOf('.');
-            Type type = typeof(GameManager).Assembly.GetType(handler.Substring(0, dot), true);
-            string name = handler.Substring(dot + 1);
-            Component target = ActiveOf(type);
+            string[] at = handler.Split('@');
+            int dot = at[0].LastIndexOf('.');
+            Type type = typeof(GameManager).Assembly.GetType(at[0].Substring(0, dot), true);
+            string name = at[0].Substring(dot + 1);
+            if (arg == null && at.Length == 1)
+            {
+                foreach (GameObject go in Engine.AllActiveObjects())
+                {
+                    Button button = go.GetComponent<Button>();
+                    if (button != null && button.onClick.Listeners.Any(d => d.Method.Name == name && type.IsInstanceOfType(d.Target)))
+                    {
+                        button.Press();
+                        Engine.Step();
+                        return;
+                    }
+                }
+            }
+            Component target = at.Length > 1 ? Engine.AllActiveObjects().Find(go => go.name == at[1])?.GetComponent(type) : ActiveOf(type);
+            if (target == null)
+                throw new InvalidOperationException("no active " + at[0] + " on " + at[1]);
             MethodInfo m = type.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
             if (m == null)
                 throw new MissingMethodException(type.Name, name);

@@ -293,8 +293,8 @@ namespace Player.Scenes
             return p;
         }
 
-        // Settings (sound, music, Facebook, credits; in a level also the quit), with its confirmation.
-        public static UIPanelSetting Setting(Transform parent, UIPopup credits)
+        // Settings (sound, music, Facebook, credits; in a level also Home, with its confirmation).
+        public static UIPanelSetting Setting(Transform parent, UIPopup credits, bool inLevel = false)
         {
             UIPanelSetting setting = Panel<UIPanelSetting>("PanelSetting", parent, "Settings", out UIPopup p);
             Transform t = p.transform;
@@ -302,11 +302,15 @@ namespace Player.Scenes
             setting.m_MusicImage = Button("Music", t, "Music", setting.OnMusic).GetComponent<Image>();
             setting.m_FacebookLoginButton = Button("FacebookLogin", t, "Log in", setting.OnFacebookLogin).gameObject;
             setting.m_FacebookLogoutButton = Button("FacebookLogout", t, "Log out", setting.OnFacebookLogout).gameObject;
-            Buttons(t, ("Credits", setting.OnCredit), ("Help", setting.OnHelp), ("Home", setting.OnHome), ("Close", setting.OnClose));
+            Buttons(t, ("Credits", setting.OnCredit), ("Help", setting.OnHelp), ("Close", setting.OnClose));
             setting.m_CreditPopup = credits;
-            UIPopup quit = Popup("PanelQuitConfirm", parent, "Quit the level?");
-            Buttons(quit.transform, ("Yes", setting.OnHomeConfirmed), ("No", quit.Hide));
-            setting.m_QuitConfirmPopup = quit;
+            if (inLevel)
+            {
+                Button("Home", t, "Home", setting.OnHome);
+                UIPopup quit = Popup("PanelQuitConfirm", parent, "Quit the level?");
+                Buttons(quit.transform, ("Yes", setting.OnHomeConfirmed), ("No", quit.Hide));
+                setting.m_QuitConfirmPopup = quit;
+            }
             return setting;
         }
 

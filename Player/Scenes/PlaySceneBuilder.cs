@@ -80,7 +80,7 @@ namespace Player.Scenes
             ui.m_MessageBox = MapPanels.MessageBox(canvas);
             UIPanelAsk invite = MapPanels.Ask(canvas);
             UIAskForLives askLives = MapPanels.AskLives(canvas, shop, invite, ui.m_MessageBox, MapPanels.Plain("PanelOz", canvas, "Out of lives"));
-            ui.m_UIPanelSetting = MapPanels.Setting(canvas, MapPanels.Plain("Credits", canvas, "Credits")).GetComponent<UIPopup>();
+            ui.m_UIPanelSetting = MapPanels.Setting(canvas, MapPanels.Plain("Credits", canvas, "Credits"), true).GetComponent<UIPopup>();
             UILevelInfo info = MapPanels.LevelInfo(canvas, shop, askLives.GetComponent<UIPopup>(), invite.GetComponent<UIPopup>());
             ui.m_UILevelInfo = info.GetComponent<UIPopup>();
             ui.m_Tutorial = Tutorial(canvas, info);

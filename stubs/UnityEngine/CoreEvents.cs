@@ -12,6 +12,9 @@ namespace UnityEngine.Events
     {
         internal List<Delegate> m_Listeners = new List<Delegate>();
 
+        // Host API: what the event calls (the Player finds a button by its handler).
+        public IEnumerable<Delegate> Listeners => m_Listeners;
+
         protected void Add(Delegate d)
         {
             if (d != null) m_Listeners.Add(d);

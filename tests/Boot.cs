@@ -3,6 +3,7 @@ using System.IO;
 using System.Runtime.CompilerServices;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using Object = UnityEngine.Object;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -25,6 +26,23 @@ namespace Tests
             Player.Game.Register();
             registerMore?.Invoke();
             SceneManager.LoadScene(scene);
+            Engine.Step();
+        }
+
+        // Boots a player who has reached `level` and taps Play into the map (level 1 goes into the level).
+        public static UIProgMap ToMap(int level, Action before = null)
+        {
+            Start("FirstScene", () => { PlayerPrefs.SetInt("CurrentLevel", level); before?.Invoke(); });
+            Engine.Run(3f);
+            Press(Object.FindObjectOfType<FirstScene>(), "PlayButton");
+            Engine.Run(1f);
+            return Object.FindObjectOfType<UIProgMap>();
+        }
+
+        // A tap on the button at `path` under `root`.
+        public static void Press(Component root, string path)
+        {
+            root.transform.Find(path).GetComponent<UnityEngine.UI.Button>().Press();
             Engine.Step();
         }
 

@@ -16,20 +16,7 @@ namespace Tests
     // reward videos, the daily gift, achievements, analytics; then the rules under them.
     public class EconomyTests
     {
-        static UIProgMap BootToMap(int level = 7, Action before = null)
-        {
-            Boot.Start("FirstScene", () => { PlayerPrefs.SetInt("CurrentLevel", level); before?.Invoke(); });
-            Engine.Run(3f);
-            Press(Object.FindObjectOfType<FirstScene>(), "PlayButton");
-            Engine.Run(1f);
-            return Object.FindObjectOfType<UIProgMap>();
-        }
 
-        static void Press(Component root, string path)
-        {
-            root.transform.Find(path).GetComponent<Button>().Press();
-            Engine.Step();
-        }
 
         static int[] Stock()
         {
@@ -46,15 +33,15 @@ namespace Tests
         [Fact]
         public void AnUnpaidPurchaseTakesTheFailurePathAndGrantsNothing()
         {
-            UIProgMap map = BootToMap();
+            UIProgMap map = Boot.ToMap(7);
             int fails = 0;
             EventManager.StartListening("IAPBuyFail", () => fails++);
             int[] before = Stock();
-            Press(map, "ButtonShop");
+            Boot.Press(map, "ButtonShop");
             Assert.Equal("0.99$", map.m_PanelShop.transform.Find("Pack1/Price").GetComponent<Text>().text);
-            Press(map.m_PanelShop, "Pack1");
-            Press(map, "ButtonStarterPack");
-            Press(map.m_PanelStarterPack, "Buy");
+            Boot.Press(map.m_PanelShop, "Pack1");
+            Boot.Press(map, "ButtonStarterPack");
+            Boot.Press(map.m_PanelStarterPack, "Buy");
             Engine.Run(0.5f);
 
             Assert.Equal(2, fails);
@@ -67,7 +54,7 @@ namespace Tests
         [Fact]
         public void ATestPaidPurchaseGrantsEachPackAndTheStarterPackHidesItsButton()
         {
-            UIProgMap map = BootToMap();
+            UIProgMap map = Boot.ToMap(7);
             StandardPurchasingModule.TestAnswerPaid = true;
             try
             {
@@ -81,8 +68,8 @@ namespace Tests
                 for (int i = 0; i < grants.Length; i++)
                 {
                     int[] before = Stock();
-                    Press(map, "ButtonShop");
-                    Press(map.m_PanelShop, "Pack" + (i + 1));
+                    Boot.Press(map, "ButtonShop");
+                    Boot.Press(map.m_PanelShop, "Pack" + (i + 1));
                     Engine.Run(0.5f);
                     Assert.Equal(grants[i], Gained(before));
                     Assert.False(map.m_PanelShop.gameObject.activeSelf);
@@ -90,8 +77,8 @@ namespace Tests
                 Assert.Equal(1, PlayerPrefs.GetInt("RemoveAds"));
 
                 int[] start = Stock();
-                Press(map, "ButtonStarterPack");
-                Press(map.m_PanelStarterPack, "Buy");
+                Boot.Press(map, "ButtonStarterPack");
+                Boot.Press(map.m_PanelStarterPack, "Buy");
                 Engine.Run(0.5f);
                 Assert.Equal(new[] { 400, 24, 5, 5, 5, 5, 5, 5, 5, 0 }, Gained(start));
                 Assert.True(ProfileManager.Instance.GetLocalProfile().IsBoughtStarterPack());
@@ -128,18 +115,18 @@ namespace Tests
         [Fact]
         public void TheWheelSpinsFreeThenForAVideoThenForCoinsAndPaysTheSlotItStopsOn()
         {
-            UIProgMap map = BootToMap(7, () => PlayerPrefs.SetInt("Lives", 9));
+            UIProgMap map = Boot.ToMap(7, () => PlayerPrefs.SetInt("Lives", 9));
             MobileAds.Shown.Clear();
             UISpinner spinner = map.m_UISpinner.GetComponent<UISpinner>();
             Text timer = map.m_UISpinner.transform.Find("FreeSpinTimer").GetComponent<Text>();
-            Press(map, "ButtonSpin");
+            Boot.Press(map, "ButtonSpin");
             Assert.Equal("Free Spin Avaiable!", timer.text);
             Assert.True(spinner.m_SpinButtonType[1].activeSelf);
 
             for (int kind = 1; kind >= 0; kind--)
             {
                 int[] before = Stock();
-                Press(spinner, "ButtonSpin");
+                Boot.Press(spinner, "ButtonSpin");
                 Engine.Run(0.5f);
                 Assert.False(spinner.m_ButtonSpin.GetComponent<Button>().interactable);
                 Engine.Run(12.5f);
@@ -152,7 +139,7 @@ namespace Tests
 
             GameManager.Instance.AddCoin(100);
             int[] coins = Stock();
-            Press(spinner, "ButtonSpin");
+            Boot.Press(spinner, "ButtonSpin");
             Assert.Equal(coins[0] - GlobalConfig.SPIN_COST, GameManager.Instance.GetCoin());
             coins[0] -= GlobalConfig.SPIN_COST;
             Engine.Run(13f);
@@ -189,22 +176,22 @@ namespace Tests
             UIProgMap map;
             try
             {
-                map = BootToMap(7, () => PlayerPrefs.SetInt("FreeSpin", 0));
+                map = Boot.ToMap(7, () => PlayerPrefs.SetInt("FreeSpin", 0));
             }
             finally
             {
                 MobileAds.TestFailLoads = false;
             }
             UISpinner spinner = map.m_UISpinner.GetComponent<UISpinner>();
-            Press(map, "ButtonSpin");
-            Press(spinner, "ButtonSpin");
+            Boot.Press(map, "ButtonSpin");
+            Boot.Press(spinner, "ButtonSpin");
             Assert.Equal(1, GameManager.Instance.GetAdsSpin());
             Assert.True(spinner.m_ButtonSpin.GetComponent<Button>().interactable);
             Assert.False(AdsManager.Instance.IsInterstitialAdLoaded());
 
             Engine.Run(6.5f);
             Assert.True(AdsManager.Instance.IsInterstitialAdLoaded());
-            Press(spinner, "ButtonSpin");
+            Boot.Press(spinner, "ButtonSpin");
             Engine.Run(0.5f);
             Assert.Equal(0, GameManager.Instance.GetAdsSpin());
             Assert.False(spinner.m_ButtonSpin.GetComponent<Button>().interactable);
@@ -236,7 +223,7 @@ namespace Tests
         [Fact]
         public void TheDailyGiftShowsOnceADayAndDaySevenUnlocksAlice()
         {
-            UIProgMap map = BootToMap(7, () =>
+            UIProgMap map = Boot.ToMap(7, () =>
             {
                 PlayerPrefs.SetInt("DailyGiftCurrentDay", 6);
                 PlayerPrefs.SetString("DailyGiftLastDay", DateTime.Now.AddDays(-1.2).ToString());
@@ -247,7 +234,7 @@ namespace Tests
             Assert.True(panel.Find("Day6/Check").gameObject.activeSelf);
             Assert.False(panel.Find("Day7/Check").gameObject.activeSelf);
             Assert.Equal("Day 7", panel.Find("Day7/DayOn").GetComponent<StyleText>().m_Text);
-            Press(panel, "Close");
+            Boot.Press(panel, "Close");
             Engine.Run(1f);
 
             int coins = GameManager.Instance.GetCoin();
@@ -262,14 +249,14 @@ namespace Tests
         [Fact]
         public void ACompletedAchievementIsClaimedOnceForItsCoinsAndStaysClaimed()
         {
-            UIProgMap map = BootToMap(7, () => PlayerPrefs.SetInt("QuestCollected0", 30));
+            UIProgMap map = Boot.ToMap(7, () => PlayerPrefs.SetInt("QuestCollected0", 30));
             Assert.True(map.m_NotifIcon.gameObject.activeSelf);
-            Press(map, "ButtonAchievements");
+            Boot.Press(map, "ButtonAchievements");
             Transform row = map.m_PanelAchievements.GetComponent<UIPanelAchievement>().m_Root.GetChild(0);
             Assert.Equal("Star Collector", row.GetComponent<UIAchievement>().m_TextTitle.text);
             int coins = GameManager.Instance.GetCoin();
-            Press(row, "Claim");
-            Press(row, "Claim");
+            Boot.Press(row, "Claim");
+            Boot.Press(row, "Claim");
 
             Assert.Equal(coins + 50, GameManager.Instance.GetCoin());
             Assert.False(map.m_NotifIcon.gameObject.activeSelf);
@@ -281,13 +268,13 @@ namespace Tests
         [Fact]
         public void BuyingAStartBoostForCoinsIsLoggedToAnalytics()
         {
-            UIProgMap map = BootToMap(12, () => PlayerPrefs.SetInt("Coin", 100));
+            UIProgMap map = Boot.ToMap(12, () => PlayerPrefs.SetInt("Coin", 100));
             FirebaseAnalytics.LoggedEvents.Clear();
             map.m_WorldMapTransform.Find("World1/Level3").GetComponent<LevelButton>().OnClick();
             UILevelInfo info = map.m_PanelLevelInfo.GetComponent<UILevelInfo>();
-            Press(info, "StartBoost2");
+            Boot.Press(info, "StartBoost2");
             UIPanelBooster booster = Object.FindObjectOfType<UIPanelBooster>();
-            Press(booster, "Buy");
+            Boot.Press(booster, "Buy");
 
             Assert.Equal(40, GameManager.Instance.GetCoin());
             Assert.Equal(3, GameManager.Instance.GetStartBoostLeft(2));
@@ -395,7 +382,7 @@ namespace Tests
         [Fact]
         public void TheTenthWinOfASessionAsksForAReviewBeforeTheNextLevel()
         {
-            UIProgMap map = BootToMap(8);
+            UIProgMap map = Boot.ToMap(8);
             GameManager.Instance.SessionWinCount = 10;
             Refrigerator.Instance.IsLastLevelWin = Refrigerator.Instance.HaveNewLevel = true;
             Refrigerator.Instance.PreviousScene = "PlayScene";
@@ -409,7 +396,7 @@ namespace Tests
             var log = new System.IO.StringWriter();
             Engine.LogOutput = log;
             Engine.Platform = RuntimePlatform.Android;
-            try { Press(map.m_PanelAskReview, "Yes"); }
+            try { Boot.Press(map.m_PanelAskReview, "Yes"); }
             finally { Engine.Platform = RuntimePlatform.LinuxPlayer; }
             Assert.Contains("OpenURL " + GlobalConfig.ANDROID_REVIEW_LINK, log.ToString());
             Assert.Equal(1, GameManager.Instance.GetReviewStatus());
@@ -421,17 +408,17 @@ namespace Tests
         [Fact]
         public void TheCrossPromotionOpensItsLinkAndSwitchesGames()
         {
-            UIProgMap map = BootToMap();
+            UIProgMap map = Boot.ToMap(7);
             var log = new System.IO.StringWriter();
             Engine.LogOutput = log;
-            Press(map, "CrossPromoBubble");
+            Boot.Press(map, "CrossPromoBubble");
             Assert.Contains("OpenURL https://play.google.com/store/apps/details?id=com.example.promogame", log.ToString());
 
             UICrossPromoButton promo = map.GetComponentInChildren<UICrossPromoButton>();
             Engine.Run(promo.m_TimeToSwitch + 1.5f);
             Assert.Equal("SweetMania", promo.m_SkeletonGraphics.Skeleton.Skin.Name);
             Engine.Platform = RuntimePlatform.Android;
-            try { Press(map, "CrossPromoButton"); }
+            try { Boot.Press(map, "CrossPromoButton"); }
             finally { Engine.Platform = RuntimePlatform.LinuxPlayer; }
             Assert.EndsWith("OpenURL " + GlobalConfig.ANDROID_GAME_PROMO_LINK1 + Environment.NewLine, log.ToString());
         }
@@ -441,7 +428,7 @@ namespace Tests
         [Fact]
         public void TheCoinsShownFollowTheDailyGiftAndASpin()
         {
-            UIProgMap map = BootToMap(7, () =>
+            UIProgMap map = Boot.ToMap(7, () =>
             {
                 PlayerPrefs.SetString("DailyGiftLastDay", DateTime.Now.AddDays(-2).ToString());
                 PlayerPrefs.SetInt("FreeSpin", 0);
@@ -449,11 +436,11 @@ namespace Tests
             });
             Text bar = map.transform.Find("CoinBar/Coin").GetComponent<Text>();
             Assert.Equal("25", bar.text);
-            Press(map, "ButtonSpin");
+            Boot.Press(map, "ButtonSpin");
             Text wheelCoins = map.m_UISpinner.transform.Find("Coins").GetComponent<Text>();
             Engine.Run(1f);
             Assert.Equal("25", wheelCoins.text);
-            Press(map.m_UISpinner, "ButtonSpin");
+            Boot.Press(map.m_UISpinner, "ButtonSpin");
             Engine.Run(1f);
             Assert.Equal("10", bar.text);
             Assert.Equal("10", wheelCoins.text);
@@ -465,7 +452,7 @@ namespace Tests
         public void UnlimitedLivesCountDownOnTheBarAndEnd()
         {
             DateTime start = DateTime.Now.AddSeconds(-3598);
-            UIProgMap map = BootToMap(7, () =>
+            UIProgMap map = Boot.ToMap(7, () =>
             {
                 PlayerPrefs.SetInt("UnlimitedTime", 1);
                 PlayerPrefs.SetString("UnlimitedStartTime", start.ToString());
@@ -489,7 +476,7 @@ namespace Tests
         public void PushesArePlannedForTheDayFullLivesAndTheNextFreeSpin()
         {
             DateTime now = DateTime.Now;
-            UIProgMap map = BootToMap(7, () =>
+            UIProgMap map = Boot.ToMap(7, () =>
             {
                 PlayerPrefs.SetInt("Lives", 8);
                 PlayerPrefs.SetString("LastTimeAddLives", now.AddMinutes(-5).ToString());
@@ -500,8 +487,8 @@ namespace Tests
             Assert.InRange(minutes("Daily"), 24 * 60 - 1, 24 * 60 + 1);
             Assert.InRange(minutes("FullLives"), 34, 36);
 
-            Press(map, "ButtonSpin");
-            Press(map.m_UISpinner, "ButtonSpin");
+            Boot.Press(map, "ButtonSpin");
+            Boot.Press(map.m_UISpinner, "ButtonSpin");
             Assert.InRange(minutes("FreeSpin"), 12 * 60 - 1, 12 * 60 + 1);
         }
     }

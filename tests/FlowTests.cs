@@ -11,22 +11,7 @@ namespace Tests
     // lives, settings, the event map.
     public class FlowTests
     {
-        // Boots a player who has reached `level` and plays into the map (level 1 goes into the level).
-        static UIProgMap BootToMap(int level, Action before = null)
-        {
-            Boot.Start("FirstScene", before);
-            PlayerPrefs.SetInt("CurrentLevel", level);
-            Engine.Run(3f);
-            Press(Object.FindObjectOfType<FirstScene>(), "PlayButton");
-            Engine.Run(1f);
-            return Object.FindObjectOfType<UIProgMap>();
-        }
 
-        static void Press(Component root, string path)
-        {
-            root.transform.Find(path).GetComponent<Button>().Press();
-            Engine.Step();
-        }
 
         static Transform Level(UIProgMap map, int n)
         {
@@ -61,7 +46,7 @@ namespace Tests
         [Fact]
         public void BootShowsTheMapWithLocksCloudsAndTheAvatarOnTheCurrentLevel()
         {
-            UIProgMap map = BootToMap(17);
+            UIProgMap map = Boot.ToMap(17);
 
             Assert.False(Loaded("FirstScene"));
             Assert.Equal("ProgMap", SceneManager.GetActiveScene().name);
@@ -81,7 +66,7 @@ namespace Tests
         [Fact]
         public void LevelOneGoesThroughTheLoadingSceneIntoTheLevelAndGivingUpComesBackToTheMap()
         {
-            BootToMap(1);
+            Boot.ToMap(1);
             Assert.True(Loaded("LoadingScene"));
             Assert.Equal("PlayScene", Refrigerator.Instance.NextScene);
             Assert.Equal("ProgMap", Refrigerator.Instance.PreviousScene);
@@ -113,7 +98,7 @@ namespace Tests
         [Fact]
         public void AWinWalksTheAvatarToTheNewLevelAndOpensItsPopup()
         {
-            UIProgMap map = BootToMap(2);
+            UIProgMap map = Boot.ToMap(2);
             GameManager.Instance.SetCurrentLevel(3);
             ReturnFromLevel("ProgMap", true, true);
             Engine.Run(6f);
@@ -131,7 +116,7 @@ namespace Tests
         [Fact]
         public void LevelInfoPlayWithLivesTakesTheChosenStartBoostsIntoTheLevel()
         {
-            UIProgMap map = BootToMap(2, () =>
+            UIProgMap map = Boot.ToMap(2, () =>
             {
                 PlayerPrefs.SetInt("UnlockStartBoost", 1);
                 PlayerPrefs.SetInt("StartBoost2", 2);
@@ -141,8 +126,8 @@ namespace Tests
             Assert.True(info.gameObject.activeSelf);
             Assert.Equal("Level 1", info.m_LevelText.m_Text);
             Assert.Equal("2", info.m_StartBoosts[1].m_TextLeft.text);
-            Press(info, "StartBoost2");
-            Press(info, "Play");
+            Boot.Press(info, "StartBoost2");
+            Boot.Press(info, "Play");
 
             Assert.Equal(1, Refrigerator.Instance.LevelToPlay);
             Assert.Equal(new[] { false, true, false }, Refrigerator.Instance.PreboostSelect);
@@ -153,28 +138,28 @@ namespace Tests
         [Fact]
         public void LevelInfoPlayWithoutLivesOpensTheBuyLivesPanelForCoinsOrAVideo()
         {
-            UIProgMap map = BootToMap(2);
+            UIProgMap map = Boot.ToMap(2);
             for (int i = 0; i < 10; i++)
                 GameManager.Instance.DeduceLives();
             Level(map, 1).GetComponent<LevelButton>().OnClick();
             UILevelInfo info = map.m_PanelLevelInfo.GetComponent<UILevelInfo>();
-            Press(info, "Play");
+            Boot.Press(info, "Play");
 
             Assert.True(map.m_UIAskForLives.gameObject.activeSelf);
             Assert.False(Loaded("LoadingScene"));
             Assert.Equal("Refill +5 lives for 100 coins", map.m_UIAskForLives.m_CostText.text);
-            Press(map.m_UIAskForLives, "Buy");
+            Boot.Press(map.m_UIAskForLives, "Buy");
             Assert.True(map.m_PanelShop.gameObject.activeSelf);
             Assert.Equal(0, GameManager.Instance.GetLives());
-            Press(map.m_UIAskForLives, "WatchVideo");
+            Boot.Press(map.m_UIAskForLives, "WatchVideo");
             Engine.Run(3f);
             Assert.Equal(1, GameManager.Instance.GetLives());
             Assert.False(map.m_UIAskForLives.gameObject.activeSelf);
 
-            Press(map, "LivesBar/ButtonAdd");
+            Boot.Press(map, "LivesBar/ButtonAdd");
             Assert.True(map.m_UIAskForLives.gameObject.activeSelf);
             GameManager.Instance.AddCoin(100);
-            Press(map.m_UIAskForLives, "Buy");
+            Boot.Press(map.m_UIAskForLives, "Buy");
             Assert.Equal(6, GameManager.Instance.GetLives());
             Assert.Equal(20, GameManager.Instance.GetCoin());
             Engine.Run(2f);
@@ -185,7 +170,7 @@ namespace Tests
         [Fact]
         public void LivesRefillWhileClosedAndTheBarCountsDownToTheNext()
         {
-            UIProgMap map = BootToMap(2, () =>
+            UIProgMap map = Boot.ToMap(2, () =>
             {
                 PlayerPrefs.SetInt("Lives", 7);
                 PlayerPrefs.SetString("LastTimeAddLives", DateTime.Now.AddMinutes(-45).ToString());
@@ -206,25 +191,25 @@ namespace Tests
         [Fact]
         public void SettingsTogglesAreSavedAppliedAndKept()
         {
-            UIProgMap map = BootToMap(2);
-            Press(map, "ButtonSetting");
+            UIProgMap map = Boot.ToMap(2);
+            Boot.Press(map, "ButtonSetting");
             UIPanelSetting setting = map.m_PanelSetting.GetComponent<UIPanelSetting>();
             Assert.True(setting.m_FacebookLoginButton.activeSelf);
             Assert.False(setting.m_FacebookLogoutButton.activeSelf);
 
-            Press(setting, "Sound");
-            Press(setting, "Music");
+            Boot.Press(setting, "Sound");
+            Boot.Press(setting, "Music");
             Assert.Equal(0, GameManager.Instance.GetSoundState());
             Assert.Equal(0, GameManager.Instance.GetMusicState());
             Assert.Same(setting.m_MusicSprite[0], setting.m_MusicImage.sprite);
             Assert.Equal(0f, SoundManager.Instance.m_ProgmapBG.volume);
 
-            Press(setting, "Close");
+            Boot.Press(setting, "Close");
             Engine.Run(1f);
             Assert.False(setting.gameObject.activeSelf);
-            Press(map, "ButtonSetting");
+            Boot.Press(map, "ButtonSetting");
             Assert.Same(setting.m_SoundSprite[0], setting.m_SoundImage.sprite);
-            Press(setting, "Music");
+            Boot.Press(setting, "Music");
             Assert.Equal(0.8f, SoundManager.Instance.m_ProgmapBG.volume);
             Assert.True(SoundManager.Instance.m_ProgmapBG.isPlaying);
         }
@@ -232,9 +217,9 @@ namespace Tests
         [Fact]
         public void TheEventPrizeComesAfterLevelEightOnce()
         {
-            BootToMap(2);
-            Press(Object.FindObjectOfType<UIProgMap>(), "ButtonEvent");
-            Press(Object.FindObjectOfType<UIProgMap>(), "PanelEventPopup/Play");
+            Boot.ToMap(2);
+            Boot.Press(Object.FindObjectOfType<UIProgMap>(), "ButtonEvent");
+            Boot.Press(Object.FindObjectOfType<UIProgMap>(), "PanelEventPopup/Play");
             Engine.Run(5f);
             UIProgMap map = Object.FindObjectOfType<UIProgMap>();
             Assert.True(map.m_IsEventMode);
@@ -271,7 +256,7 @@ namespace Tests
         [Fact]
         public void StressTestPlaysTheNextLevelThreeSecondsAfterEachReturnToTheMap()
         {
-            BootToMap(2);
+            Boot.ToMap(2);
             GameManager.Instance.StressTest();
             Engine.Run(5f);
             Assert.Equal("PlayScene", SceneManager.GetActiveScene().name);

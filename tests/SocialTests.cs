@@ -51,23 +51,18 @@ namespace Tests
         static UIProgMap LoginToMap(string[] friends, string[] requests = null, int level = 5)
         {
             FirstScene first = Boot(friends, requests, level);
-            Press(first, "FacebookButton");
+            Tests.Boot.Press(first, "FacebookButton");
             Engine.Run(0.5f);
             return Play(first);
         }
 
         static UIProgMap Play(FirstScene first)
         {
-            Press(first, "PlayButton");
+            Tests.Boot.Press(first, "PlayButton");
             Engine.Run(1f);
             return Object.FindObjectOfType<UIProgMap>();
         }
 
-        static void Press(Component root, string path)
-        {
-            root.transform.Find(path).GetComponent<Button>().Press();
-            Engine.Step();
-        }
 
         static List<string> Listen(params string[] events)
         {
@@ -92,7 +87,7 @@ namespace Tests
         {
             FirstScene first = Boot(new[] { Friend("f1", 3, 100) }, level: 5);
             List<string> heard = Listen("FacebookStatusChanged", "MyAvatarLoaded", "IngameFriendLoaded", "FriendListUpdated", "InvitableLoaded", "DataSyncComplete");
-            Press(first, "FacebookButton");
+            Tests.Boot.Press(first, "FacebookButton");
             Engine.Run(0.5f);
 
             Assert.True(ProfileManager.Instance.IsFacebookLogined());
@@ -106,10 +101,10 @@ namespace Tests
             Assert.Contains("\"m_FacebookID\":\"me1\"", form["progress"]);
 
             UIProgMap map = Play(first);
-            Press(map, "ButtonSetting");
+            Tests.Boot.Press(map, "ButtonSetting");
             UIPanelSetting setting = map.m_PanelSetting.GetComponent<UIPanelSetting>();
             Assert.False(setting.m_FacebookLoginButton.activeSelf);
-            Press(setting, "FacebookLogout");
+            Tests.Boot.Press(setting, "FacebookLogout");
             Assert.False(ProfileManager.Instance.IsFacebookLogined());
             Assert.False(FB.IsLoggedIn);
             Assert.Equal(0, ProfileManager.Instance.GetFriendCount());
@@ -117,7 +112,7 @@ namespace Tests
             Assert.False(setting.m_FacebookLogoutButton.activeSelf);
             Assert.Equal("FacebookStatusChanged", heard.Last());
 
-            Press(setting, "FacebookLogin");
+            Tests.Boot.Press(setting, "FacebookLogin");
             Engine.Run(0.5f);
             Assert.True(ProfileManager.Instance.IsFacebookLogined());
             Assert.True(setting.m_FacebookLogoutButton.activeSelf);
@@ -166,18 +161,18 @@ namespace Tests
             UIProgMap map = Play(Boot(new[] { Friend("f1", 3), Friend("f2", 5) }, level: 5));
             GameManager.Instance.DeduceLives();
             Engine.Step();
-            Press(map, "LivesBar/ButtonAdd");
-            Press(map.m_UIAskForLives, "AskFriends");
+            Tests.Boot.Press(map, "LivesBar/ButtonAdd");
+            Tests.Boot.Press(map.m_UIAskForLives, "AskFriends");
             UIPanelAsk ask = map.m_PanelInvite.GetComponent<UIPanelAsk>();
             Assert.False(ask.gameObject.activeSelf);
             Engine.Run(0.5f);
             Assert.True(ProfileManager.Instance.IsFacebookLogined());
             Assert.True(ask.gameObject.activeSelf);
 
-            Press(ask, "IngameFriends");
-            Press(ask, "Ask");
-            Press(ask, "AllFriends");
-            Press(ask, "Ask");
+            Tests.Boot.Press(ask, "IngameFriends");
+            Tests.Boot.Press(ask, "Ask");
+            Tests.Boot.Press(ask, "AllFriends");
+            Tests.Boot.Press(ask, "Ask");
             Engine.Step();
             Assert.Equal(new[] { "AskLive f1,f2", "Invite inv1,inv2" }, FB.Requests.Select(r => r.Data + " " + string.Join(",", r.To)));
             Assert.Empty(Engine.Errors);
@@ -189,7 +184,7 @@ namespace Tests
             UIProgMap map = LoginToMap(new[] { Friend("f1", 3), Friend("f2", 5) },
                 new[] { Request("r1", "f1", "SendLive"), Request("r2", "f2", "AskLive"), Request("r3", "f1", "Invite") });
             GameManager.Instance.DeduceLives();
-            Press(map, "ButtonMessage");
+            Tests.Boot.Press(map, "ButtonMessage");
             Engine.Run(0.5f);
             Transform root = map.m_PanelMessage.transform.Find("Scroll/Root");
             Assert.Equal(2, root.childCount);
@@ -212,11 +207,11 @@ namespace Tests
         {
             UIProgMap map = LoginToMap(new[] { Friend("f1", 3) });
             int coins = GameManager.Instance.GetCoin();
-            Press(map, "ButtonFreeStuff");
+            Tests.Boot.Press(map, "ButtonFreeStuff");
             Transform panel = map.m_PanelFreeStuff.transform;
-            Press(panel, "Share");
+            Tests.Boot.Press(panel, "Share");
             Engine.Run(0.2f);
-            Press(panel, "Share");
+            Tests.Boot.Press(panel, "Share");
             Engine.Run(0.2f);
 
             Assert.Single(FB.Shares);
@@ -242,7 +237,7 @@ namespace Tests
         {
             FirstScene first = Boot(new[] { Friend("a", 3), Friend("b", 3), Friend("c", 3), Friend("d", 3), Friend("e", 3), Friend("f", 4) });
             Assert.Empty(ProfileManager.Instance.GetFriendOnLevel(3));
-            Press(first, "FacebookButton");
+            Tests.Boot.Press(first, "FacebookButton");
             Engine.Run(0.5f);
 
             Assert.Equal(new[] { "a", "b", "c", "d" }, ProfileManager.Instance.GetFriendOnLevel(3));
@@ -271,7 +266,7 @@ namespace Tests
         public void ALifeSentWhenLivesAreFullIsKeptForLaterAndTheRequestFinished()
         {
             UIProgMap map = LoginToMap(new[] { Friend("f1", 3) }, new[] { Request("r1", "f1", "SendLive") });
-            Press(map, "ButtonMessage");
+            Tests.Boot.Press(map, "ButtonMessage");
             Engine.Run(0.5f);
             map.m_PanelMessage.transform.Find("Scroll/Root").GetChild(0).GetComponent<UIRequest>().OnClick();
 
@@ -286,7 +281,7 @@ namespace Tests
         public void AStoryIsSharedOnlyWithThePublishPermission()
         {
             FirstScene first = Boot(new string[0]);
-            Press(first, "FacebookButton");
+            Tests.Boot.Press(first, "FacebookButton");
             Engine.Run(0.5f);
             List<string> heard = Listen("FacebookStatusChanged");
             ProfileManager.Instance.ShareStory(3, (int)LevelTargetType.COOKIE);

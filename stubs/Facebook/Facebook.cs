@@ -77,7 +77,7 @@ namespace Facebook.Unity
         // The user always accepts: the token holds the permissions granted so far.
         static void LogIn(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
         {
-            FBRunner.Later(() =>
+            LaterRunner.Later(() =>
             {
                 IEnumerable<string> had = IsLoggedIn ? AccessToken.CurrentAccessToken.Permissions : new string[0];
                 AccessToken.CurrentAccessToken = new AccessToken { Permissions = had.Union(permissions ?? new string[0]).ToArray() };
@@ -131,7 +131,7 @@ namespace Facebook.Unity
                 result.Error = "Unsupported " + method + " " + path;
             if (result.Error != null)
                 Debug.Log("[Facebook] " + method + " " + path + ": " + result.Error);
-            FBRunner.Later(() => callback?.Invoke(result));
+            LaterRunner.Later(() => callback?.Invoke(result));
         }
 
         // The request dialog: with no one to send to, the user can only cancel it.
@@ -148,38 +148,10 @@ namespace Facebook.Unity
         {
             Shares.Add(contentURL + " " + contentTitle);
             Debug.Log("[Facebook] ShareLink " + contentURL + " " + contentTitle);
-            FBRunner.Later(() => callback?.Invoke(new Result { RawResult = "{\"postId\":\"" + Shares.Count + "\"}" }));
+            LaterRunner.Later(() => callback?.Invoke(new Result { RawResult = "{\"postId\":\"" + Shares.Count + "\"}" }));
         }
     }
 
-    // Hidden runner that calls the SDK's callbacks on a later frame.
-    internal class FBRunner : MonoBehaviour
-    {
-        static FBRunner s_Instance;
-        readonly List<Action> m_Due = new List<Action>();
-        readonly List<Action> m_Waiting = new List<Action>();
-
-        internal static void Later(Action action)
-        {
-            if (s_Instance == null)
-            {
-                GameObject go = new GameObject("~Facebook");
-                DontDestroyOnLoad(go);
-                s_Instance = go.AddComponent<FBRunner>();
-            }
-            s_Instance.m_Waiting.Add(action);
-        }
-
-        void Update()
-        {
-            List<Action> due = new List<Action>(m_Due);
-            m_Due.Clear();
-            foreach (Action a in due)
-                a();
-            m_Due.AddRange(m_Waiting);
-            m_Waiting.Clear();
-        }
-    }
 }
 
 namespace Facebook.MiniJSON

@@ -26,7 +26,7 @@ namespace GoogleMobileAds.Api
         internal static void Load(Action loaded, Action<AdFailedToLoadEventArgs> failed)
         {
             bool fail = TestFailLoads;
-            AdsRunner.Later(() =>
+            LaterRunner.Later(() =>
             {
                 if (fail)
                     failed(new AdFailedToLoadEventArgs());
@@ -36,16 +36,17 @@ namespace GoogleMobileAds.Api
         }
     }
 
-    public class InterstitialAd
+    // What both kinds of ad share: loading, and being shown once per load.
+    public abstract class Ad
     {
-        readonly string m_UnitId;
+        protected readonly string m_UnitId;
         bool m_Loaded;
 
         public event EventHandler<EventArgs> OnAdLoaded;
         public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
         public event EventHandler<EventArgs> OnAdClosed;
 
-        public InterstitialAd(string adUnitId)
+        protected Ad(string adUnitId)
         {
             m_UnitId = adUnitId;
         }
@@ -57,82 +58,47 @@ namespace GoogleMobileAds.Api
         }
 
         public bool IsLoaded() => m_Loaded;
+
+        // Takes the loaded ad for a show (false when none is loaded) and records it.
+        protected bool TakeForShow(string kind)
+        {
+            if (!m_Loaded)
+                return false;
+            m_Loaded = false;
+            MobileAds.Shown.Add(kind + " " + m_UnitId);
+            Debug.Log("[Ads] " + kind + " shown");
+            return true;
+        }
+
+        protected void Closed() => OnAdClosed?.Invoke(this, EventArgs.Empty);
+    }
+
+    public class InterstitialAd : Ad
+    {
+        public InterstitialAd(string adUnitId) : base(adUnitId) { }
 
         public void Show()
         {
-            if (!m_Loaded)
-                return;
-            m_Loaded = false;
-            MobileAds.Shown.Add("interstitial " + m_UnitId);
-            Debug.Log("[Ads] interstitial shown");
-            AdsRunner.Later(() => OnAdClosed?.Invoke(this, EventArgs.Empty));
+            if (TakeForShow("interstitial"))
+                LaterRunner.Later(Closed);
         }
     }
 
-    public class RewardedAd
+    public class RewardedAd : Ad
     {
-        readonly string m_UnitId;
-        bool m_Loaded;
-
-        public RewardedAd(string adUnitId)
-        {
-            m_UnitId = adUnitId;
-        }
-
-        public event EventHandler<EventArgs> OnAdLoaded;
-        public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
         public event EventHandler<Reward> OnAdRewarded;
-        public event EventHandler<EventArgs> OnAdClosed;
 
-        public void LoadAd(AdRequest request)
-        {
-            MobileAds.Load(() => { m_Loaded = true; OnAdLoaded?.Invoke(this, EventArgs.Empty); },
-                e => OnAdFailedToLoad?.Invoke(this, e));
-        }
-
-        public bool IsLoaded() => m_Loaded;
+        public RewardedAd(string adUnitId) : base(adUnitId) { }
 
         // The viewer watches to the end: rewarded, then closed.
         public void Show()
         {
-            if (!m_Loaded)
-                return;
-            m_Loaded = false;
-            MobileAds.Shown.Add("reward video " + m_UnitId);
-            Debug.Log("[Ads] reward video shown");
-            AdsRunner.Later(() =>
-            {
-                OnAdRewarded?.Invoke(this, new Reward());
-                OnAdClosed?.Invoke(this, EventArgs.Empty);
-            });
-        }
-    }
-
-    internal class AdsRunner : MonoBehaviour
-    {
-        static AdsRunner s_Instance;
-        readonly List<Action> m_Due = new List<Action>();
-        readonly List<Action> m_Waiting = new List<Action>();
-
-        internal static void Later(Action action)
-        {
-            if (s_Instance == null)
-            {
-                GameObject go = new GameObject("~GoogleMobileAds");
-                DontDestroyOnLoad(go);
-                s_Instance = go.AddComponent<AdsRunner>();
-            }
-            s_Instance.m_Waiting.Add(action);
-        }
-
-        void Update()
-        {
-            List<Action> due = new List<Action>(m_Due);
-            m_Due.Clear();
-            foreach (Action a in due)
-                a();
-            m_Due.AddRange(m_Waiting);
-            m_Waiting.Clear();
+            if (TakeForShow("reward video"))
+                LaterRunner.Later(() =>
+                {
+                    OnAdRewarded?.Invoke(this, new Reward());
+                    Closed();
+                });
         }
     }
 }

@@ -115,7 +115,7 @@ namespace UnityEngine.Purchasing
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
             var store = new StandInStore(listener, new ProductCollection(builder.definitions));
-            PurchasingRunner.Later(() => listener.OnInitialized(store, store));
+            LaterRunner.Later(() => listener.OnInitialized(store, store));
         }
     }
 
@@ -134,10 +134,10 @@ namespace UnityEngine.Purchasing
         {
             if (!StandardPurchasingModule.TestAnswerPaid)
             {
-                PurchasingRunner.Later(() => listener.OnPurchaseFailed(product, PurchaseFailureReason.PurchasingUnavailable));
+                LaterRunner.Later(() => listener.OnPurchaseFailed(product, PurchaseFailureReason.PurchasingUnavailable));
                 return;
             }
-            PurchasingRunner.Later(() =>
+            LaterRunner.Later(() =>
             {
                 product.receipt = Security.StandInReceipts.Issue(product.definition.id);
                 listener.ProcessPurchase(new PurchaseEventArgs(product));
@@ -147,39 +147,9 @@ namespace UnityEngine.Purchasing
         public T GetExtension<T>() where T : IStoreExtension => (T)(object)this;
 
         // Nothing was ever paid here, so there is nothing to restore.
-        public void RestoreTransactions(Action<bool> callback) => PurchasingRunner.Later(() => callback(true));
+        public void RestoreTransactions(Action<bool> callback) => LaterRunner.Later(() => callback(true));
     }
 
-    internal class PurchasingRunner : MonoBehaviour
-    {
-        static PurchasingRunner instance;
-        readonly List<Action> due = new List<Action>();
-        readonly List<Action> waiting = new List<Action>();
-
-        // Runs the action on a later frame than this one.
-        internal static void Later(Action action)
-        {
-            if (instance == null)
-            {
-                var go = new GameObject("~UnityPurchasing");
-                DontDestroyOnLoad(go);
-                instance = go.AddComponent<PurchasingRunner>();
-            }
-            instance.waiting.Add(action);
-        }
-
-        void Update()
-        {
-            while (due.Count > 0)
-            {
-                Action a = due[0];
-                due.RemoveAt(0);
-                a();
-            }
-            due.AddRange(waiting);
-            waiting.Clear();
-        }
-    }
 }
 
 namespace UnityEngine.Purchasing.Security

@@ -213,6 +213,8 @@ namespace Tests
             Assert.Equal("RUN: 3", lines[0]);
             int[] moves = lines.Skip(1).Take(3).Select(l => int.Parse(l.Substring(l.IndexOf(':') + 1))).ToArray();
             Assert.True(moves[0] >= 1 && moves[0] <= moves[2] && moves[2] <= moves[1], string.Join(" ", lines));
+            // The reload for the next run starts its score afresh.
+            Assert.Equal(0, GameManager.Instance.MissionMgrInstance.GetScore());
             Assert.True(board.IsPlaytest);
             Assert.False(Refrigerator.Instance.PlaytestEnabled);
         }

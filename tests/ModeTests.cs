@@ -111,12 +111,22 @@ namespace Tests
         [Theory]
         [InlineData(9)]   // ice cream: every fish freed from its ice
         [InlineData(10)]  // cookie: every cookie cracked
-        [InlineData(13)]  // chicken run: the chicken reaches its target
         public void FreeingEveryGoalObjectWins(int level)
         {
             PlayTests.Play(level);
             int moves = PlayUntil(() => Mission.IsMissionComplete(), 40);
             AssertWon(level, moves);
+        }
+
+        // Fixture 907, a chicken run: one swap opens the path; the chicken is still flying when the
+        // turn ends.
+        [Fact]
+        public void AChickenFreedByASwapEndsTheLevelOnceItLands()
+        {
+            PlayTests.Play(907);
+            new Commands(TextWriter.Null).Drag(8, 6, "right");
+            Engine.Run(10f);
+            AssertWon(907, 1);
         }
 
         [Fact]

@@ -129,9 +129,9 @@ namespace Tests
             Assert.Equal(2, Shown(Level(map, 3)));
             Assert.Equal(0, Shown(Level(map, 4)));
             Assert.Equal(1, Shown(Level(map, 5)));
-            // The downloaded picture (the placeholder is 1x1) replaces the blank art.
-            Assert.Equal(1, Level(map, 5).m_FriendAvatarList[0].GetComponent<SpriteRenderer>().sprite.texture.width);
-            Assert.Equal(1, map.m_PlayerAvatar.m_Avatar.sprite.texture.width);
+            // The downloaded picture (Facebook's 100x100) replaces the blank art.
+            Assert.Equal(100, Level(map, 5).m_FriendAvatarList[0].GetComponent<SpriteRenderer>().sprite.texture.width);
+            Assert.Equal(100, map.m_PlayerAvatar.m_Avatar.sprite.texture.width);
             Assert.Empty(Engine.Errors);
         }
 

@@ -888,9 +888,12 @@ public partial class Board : MonoBehaviour
 
         EndMove();
         m_SuggestMoveTimer = m_TimeToRepeatSuggest;
-        // Autoplay checks the mission itself and reloads the level between runs.
+        // Autoplay checks the mission itself and reloads the level between runs. The end is
+        // checked once what the turn sent flying (a freed chicken, fish) has landed.
         if (!IsPlaytest)
         {
+            while (m_FishFlying != 0)
+                yield return null;
             CheckEndGame();
         }
     }

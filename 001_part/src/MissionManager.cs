@@ -102,7 +102,9 @@ public class MissionManager : MonoBehaviour
     /// </summary>
     public void SetMissionFromLevelInfo(LevelInfo li)
     {
-        // A reload of the level (the playtest's next run) replaces the previous mode and its orders.
+        // A reload of the level (the playtest's next run) replaces the previous mode and its orders,
+        // and starts the score afresh.
+        ResetScore();
         MonoBehaviour[] modes = { m_GuestMode, m_FishMode, m_CookieMode, m_BossMode, m_ChickenMode };
         foreach (MonoBehaviour mode in modes)
         {

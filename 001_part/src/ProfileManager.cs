@@ -18,11 +18,6 @@ public class ProfileManager : MonoBehaviour
     /// </summary>
     const int MAX_FRIEND_ON_LEVEL = 4;
 
-    /// <summary>
-    /// A blank 1x1 PNG written as each downloaded picture: the texture Facebook returns has no encoder here.
-    /// </summary>
-    static readonly byte[] BLANK_PICTURE = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAQAAAC1HAwCAAAAC0lEQVR42mNkYAAAAAYAAjCB0C8AAAAASUVORK5CYII=");
-
     public static ProfileManager Instance
     {
         get { return m_sInstance; }
@@ -142,7 +137,7 @@ public class ProfileManager : MonoBehaviour
         {
             if (result.Texture == null)
                 return;
-            File.WriteAllBytes(path, BLANK_PICTURE);
+            File.WriteAllBytes(path, result.Texture.EncodeToPNG());
             if (eventName != null)
                 EventManager.TriggerEvent(eventName);
         });

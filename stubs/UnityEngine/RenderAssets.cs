@@ -43,6 +43,18 @@ namespace UnityEngine
             return true;
         }
 
+        // A PNG of the texture's size and pixels (rows from the top, as PNG keeps them), written by BigGustave.
+        public byte[] EncodeToPNG()
+        {
+            Color[] c = GetPixels();
+            BigGustave.PngBuilder png = BigGustave.PngBuilder.Create(width, height, true);
+            for (int i = 0; i < c.Length; i++)
+                png.SetPixel(new BigGustave.Pixel(Byte(c[i].r), Byte(c[i].g), Byte(c[i].b), Byte(c[i].a), false), i % width, height - 1 - i / width);
+            return png.Save();
+        }
+
+        static byte Byte(float v) => (byte)Mathf.RoundToInt(Mathf.Clamp01(v) * 255f);
+
         public Color[] GetPixels()
         {
             if (!isReadable) throw new InvalidOperationException("Texture '" + name + "' is not readable");

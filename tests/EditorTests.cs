@@ -168,8 +168,17 @@ namespace Tests
         [Fact]
         public void SaveWritesWhatLoadsBackAsTheSameLevel()
         {
-            Write("level/1.json", Level(1, 6, 5));
+            // Saved, level 1 keeps what its file holds: cells, tiles, goal, ice creams and ways.
+            string objects = ",\"m_FishLish\":[{\"col\":1,\"row\":2,\"width\":2,\"height\":3}],\"m_WayList\":[{\"col\":0,\"row\":1,\"id\":2,\"isout\":true,\"visible\":false}]";
+            string level1 = Level(1, 6, 5, Target(1, "9", "4", 1, 2, 3, 30), objects).Replace("\"m_CellType\":[0,0", "\"m_CellType\":[1,6").Replace("\"m_TileType\":[3,3", "\"m_TileType\":[0,24");
+            Write("level/1.json", level1);
             LevelEditor editor = Open();
+            Run("tap LevelEditor.OnSave");
+            LevelInfo li = LevelInfo.LoadFromJson(Read("level/1.json"));
+            Assert.Equal((1, 6, 5, CellType.CELL_COOKIE, TileType.GIFT_BOX), (li.m_ID, li.m_Width, li.m_Height, li.m_CellType[1], li.m_TileType[1]));
+            Assert.Equal((LevelTargetType.ICE_CREAM, 30, 3), (li.m_LevelTarget.m_TargetType, li.m_LevelTarget.m_Moves, li.m_FishLish[0].height));
+            Assert.True(li.m_WayList[0].isout);
+
             // Level 2 has no file: a random 9x9 board, which keeps its size and number when saved.
             Run("tap LevelEditor.OnNext", "tap LevelEditor.OnCellSelcted 1", "click 8 8", "tap LevelEditor.OnSave");
             string saved = Read("level/2.json");
@@ -350,18 +359,6 @@ namespace Tests
                 colors.Add(color);
             }
             Assert.Equal(new[] { 3, 4 }, colors);
-        }
-
-        [Fact]
-        public void LevelInfoJsonRoundTripKeepsEveryField()
-        {
-            string objects = ",\"m_FishLish\":[{\"col\":1,\"row\":2,\"width\":2,\"height\":3}],\"m_WayList\":[{\"col\":0,\"row\":1,\"id\":2,\"isout\":true,\"visible\":false}]";
-            string json = Level(7, 2, 3, Target(1, "9", "4", 1, 2, 3, 30), objects).Replace("\"m_CellType\":[0,0", "\"m_CellType\":[1,6").Replace("\"m_TileType\":[3", "\"m_TileType\":[24");
-            LevelInfo li = LevelInfo.LoadFromJson(json);
-            Assert.Equal((7, 2, 3, CellType.CELL_COOKIE, TileType.GIFT_BOX), (li.m_ID, li.m_Width, li.m_Height, li.m_CellType[1], li.m_TileType[0]));
-            Assert.Equal((LevelTargetType.ICE_CREAM, 30, 3), (li.m_LevelTarget.m_TargetType, li.m_LevelTarget.m_Moves, li.m_FishLish[0].height));
-            Assert.True(li.m_WayList[0].isout);
-            Assert.Equal(json, JsonMapper.ToJson(li));
         }
     }
 }

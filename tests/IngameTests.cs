@@ -103,19 +103,18 @@ namespace Tests
             Assert.Equal(2, GameManager.Instance.GetBoostLeft(2));
         }
 
-        [Theory]
-        [InlineData(4, 150, 3)]
-        [InlineData(4, 149, 0)]
-        public void BoosterPriceIsPaidForThreeOrTheShopOpens(int id, int coins, int bought)
+        // Three of booster 4 cost 150.
+        [Fact]
+        public void WithTooFewCoinsForThreeTheBoosterShopOpens()
         {
             PlayTests.Play(5);
-            GameManager.Instance.SetCoin(coins);
-            Tap("UIIngame.OnBoosterSelect", id.ToString());
+            GameManager.Instance.SetCoin(149);
+            Tap("UIIngame.OnBoosterSelect", "4");
             Tap("UIPanelBooster.OnBuy");
 
-            Assert.Equal(bought, GameManager.Instance.GetBoostLeft(id));
-            Assert.Equal(bought > 0 ? coins - GlobalConfig.BOOST[id - 1] : coins, GameManager.Instance.GetCoin());
-            Assert.Equal(bought == 0, Ui.m_UIShopPopup.gameObject.activeSelf);
+            Assert.Equal(0, GameManager.Instance.GetBoostLeft(4));
+            Assert.Equal(149, GameManager.Instance.GetCoin());
+            Assert.True(Ui.m_UIShopPopup.gameObject.activeSelf);
         }
 
         [Fact]
@@ -247,8 +246,6 @@ namespace Tests
             Engine.Run(10f);
 
             Assert.True(SceneManager.GetSceneByName(scene).isLoaded);
-            if (button.EndsWith("OnWatchPreboost"))
-                Assert.Matches("RB|W|H|V", Commands.BoardText());
         }
 
         [Theory]

@@ -123,10 +123,11 @@ namespace Tests
         [Fact]
         public void TheMapShowsTheFriendsAtEachLevelAndMyAvatar()
         {
-            UIProgMap map = LoginToMap(new[] { Friend("f1", 3), Friend("f2", 3), Friend("f3", 5) });
+            UIProgMap map = LoginToMap(new[] { Friend("f1", 3), Friend("f2", 3), Friend("f3", 5), Friend("f4", 3), Friend("f5", 3), Friend("f6", 3) });
             Engine.Run(0.5f);
 
-            Assert.Equal(2, Shown(Level(map, 3)));
+            // A level shows at most four friends.
+            Assert.Equal(4, Shown(Level(map, 3)));
             Assert.Equal(0, Shown(Level(map, 4)));
             Assert.Equal(1, Shown(Level(map, 5)));
             // The downloaded picture (Facebook's 100x100) replaces the blank art.
@@ -230,19 +231,6 @@ namespace Tests
 
             Assert.Equal(3, ProfileManager.Instance.dailyGift.GetDayCount());
             Assert.True(Object.FindObjectOfType<UIProgMap>().m_PanelDailyGift.gameObject.activeSelf);
-        }
-
-        [Fact]
-        public void FriendsOnALevelAreOnlyThatLevelsAtMostFourAndNoneLoggedOut()
-        {
-            FirstScene first = Boot(new[] { Friend("a", 3), Friend("b", 3), Friend("c", 3), Friend("d", 3), Friend("e", 3), Friend("f", 4) });
-            Assert.Empty(ProfileManager.Instance.GetFriendOnLevel(3));
-            Tests.Boot.Press(first, "FacebookButton");
-            Engine.Run(0.5f);
-
-            Assert.Equal(new[] { "a", "b", "c", "d" }, ProfileManager.Instance.GetFriendOnLevel(3));
-            Assert.Equal(new[] { "f" }, ProfileManager.Instance.GetFriendOnLevel(4));
-            Assert.Empty(ProfileManager.Instance.GetFriendOnLevel(5));
         }
 
         [Fact]

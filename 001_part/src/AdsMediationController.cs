@@ -1,11 +1,10 @@
-using System.Collections;
 using UnityEngine;
 using UnityEngine.Events;
 
 /// <summary>
 /// One ad network behind AdsManager: interstitials and reward videos, loaded ahead and shown on
-/// demand. Its callbacks come on a later frame, as a network's do. This base has no network: every
-/// load fails, so nothing is ever shown; a subclass overrides the calls on its network.
+/// demand. This base has no network: nothing loads, so nothing is ever shown and a reward video
+/// fails; a subclass overrides the calls on its network.
 /// </summary>
 public class AdsMediationController : MonoBehaviour
 {
@@ -33,7 +32,6 @@ public class AdsMediationController : MonoBehaviour
 
     public virtual void RequestInterstitialAd()
     {
-        CallNextFrame(m_InterstitialLoadFailed);
     }
 
     public virtual bool IsInterstitialLoaded()
@@ -55,28 +53,16 @@ public class AdsMediationController : MonoBehaviour
 
     public virtual void RequestRewardVideoAd()
     {
-        CallNextFrame(m_RewardVideoLoadFailed);
     }
 
     public virtual void ShowRewardVideoAd(UnityAction success, UnityAction failed)
     {
-        CallNextFrame(failed);
+        if (failed != null)
+            failed();
     }
 
     public virtual bool IsRewardVideoLoaded()
     {
         return false;
-    }
-
-    protected void CallNextFrame(UnityAction action)
-    {
-        StartCoroutine(coCallNextFrame(action));
-    }
-
-    IEnumerator coCallNextFrame(UnityAction action)
-    {
-        yield return null;
-        if (action != null)
-            action();
     }
 }

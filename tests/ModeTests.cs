@@ -124,7 +124,7 @@ namespace Tests
         public void AChickenFreedByASwapEndsTheLevelOnceItLands()
         {
             PlayTests.Play(907);
-            new Commands(TextWriter.Null).Drag(8, 6, "right");
+            new Commands(TextWriter.Null).Drag(2, 6, "right");
             Engine.Run(10f);
             AssertWon(907, 1);
         }

@@ -2,6 +2,7 @@
 // what the screen would show.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -34,7 +35,8 @@ namespace Player
                     case "tap": Tap(w[1], w.Length > 2 ? w[2] : null); break;
                     case "drag": Drag(int.Parse(w[1]), int.Parse(w[2]), w[3]); break;
                     case "click": Click(int.Parse(w[1]), int.Parse(w[2]), w.Length > 3 ? w[3] : "left"); break;
-                    case "clickat": ClickAt(new Vector3(float.Parse(w[1], System.Globalization.CultureInfo.InvariantCulture), float.Parse(w[2], System.Globalization.CultureInfo.InvariantCulture)), w.Length > 3 ? w[3] : "left"); break;
+                    case "clickat" when w.Length == 2: ClickAt(ScreenOf(w[1]), "left"); break;
+                    case "clickat": ClickAt(new Vector3(float.Parse(w[1], CultureInfo.InvariantCulture), float.Parse(w[2], CultureInfo.InvariantCulture)), w.Length > 3 ? w[3] : "left"); break;
                     case "type": Type(FieldOf<InputField>(w[1]), string.Join(' ', w, 2, w.Length - 2)); break;
                     case "pick": FieldOf<Dropdown>(w[1]).value = int.Parse(w[2]); Engine.Step(); break;
                     case "key": Engine.PressKey(Enum.Parse<KeyCode>(w[1])); Engine.Step(); break;
@@ -60,41 +62,34 @@ namespace Player
             Engine.Step();
         }
 
-        // A tap on the button wired to Class.Method (pressed as the player would: only when it can be
-        // pressed), else a call of that handler on the active object of that class, or on the one named
-        // after '@' (Class.Method@Object).
+        // A tap on a button on the screen that is wired to Class.Method as the scene wires it, with the
+        // argument the scene gives it (none: a button that gives none); Class.Method@Object picks the one
+        // whose handler is on that object or in the row that shows that text.
         public void Tap(string handler, string arg)
         {
             string[] at = handler.Split('@');
             int dot = at[0].LastIndexOf('.');
             Type type = typeof(GameManager).Assembly.GetType(at[0].Substring(0, dot), true);
             string name = at[0].Substring(dot + 1);
-            if (arg == null && at.Length == 1)
+            foreach (GameObject go in Engine.AllActiveObjects())
             {
-                foreach (GameObject go in Engine.AllActiveObjects())
+                Button button = go.GetComponent<Button>();
+                if (button != null && button.onClick.Calls.Any(c => c.Call.Method.Name == name && c.Call.Target is Component target
+                    && type.IsInstanceOfType(target) && Convert.ToString(c.Argument, CultureInfo.InvariantCulture) == (arg ?? "")
+                    && (at.Length == 1 || Shows(target.transform, at[1]))))
                 {
-                    Button button = go.GetComponent<Button>();
-                    if (button != null && button.onClick.Listeners.Any(d => d.Method.Name == name && type.IsInstanceOfType(d.Target)))
-                    {
-                        button.Press();
-                        Engine.Step();
-                        return;
-                    }
+                    button.Press();
+                    Engine.Step();
+                    return;
                 }
             }
-            Component target = at.Length > 1 ? Engine.AllActiveObjects().Find(go => go.name == at[1])?.GetComponent(type) : ActiveOf(type);
-            if (target == null)
-                throw new InvalidOperationException("no active " + at[0] + " on " + at[1]);
-            MethodInfo m = type.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            if (m == null)
-                throw new MissingMethodException(type.Name, name);
-            ParameterInfo[] ps = m.GetParameters();
-            object[] args = new object[ps.Length];
-            for (int i = 0; i < ps.Length; i++)
-                args[i] = i == 0 && arg != null ? Convert.ChangeType(arg, ps[0].ParameterType, System.Globalization.CultureInfo.InvariantCulture)
-                    : ps[i].HasDefaultValue ? ps[i].DefaultValue : ps[i].ParameterType.IsValueType ? Activator.CreateInstance(ps[i].ParameterType) : null;
-            m.Invoke(target, args);
-            Engine.Step();
+            throw new InvalidOperationException("no button for " + handler + (arg == null ? "" : " " + arg) + " on the screen");
+        }
+
+        // Whether the object is named `name` or a text in it shows `name`.
+        static bool Shows(Transform t, string name)
+        {
+            return t.name == name || t.gameObject.GetComponentsInChildren<Text>().Any(x => x.text == name);
         }
 
         static Component ActiveOf(Type type)
@@ -141,6 +136,16 @@ namespace Player
             if (cell == null)
                 throw new ArgumentOutOfRangeException("cell " + row + " " + col);
             return Camera.main.WorldToScreenPoint(cell.transform.position);
+        }
+
+        // Where an object on the screen stands (a level on the map takes its own touches).
+        static Vector3 ScreenOf(string name)
+        {
+            GameObject go = Engine.AllActiveObjects().Find(o => o.name == name);
+            Vector3 p = go != null ? Camera.main.WorldToScreenPoint(go.transform.position) : new Vector3(-1, -1, 0);
+            if (p.x < 0 || p.y < 0 || p.x > Screen.width || p.y > Screen.height)
+                throw new InvalidOperationException(name + " is not on the screen");
+            return p;
         }
 
         // A finger pressed on a cell, moved onto its neighbour and lifted.

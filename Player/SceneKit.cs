@@ -63,6 +63,14 @@ namespace Player
             return b;
         }
 
+        // A button whose handler takes an argument: the scene's call with the argument it gives.
+        public static Button Button<T>(string name, Transform parent, string caption, Action<T> onClick, T argument, bool active = true)
+        {
+            Button b = Button(name, parent, caption, null, active);
+            b.onClick.AddPersistentListener((UnityAction<T>)Delegate.CreateDelegate(typeof(UnityAction<T>), onClick.Target, onClick.Method), argument);
+            return b;
+        }
+
         public static GameObject Prefab(string path, GameObject go)
         {
             Fill(go);

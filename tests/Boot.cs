@@ -39,6 +39,16 @@ namespace Tests
             return Object.FindObjectOfType<UIProgMap>();
         }
 
+        // The Player's command lines; each must go through.
+        public static void Run(params string[] lines)
+        {
+            StringWriter output = new StringWriter();
+            Player.Commands commands = new Player.Commands(output);
+            foreach (string line in lines)
+                commands.Execute(line);
+            Assert.Equal("", output.ToString());
+        }
+
         // A tap on the button at `path` under `root`.
         public static void Press(Component root, string path)
         {

@@ -270,7 +270,7 @@ namespace Tests
         {
             UIProgMap map = Boot.ToMap(12, () => PlayerPrefs.SetInt("Coin", 100));
             FirebaseAnalytics.LoggedEvents.Clear();
-            map.m_WorldMapTransform.Find("World1/Level3").GetComponent<LevelButton>().OnClick();
+            Boot.Run("clickat Level12");
             UILevelInfo info = map.m_PanelLevelInfo.GetComponent<UILevelInfo>();
             Boot.Press(info, "StartBoost2");
             UIPanelBooster booster = Object.FindObjectOfType<UIPanelBooster>();

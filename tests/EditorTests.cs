@@ -65,16 +65,6 @@ namespace Tests
             return Object.FindObjectOfType<LevelEditor>();
         }
 
-        // The Player's command lines; each must go through.
-        static void Run(params string[] lines)
-        {
-            StringWriter output = new StringWriter();
-            Commands commands = new Commands(output);
-            foreach (string line in lines)
-                commands.Execute(line);
-            Assert.Equal("", output.ToString());
-        }
-
         static LevelInfo BoardInfo(LevelEditor editor)
         {
             LevelInfo li = new LevelInfo();
@@ -94,11 +84,11 @@ namespace Tests
             Assert.Equal((6, 5), (BoardInfo(editor).m_Width, BoardInfo(editor).m_Height));
             Assert.Equal("12", editor.m_UIEditor.m_MovesInput.text);
 
-            Run("type LevelEditor.m_PrefixTextInput ev", "tap LevelEditor.OnNext");
+            Boot.Run("type LevelEditor.m_PrefixTextInput ev", "tap LevelEditor.OnNext");
             Assert.Equal("Level: 2", LevelText());
             Assert.Equal(4, BoardInfo(editor).m_Width);
 
-            Run("type LevelEditor.m_PrefixTextInput", "tap LevelEditor.OnNext");
+            Boot.Run("type LevelEditor.m_PrefixTextInput", "tap LevelEditor.OnNext");
             LevelInfo random = BoardInfo(editor);
             Assert.Equal("Level: 3", LevelText());
             Assert.Equal((9, 9), (random.m_Width, random.m_Height));
@@ -111,7 +101,7 @@ namespace Tests
         {
             Write("level/1.json", Level(1, 6, 5));
             LevelEditor editor = Open();
-            Run("tap LevelEditor.OnCellSelcted 6", "click 0 0",
+            Boot.Run("tap LevelEditor.OnCellSelcted 6", "click 0 0",
                 "tap LevelEditor.OnTileSelected 1", "click 0 1", "click 0 2",
                 "tap LevelEditor.OnVerticalTileSelected 4", "click 0 1",
                 "tap LevelEditor.OnUpperTileSelected 1", "click 0 3", "click 0 4", "click 0 4",
@@ -150,7 +140,7 @@ namespace Tests
         {
             Write("level/1.json", Level(1, 6, 5, Target(need: "0,1", quantity: "3,4")));
             LevelEditor editor = Open();
-            Run("tap UIEditor.OnMission", "pick UIEditor.m_MissionTypeSelect 2",
+            Boot.Run("tap UIEditor.OnMission", "pick UIEditor.m_MissionTypeSelect 2",
                 "pick UIEditor.m_OrderList[1].m_DropDown 9", "type UIEditor.m_OrderList[1].m_InputField 5",
                 "pick UIEditor.m_OrderList[2].m_DropDown 3", "type UIEditor.m_OrderList[3].m_InputField 6",
                 "type UIEditor.m_IceCreamInput 2", "type UIEditor.m_CookieInput 4", "type UIEditor.m_FairyInput 6", "type UIEditor.m_MovesInput 25",
@@ -173,20 +163,20 @@ namespace Tests
             string level1 = Level(1, 6, 5, Target(1, "9", "4", 1, 2, 3, 30), objects).Replace("\"m_CellType\":[0,0", "\"m_CellType\":[1,6").Replace("\"m_TileType\":[3,3", "\"m_TileType\":[0,24");
             Write("level/1.json", level1);
             LevelEditor editor = Open();
-            Run("tap LevelEditor.OnSave");
+            Boot.Run("tap LevelEditor.OnSave");
             LevelInfo li = LevelInfo.LoadFromJson(Read("level/1.json"));
             Assert.Equal((1, 6, 5, CellType.CELL_COOKIE, TileType.GIFT_BOX), (li.m_ID, li.m_Width, li.m_Height, li.m_CellType[1], li.m_TileType[1]));
             Assert.Equal((LevelTargetType.ICE_CREAM, 30, 3), (li.m_LevelTarget.m_TargetType, li.m_LevelTarget.m_Moves, li.m_FishLish[0].height));
             Assert.True(li.m_WayList[0].isout);
 
             // Level 2 has no file: a random 9x9 board, which keeps its size and number when saved.
-            Run("tap LevelEditor.OnNext", "tap LevelEditor.OnCellSelcted 1", "click 8 8", "tap LevelEditor.OnSave");
+            Boot.Run("tap LevelEditor.OnNext", "tap LevelEditor.OnCellSelcted 1", "click 8 8", "tap LevelEditor.OnSave");
             string saved = Read("level/2.json");
             Assert.StartsWith("{\"m_ID\":2,\"m_Width\":9,\"m_Height\":9,", saved);
             Assert.Equal(JsonMapper.ToJson(editor.m_CurrentLevelInfo), saved);
 
             // Loaded again, the board gives back what was saved.
-            Run("tap LevelEditor.OnBack", "tap LevelEditor.OnNext");
+            Boot.Run("tap LevelEditor.OnBack", "tap LevelEditor.OnNext");
             LevelInfo back = BoardInfo(editor);
             back.m_ID = 2;
             back.m_LevelTarget = editor.m_CurrentLevelInfo.m_LevelTarget;
@@ -198,7 +188,7 @@ namespace Tests
         {
             Write("level/1.json", Level(1, 6, 5));
             Open();
-            Run("tap LevelEditor.OnCellSelcted 1", "click 0 0", "tap UIEditor.OnMission", "type UIEditor.m_MovesInput 9", "tap UIEditor.OnBackFromMission",
+            Boot.Run("tap LevelEditor.OnCellSelcted 1", "click 0 0", "tap UIEditor.OnMission", "type UIEditor.m_MovesInput 9", "tap UIEditor.OnBackFromMission",
                 "tap LevelEditor.OnPlay", "wait 4");
 
             Board board = GameManager.Instance.BoardInstance;
@@ -213,7 +203,7 @@ namespace Tests
         {
             Write("level/1.json", Level(1, 6, 5));
             Open();
-            Run("tap LevelEditor.OnPlayTest");
+            Boot.Run("tap LevelEditor.OnPlayTest");
             Board board = GameManager.Instance.BoardInstance;
             for (int i = 0; i < 30 * 120 && !board.m_TestingDashboard.m_Text.text.StartsWith("RUN: 3"); i++)
                 Engine.Step();
@@ -234,7 +224,7 @@ namespace Tests
             for (int i = 1; i <= GlobalConfig.MAX_LEVEL; i++)
                 Write("level/" + i + ".json", Level(i, 3, 3, new[] { Target(need: "0,1", quantity: "3,4"), Target(2, cookie: 2), Target(1, iceCream: 3), Target(3, fairies: 1), Target(4) }[i % 5]));
             Open();
-            Run("tap UIEditor.FixScore");
+            Boot.Run("tap UIEditor.FixScore");
 
             int[] Stars(int level)
             {
@@ -259,7 +249,7 @@ namespace Tests
             Open();
             StringWriter log = new StringWriter();
             Engine.LogOutput = log;
-            Run("tap UIAnalysis.OnAnalysis");
+            Boot.Run("tap UIAnalysis.OnAnalysis");
 
             string[] lines = log.ToString().Split('\n').Select(l => l.TrimEnd('\r')).ToArray();
             Assert.Contains("Level 1 played: 0", lines);
@@ -272,10 +262,10 @@ namespace Tests
         public void TestSceneSpawnsAThousandCookiesAndReloads()
         {
             Boot.Start("TestScene");
-            Run("tap TestScene.Load");
+            Boot.Run("tap TestScene.Load");
             Assert.Equal(1000, Engine.AllActiveObjects().Count(go => go.name == "FxCookie(Clone)"));
 
-            Run("tap TestScene.ReloadScene", "wait 0.1");
+            Boot.Run("tap TestScene.ReloadScene", "wait 0.1");
             Assert.DoesNotContain(Engine.AllActiveObjects(), go => go.name == "FxCookie(Clone)");
             Assert.NotNull(Object.FindObjectOfType<TestScene>());
         }
@@ -285,17 +275,17 @@ namespace Tests
         {
             Boot.Start("TestEase");
             TestEase ease = Object.FindObjectOfType<TestEase>();
-            Run("tap TestEase.OnBack", "tap TestEase.OnNext", "tap TestEase.OnNext");
+            Boot.Run("tap TestEase.OnBack", "tap TestEase.OnNext", "tap TestEase.OnNext");
             Assert.Equal("easeOutQuad", ease.m_EaseNameText.text);
 
             EventSystem.current.pointerOverGameObject = true;
-            Run("clickat 360 200");
+            Boot.Run("clickat 360 200");
             Assert.Equal(Vector3.zero, ease.m_Tile.transform.position);
             EventSystem.current.pointerOverGameObject = false;
-            Run("clickat 360 200");
+            Boot.Run("clickat 360 200");
             Vector3 start = ease.m_Tile.transform.position;
             Assert.True(start.y < -5, start.ToString());
-            Run("wait 3");
+            Boot.Run("wait 3");
             Assert.True((ease.m_Tile.transform.position - ease.m_Target.transform.position).magnitude < 0.01f);
         }
 
@@ -306,7 +296,7 @@ namespace Tests
             TestColor test = Object.FindObjectOfType<TestColor>();
             Assert.All(test.GetComponent<SkeletonAnimation>().skeleton.slots, s => Assert.Equal((1f, 0f, 0f, 1f), (s.R, s.G, s.B, s.A)));
 
-            Run("key Space");
+            Boot.Run("key Space");
             Assert.True(test.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("explosion1"));
         }
 

@@ -18,16 +18,6 @@ namespace Tests
             return map.m_WorldMapTransform.Find("World" + ((n - 1) / 15 + 1) + "/Level" + n);
         }
 
-        // A finger down and up on a map object, read by LevelButton.Update.
-        static void TapOn(Transform t)
-        {
-            Vector3 p = Camera.main.WorldToScreenPoint(t.position);
-            Engine.SetMouse(p, true);
-            Engine.Step();
-            Engine.SetMouse(p, false);
-            Engine.Step();
-        }
-
         // A level's end as UipanelResult leaves it: back to the map through the loading scene.
         static void ReturnFromLevel(string map, bool win, bool newLevel)
         {
@@ -79,14 +69,7 @@ namespace Tests
             Assert.Equal(9, GameManager.Instance.GetLives());
 
             // The quit-level confirmation, then Home on the result panel.
-            Object.FindObjectOfType<UIIngame>().OnSetting();
-            Engine.Step();
-            UIPanelSetting setting = Object.FindObjectOfType<UIPanelSetting>();
-            setting.OnHome();
-            setting.OnHomeConfirmed();
-            Engine.Run(4f);
-            Object.FindObjectOfType<UIPanelResult>().OnHome();
-            Engine.Run(6f);
+            Boot.Run("tap UIIngame.OnSetting", "tap UIPanelSetting.OnHome", "tap UIPanelSetting.OnHomeConfirmed", "wait 4", "tap UIPanelResult.OnHome", "wait 6");
             UIProgMap map = Object.FindObjectOfType<UIProgMap>();
             Assert.Equal("ProgMap", SceneManager.GetActiveScene().name);
             Assert.False(Loaded("PlayScene"));
@@ -121,7 +104,7 @@ namespace Tests
                 PlayerPrefs.SetInt("UnlockStartBoost", 1);
                 PlayerPrefs.SetInt("StartBoost2", 2);
             });
-            TapOn(Level(map, 1));
+            Boot.Run("clickat Level1");
             UILevelInfo info = map.m_PanelLevelInfo.GetComponent<UILevelInfo>();
             Assert.True(info.gameObject.activeSelf);
             Assert.Equal("Level 1", info.m_LevelText.m_Text);
@@ -141,7 +124,7 @@ namespace Tests
             UIProgMap map = Boot.ToMap(2);
             for (int i = 0; i < 10; i++)
                 GameManager.Instance.DeduceLives();
-            Level(map, 1).GetComponent<LevelButton>().OnClick();
+            Boot.Run("clickat Level1");
             UILevelInfo info = map.m_PanelLevelInfo.GetComponent<UILevelInfo>();
             Boot.Press(info, "Play");
 
@@ -224,7 +207,7 @@ namespace Tests
             UIProgMap map = Object.FindObjectOfType<UIProgMap>();
             Assert.True(map.m_IsEventMode);
             Assert.Equal("ProgMapEvent1", SceneManager.GetActiveScene().name);
-            Level(map, 2).GetComponent<LevelButton>().OnClick();
+            Boot.Run("clickat Level2");
             Assert.False(map.m_PanelLevelInfo.activeSelf);
 
             // Lost on event level 3 (its start set the event level back to 1): the avatar walks back.
@@ -257,7 +240,7 @@ namespace Tests
         public void StressTestPlaysTheNextLevelThreeSecondsAfterEachReturnToTheMap()
         {
             Boot.ToMap(2);
-            GameManager.Instance.StressTest();
+            Boot.Run("tap GameManager.StressTest");
             Engine.Run(5f);
             Assert.Equal("PlayScene", SceneManager.GetActiveScene().name);
             Assert.Equal(1, Refrigerator.Instance.LevelToPlay);

@@ -39,7 +39,7 @@ namespace Tests
         // of that tile's colour before.
         static HashSet<(int, int)> UseBooster(int id, List<(int, int)> sameColor)
         {
-            Board board = PlayTests.Play(6);
+            Board board = PlayTests.Play(6, boostersUnlocked: true);
             GameManager.Instance.AddBoost(id, 1);
             int color = board.GetCellByRowAndColumn(4, 4).m_Tile.m_Color;
             for (int i = 0; i < 9; i++)
@@ -87,7 +87,7 @@ namespace Tests
         [Fact]
         public void WithNoneLeftTheBoosterIsBoughtWithCoinsAndSelected()
         {
-            PlayTests.Play(5);
+            PlayTests.Play(5, boostersUnlocked: true);
             GameManager.Instance.SetCoin(100);
 
             Tap("UIIngame.OnBoosterSelect", "2");
@@ -107,7 +107,7 @@ namespace Tests
         [Fact]
         public void WithTooFewCoinsForThreeTheBoosterShopOpens()
         {
-            PlayTests.Play(5);
+            PlayTests.Play(5, boostersUnlocked: true);
             GameManager.Instance.SetCoin(149);
             Tap("UIIngame.OnBoosterSelect", "4");
             Tap("UIPanelBooster.OnBuy");
@@ -117,16 +117,18 @@ namespace Tests
             Assert.True(Ui.m_UIShopPopup.gameObject.activeSelf);
         }
 
+        // The coins go at once, the moves after the coin animation.
         [Fact]
         public void PayingTwentyCoinsContinuesWithFiveMoves()
         {
             RunOutOfMoves(25);
 
-            Tap("UIIngame.OnRebuy");
-            Engine.Run(1f);
+            Tap("UIContinue.OnYes");
+            Assert.Equal(5, GameManager.Instance.GetCoin());
+            Assert.Equal(0, Mission.GetMovesLeft());
+            Engine.Run(1.5f);
 
             Assert.Equal(5, Mission.GetMovesLeft());
-            Assert.Equal(5, GameManager.Instance.GetCoin());
             Assert.Null(Object.FindObjectOfType<UIPanelResult>());
         }
 
@@ -143,21 +145,17 @@ namespace Tests
             Assert.Equal(0, GameManager.Instance.GetCoin());
         }
 
-        [Theory]
-        [InlineData("UIIngame.OnRebuy", 19, false)]
-        [InlineData("UIContinue.OnYes", 19, false)]
-        [InlineData("UIContinue.OnYes", 20, true)]
-        public void ContinueCostsTwentyCoinsElseOpensTheShop(string handler, int coins, bool continued)
+        [Fact]
+        public void ContinueWithTooFewCoinsOpensTheShop()
         {
-            RunOutOfMoves(coins);
+            RunOutOfMoves(19);
 
-            Tap(handler);
-            // UIContinue.OnYes takes the coins at once and gives the moves after its coin animation.
-            Assert.Equal(continued ? 0 : coins, GameManager.Instance.GetCoin());
+            Tap("UIContinue.OnYes");
             Engine.Run(1.5f);
 
-            Assert.Equal(continued ? 5 : 0, Mission.GetMovesLeft());
-            Assert.Equal(!continued, Ui.m_UIShopPopup.gameObject.activeSelf);
+            Assert.Equal(19, GameManager.Instance.GetCoin());
+            Assert.Equal(0, Mission.GetMovesLeft());
+            Assert.True(Ui.m_UIShopPopup.gameObject.activeSelf);
         }
 
         // Each tutorial's steps by their buttons; a step name alone waits for it to show first.
@@ -268,7 +266,6 @@ namespace Tests
         public void EventWinKeepsTheMainLevelsStars()
         {
             Board board = PlayTests.Play(1, true, true);
-            Tap("UITutorial.OnEndEvent3");
 
             BoardRuleTests.Call(board, "OnLevelEnded", true, true);
             for (int f = 0; f < 3000 && Object.FindObjectOfType<UIPanelResult>() == null; f++)

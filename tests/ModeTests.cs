@@ -132,7 +132,7 @@ namespace Tests
         [Fact]
         public void AChickenFreedByABoosterEndsTheLevel()
         {
-            PlayTests.Play(13);
+            PlayTests.Play(13, boostersUnlocked: true);
             GameManager.Instance.AddBoost(2, 1);
             Commands player = new Commands(TextWriter.Null);
             player.Tap("UIIngame.OnBoosterSelect", "2");
@@ -315,7 +315,7 @@ namespace Tests
         [MemberData(nameof(Blockers))]
         public void EachBlockerDoesItsJob(int level, Action play)
         {
-            PlayTests.Play(level);
+            PlayTests.Play(level, boostersUnlocked: true);
             play();
             Assert.Empty(Engine.Errors);
         }

@@ -15,14 +15,17 @@ namespace Tests
         internal const int SpecialsLevel = 28, LossLevel = 906, NoMoveLevel = 8;
 
         // Starts the game afresh straight into the level, as `--level n` does, and waits for the
-        // level to start (intro and start boosts take about 3.3 s).
-        internal static Board Play(int level, bool waitStart = true, bool isEvent = false)
+        // level to start (intro and start boosts take about 3.3 s). Boosters show from level 7 on,
+        // or once unlocked.
+        internal static Board Play(int level, bool waitStart = true, bool isEvent = false, bool boostersUnlocked = false)
         {
             Engine.LogOutput = null;
             Engine.Reset();
             Engine.ResourcesRoot = Boot.Resources;
             Refrigerator.Instance = null;
             Game.Register();
+            if (boostersUnlocked)
+                PlayerPrefs.SetInt("UnlockBoost", 1);
             PlaySceneBuilder.Enter(level, isEvent);
             if (waitStart)
                 Engine.Run(4f);

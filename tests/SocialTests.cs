@@ -141,15 +141,12 @@ namespace Tests
         {
             UIProgMap map = LoginToMap(new[] { Friend("f1", 5, 100, 0, 900), Friend("f2", 3, 50), Friend("f3", 5, 10, 0, 300) });
             PlayerPrefs.SetInt("LevelScore3", 500);
-            map.OnLevelSelect(3);
-            Engine.Step();
+            Tests.Boot.Run("clickat Level3");
 
             List<UIFriendScore> rows = map.m_PanelLevelInfo.GetComponent<UILevelInfo>().m_PlayerBar.m_UIFriendList;
             Assert.Equal(new[] { "900", "500", "300", "0", "0" }, rows.Select(r => r.m_ScoreText.text));
             Assert.Equal(new[] { "f1", "Me", "f3" }, rows.Take(3).Select(r => r.m_NameText.text));
-            rows[1].OnClick();
-            rows[0].OnClick();
-            Engine.Step();
+            Tests.Boot.Run("tap UIFriendScore.OnClick@Me", "tap UIFriendScore.OnClick@f1");
             (string data, string[] to) = Assert.Single(FB.Requests);
             Assert.Equal("SendLive", data);
             Assert.Equal(new[] { "f1" }, to);
@@ -171,11 +168,12 @@ namespace Tests
             Assert.True(ask.gameObject.activeSelf);
 
             Tests.Boot.Press(ask, "IngameFriends");
+            Tests.Boot.Run("tap UIFriendSelector.OnClick@f1");
             Tests.Boot.Press(ask, "Ask");
             Tests.Boot.Press(ask, "AllFriends");
             Tests.Boot.Press(ask, "Ask");
             Engine.Step();
-            Assert.Equal(new[] { "AskLive f1,f2", "Invite inv1,inv2" }, FB.Requests.Select(r => r.Data + " " + string.Join(",", r.To)));
+            Assert.Equal(new[] { "AskLive f2", "Invite inv1,inv2" }, FB.Requests.Select(r => r.Data + " " + string.Join(",", r.To)));
             Assert.Empty(Engine.Errors);
         }
 
@@ -191,9 +189,8 @@ namespace Tests
             Assert.Equal(2, root.childCount);
             Assert.Equal("f1 send you a live!!", root.GetChild(0).Find("Text").GetComponent<Text>().text);
 
-            root.GetChild(0).GetComponent<UIRequest>().OnClick();
-            root.GetChild(1).GetComponent<UIRequest>().OnClick();
-            Engine.Step();
+            Tests.Boot.Press(root.GetChild(0), "Button");
+            Tests.Boot.Press(root.GetChild(1), "Button");
             Assert.Equal(10, GameManager.Instance.GetLives());
             Assert.Equal("SendLive f2", FB.Requests.Select(r => r.Data + " " + string.Join(",", r.To)).Single());
             Assert.Equal(0, ProfileManager.Instance.GetRequestCount());
@@ -256,7 +253,7 @@ namespace Tests
             UIProgMap map = LoginToMap(new[] { Friend("f1", 3) }, new[] { Request("r1", "f1", "SendLive") });
             Tests.Boot.Press(map, "ButtonMessage");
             Engine.Run(0.5f);
-            map.m_PanelMessage.transform.Find("Scroll/Root").GetChild(0).GetComponent<UIRequest>().OnClick();
+            Tests.Boot.Press(map.m_PanelMessage.transform.Find("Scroll/Root").GetChild(0), "Button");
 
             Assert.Equal(10, GameManager.Instance.GetLives());
             UIMessageBox box = map.m_PanelMessage.GetComponent<UIPanelMessage>().m_MessageBox;

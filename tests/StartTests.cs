@@ -1,3 +1,4 @@
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -25,6 +26,19 @@ namespace Tests
             Assert.True(mapAsked);
             Assert.True(first.m_PlayButton.activeSelf);
             Assert.False(first.m_LoadingBar.gameObject.activeSelf);
+        }
+
+        // A tap presses only a button on the screen: the store's purchase callback has none.
+        [Fact]
+        public void ATapOnAHandlerThatNoButtonCallsGrantsNothing()
+        {
+            Boot.Start();
+            Engine.Run(3f);
+            StringWriter output = new StringWriter();
+            new Player.Commands(output).Execute("tap Purchaser.OnBuySuccessfull pack5");
+
+            Assert.StartsWith("cannot tap", output.ToString());
+            Assert.Equal(20, GameManager.Instance.GetCoin());
         }
     }
 }

@@ -61,19 +61,18 @@ namespace Player.Scenes
             // The tools, one button each (pictures: no caption).
             Transform tools = Obj("Tools", canvas).transform;
             foreach (CellType t in Enum.GetValues(typeof(CellType)))
-                Button("Cell" + t, tools, "", () => editor.OnCellSelcted((int)t));
+                Button("Cell" + t, tools, "", editor.OnCellSelcted, (int)t);
             foreach (TileType t in Enum.GetValues(typeof(TileType)))
-                Button("Tile" + t, tools, "", () => editor.OnTileSelected((int)t));
+                Button("Tile" + t, tools, "", editor.OnTileSelected, (int)t);
             for (int c = 0; c < 6; c++)
             {
-                int colour = c;
-                Button("Color" + c, tools, "", () => editor.OnColorTileSelected(colour));
-                Button("Vertical" + c, tools, "", () => editor.OnVerticalTileSelected(colour));
-                Button("Horizontal" + c, tools, "", () => editor.OnHorizonalTileSelected(colour));
-                Button("Wrapped" + c, tools, "", () => editor.OnWrappedTileSelected(colour));
-                Button("CandyBag" + c, tools, "", () => editor.OnCandyBagSelected(colour));
+                Button("Color" + c, tools, "", editor.OnColorTileSelected, c);
+                Button("Vertical" + c, tools, "", editor.OnVerticalTileSelected, c);
+                Button("Horizontal" + c, tools, "", editor.OnHorizonalTileSelected, c);
+                Button("Wrapped" + c, tools, "", editor.OnWrappedTileSelected, c);
+                Button("CandyBag" + c, tools, "", editor.OnCandyBagSelected, c);
             }
-            Button("WireLock", tools, "", () => editor.OnUpperTileSelected((int)UpperTileType.WIRE_LOCK));
+            Button("WireLock", tools, "", editor.OnUpperTileSelected, (int)UpperTileType.WIRE_LOCK);
             foreach (Action a in new Action[] { editor.OnCheshireSelected, editor.GiftBoxSelected, editor.OnSelectAddWayIn, editor.OnSelectAddWayOut,
                 editor.OnSelectAddSpawner, editor.OnSelectAddBoost1, editor.OnSelectAddBoost2, editor.OnSelectAddBoost3,
                 editor.OnSelectAddConvayor, editor.OnSelectAddFish, editor.OnSelectAddSaveZone })

@@ -124,6 +124,7 @@ namespace Player.Scenes
             ask.m_Title = Style("Title", p.transform);
             ask.m_FriendPrefab = Row<UIFriendSelector>("FriendSelector", (s, t) =>
             {
+                t.gameObject.AddComponent<Button>().onClick.AddListener(s.OnClick);
                 s.m_FriendAvatar = Avatar("Avatar", t, true);
                 s.m_NameText = Label("Name", t);
                 s.m_Icon = Add<Image>("Icon", t);
@@ -335,6 +336,7 @@ namespace Player.Scenes
             info.m_PlayerBar.m_Root = Add<RectTransform>("Root", info.m_PlayerBar.transform);
             info.m_PlayerBar.m_FriendSlotPrefab = Row<UIFriendScore>("FriendScore", (s, r) =>
             {
+                r.gameObject.AddComponent<Button>().onClick.AddListener(s.OnClick);
                 s.m_FriendAvatar = Avatar("Avatar", r, true);
                 s.m_NameText = Label("Name", r);
                 s.m_ScoreText = Label("Score", r);

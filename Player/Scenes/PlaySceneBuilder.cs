@@ -66,13 +66,14 @@ namespace Player.Scenes
             ui.m_Boosters = new UIBooster[4];
             for (int i = 0; i < 4; i++)
             {
-                UIBooster b = Add<UIBooster>("Booster" + (i + 1), canvas);
+                UIBooster b = Button("Booster" + (i + 1), canvas, null, ui.OnBoosterSelect, i + 1).gameObject.AddComponent<UIBooster>();
                 Anim(b.gameObject, "btnBoostIdle", "btnBoostSelfi");
                 Transform image = Obj("Image1", b.transform).transform;
                 Label("Text", image);
                 Label("TextPlus", image, "+");
                 ui.m_Boosters[i] = b;
             }
+            Button("ButtonSetting", canvas, "Settings", ui.OnSetting);
             GameObject description = Obj("LevelDescription", canvas, false);
             ui.m_LevelDescriptionText = Label("Text", description.transform);
             UIPopup shop = MapPanels.Shop(canvas);
@@ -99,11 +100,11 @@ namespace Player.Scenes
             ui.m_UIRebuy = Popup("UIContinue", canvas);
             UIContinue cont = ui.m_UIRebuy.gameObject.AddComponent<UIContinue>();
             cont.m_WithAds = Obj("WithAds", cont.transform);
-            Button("ButtonYes", cont.m_WithAds.transform, "Continue", ui.OnRebuy);
+            Button("ButtonYes", cont.m_WithAds.transform, "Continue", cont.OnYes);
             Button("ButtonWatch", cont.m_WithAds.transform, "Watch", ui.OnWatchToContinue);
             Button("ButtonNo", cont.m_WithAds.transform, "No", ui.OnDontRebuy);
             cont.m_NoAds = Obj("NoAds", cont.transform);
-            Button("ButtonYes", cont.m_NoAds.transform, "Continue", ui.OnRebuy);
+            Button("ButtonYes", cont.m_NoAds.transform, "Continue", cont.OnYes);
             Button("ButtonNo", cont.m_NoAds.transform, "No", ui.OnDontRebuy);
             cont.m_FlyCoin = FlyCoin(cont.transform);
             cont.m_UIShopPopup = shop;
@@ -139,6 +140,8 @@ namespace Player.Scenes
             Button("ButtonInvite", panel.transform, "Invite", panel.OnInviteFriend);
 
             Board board = BoardPrefabs.Build();
+            // The hidden cheat: ten taps pass the level.
+            Button("Cheat", canvas, "", board.OnCheatClick);
 
             MissionManager mission = Add<MissionManager>("MissionManager");
             mission.m_TextMoves = Style("TextMoves", mission.transform);

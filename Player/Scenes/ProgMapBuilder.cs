@@ -91,6 +91,7 @@ namespace Player.Scenes
             Button("ButtonDailyGift", canvas, "Daily gift", map.OnDailyGift);
             map.m_ButtonStarterPack = Button("ButtonStarterPack", canvas, "Starter pack", map.OnOpenStarterPack);
             MapPanels.CrossPromo(canvas);
+            Button("ButtonStressTest", canvas, "Stress test", GameManager.Instance.StressTest);
             if (isEvent)
                 Button("ButtonBack", canvas, "Back to the map", map.OnBackToProgMap);
             else

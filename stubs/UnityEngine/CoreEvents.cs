@@ -1,4 +1,4 @@
-// Stand-in for Unity's events (UnityEngine.Events.UnityEvent, UnityAction): listeners called in order, skipping those whose target object was destroyed (as Unity does).
+// Stand-in for Unity's events (UnityEngine.Events.UnityEvent, UnityAction): the scene's calls (with their arguments) and the listeners called in order, skipping those whose target object was destroyed (as Unity does).
 using System;
 using System.Collections.Generic;
 
@@ -11,9 +11,18 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase
     {
         internal List<Delegate> m_Listeners = new List<Delegate>();
+        internal List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
 
-        // Host API: what the event calls (the Player finds a button by its handler).
-        public IEnumerable<Delegate> Listeners => m_Listeners;
+        // Host API: what the event calls, each with the argument the scene gives it (none for a listener
+        // added in code); the Player finds a button by its handler.
+        public IEnumerable<(Delegate Call, object Argument)> Calls
+        {
+            get
+            {
+                foreach (PersistentCall p in m_PersistentCalls) yield return (p.Call, p.Argument);
+                foreach (Delegate d in m_Listeners) yield return (d, null);
+            }
+        }
 
         protected void Add(Delegate d)
         {
@@ -39,10 +48,36 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction call) => Add(call);
         public void RemoveListener(UnityAction call) => Remove(call);
 
+        // Host API: a call as a scene file wires it, with a fixed argument (Unity's persistent call).
+        public void AddPersistentListener<T>(UnityAction<T> call, T argument) => m_PersistentCalls.Add(new PersistentCall<T>(call, argument));
+
+        // The scene's calls first, then those added in code, as Unity does.
         public void Invoke()
         {
+            foreach (PersistentCall p in m_PersistentCalls.ToArray())
+                if (!(p.Call.Target is Object o && o == null)) p.Invoke();
             foreach (UnityAction a in Live<UnityAction>()) a();
         }
+    }
+
+    abstract class PersistentCall
+    {
+        public abstract Delegate Call { get; }
+        public abstract object Argument { get; }
+        public abstract void Invoke();
+    }
+
+    [Serializable]
+    sealed class PersistentCall<T> : PersistentCall
+    {
+        UnityAction<T> m_Call;
+        T m_Argument;
+
+        public PersistentCall(UnityAction<T> call, T argument) { m_Call = call; m_Argument = argument; }
+
+        public override Delegate Call => m_Call;
+        public override object Argument => m_Argument;
+        public override void Invoke() => m_Call(m_Argument);
     }
 
     [Serializable]

@@ -37,6 +37,7 @@ namespace Player
                     case "click": Click(int.Parse(w[1]), int.Parse(w[2]), w.Length > 3 ? w[3] : "left"); break;
                     case "clickat" when w.Length == 2: ClickAt(ScreenOf(w[1]), "left"); break;
                     case "clickat": ClickAt(new Vector3(float.Parse(w[1], CultureInfo.InvariantCulture), float.Parse(w[2], CultureInfo.InvariantCulture)), w.Length > 3 ? w[3] : "left"); break;
+                    case "swipe": Swipe(new Vector3(Number(w[1]), Number(w[2])), new Vector3(Number(w[3]), Number(w[4]))); break;
                     case "type": Type(FieldOf<InputField>(w[1]), string.Join(' ', w, 2, w.Length - 2)); break;
                     case "pick": FieldOf<Dropdown>(w[1]).value = int.Parse(w[2]); Engine.Step(); break;
                     case "key": Engine.PressKey(Enum.Parse<KeyCode>(w[1])); Engine.Step(); break;
@@ -186,6 +187,26 @@ namespace Player
             Engine.Step();
             Engine.SetMouse(p, b, false);
             Engine.Step();
+        }
+
+        // A finger pressed at a point of the screen, moved by `by` pixels over a few frames and lifted there.
+        public void Swipe(Vector3 from, Vector3 by)
+        {
+            const int STEPS = 5;
+            Engine.SetMouse(from, true);
+            Engine.Step();
+            for (int i = 1; i <= STEPS; i++)
+            {
+                Engine.SetMouse(from + by * i / STEPS, true);
+                Engine.Step();
+            }
+            Engine.SetMouse(from + by, false);
+            Engine.Step();
+        }
+
+        static float Number(string s)
+        {
+            return float.Parse(s, CultureInfo.InvariantCulture);
         }
 
         // One line a row: each cell as its tile (type and colour), "--" for an empty cell, "##" off the board.

@@ -49,6 +49,13 @@ namespace Tests
             Assert.Equal("", output.ToString());
         }
 
+        // A tap on the panel's Close (its close sound, then UIPopup.Hide), as a player closes it.
+        public static void Close(Component panel)
+        {
+            Run("tap UIPopup.Hide@" + panel.name, "wait 0.5");
+            Assert.False(panel.gameObject.activeSelf);
+        }
+
         // A tap on the button at `path` under `root`.
         public static void Press(Component root, string path)
         {

@@ -49,6 +49,7 @@ namespace Tests
             Assert.Equal(0, PlayerPrefs.GetInt("RemoveAds"));
             Assert.True(map.m_PanelShop.gameObject.activeSelf);
             Assert.True(map.m_ButtonStarterPack.gameObject.activeSelf);
+            Boot.Close(map.m_PanelShop);
         }
 
         [Fact]
@@ -234,8 +235,7 @@ namespace Tests
             Assert.True(panel.Find("Day6/Check").gameObject.activeSelf);
             Assert.False(panel.Find("Day7/Check").gameObject.activeSelf);
             Assert.Equal("Day 7", panel.Find("Day7/DayOn").GetComponent<StyleText>().m_Text);
-            Boot.Press(panel, "Close");
-            Engine.Run(1f);
+            Boot.Close(panel);
 
             int coins = GameManager.Instance.GetCoin();
             SceneManager.LoadScene("ProgMap");
@@ -263,6 +263,7 @@ namespace Tests
             Assert.True(row.Find("Completed").gameObject.activeSelf);
             Assert.True(new QuestManager().m_QuestList[0].claimed);
             Assert.False(new QuestManager().AnyToClaim());
+            Boot.Close(map.m_PanelAchievements);
         }
 
         [Fact]
@@ -283,6 +284,7 @@ namespace Tests
             Assert.Equal(new[] { "Level", "PreBoostID" }, logged.Parameters.Select(p => p.Name));
             Assert.Equal(2, logged.Parameters[1].Value);
             Assert.Equal("40", booster.m_CurrentCoinText.text);
+            Boot.Close(booster);
         }
 
         // AdsManager's choice: nothing within 20 s of an ad, the offer on every seventh request that

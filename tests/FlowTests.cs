@@ -53,6 +53,21 @@ namespace Tests
             Assert.Empty(Engine.Errors);
         }
 
+        // Level 6 lies below the screen of a player at level 12: a swipe up scrolls the map (and,
+        // being a drag, opens nothing), then a tap opens level 6, which plays.
+        [Fact]
+        public void APlayerAtLevelTwelveScrollsTheMapAndOpensLevelSix()
+        {
+            UIProgMap map = Boot.ToMap(12);
+            Assert.True(Camera.main.WorldToScreenPoint(Level(map, 6).position).y < 0);
+            Boot.Run("swipe 360 200 0 840");
+            Assert.False(map.m_PanelLevelInfo.activeSelf);
+            Boot.Run("clickat Level6", "tap UILevelInfo.OnPlay", "wait 5");
+
+            Assert.Equal("PlayScene", SceneManager.GetActiveScene().name);
+            Assert.Equal(6, Refrigerator.Instance.LevelToPlay);
+        }
+
         [Fact]
         public void LevelOneGoesThroughTheLoadingSceneIntoTheLevelAndGivingUpComesBackToTheMap()
         {

@@ -115,6 +115,8 @@ namespace Tests
             Assert.Equal(0, GameManager.Instance.GetBoostLeft(4));
             Assert.Equal(149, GameManager.Instance.GetCoin());
             Assert.True(Ui.m_UIShopPopup.gameObject.activeSelf);
+            Boot.Close(Ui.m_UIShopPopup);
+            Boot.Close(Ui.m_UIBuyBooster);
         }
 
         // The coins go at once, the moves after the coin animation.

@@ -174,6 +174,7 @@ namespace Tests
             Tests.Boot.Press(ask, "Ask");
             Engine.Step();
             Assert.Equal(new[] { "AskLive f2", "Invite inv1,inv2" }, FB.Requests.Select(r => r.Data + " " + string.Join(",", r.To)));
+            Tests.Boot.Close(ask);
             Assert.Empty(Engine.Errors);
         }
 
@@ -197,6 +198,7 @@ namespace Tests
             ProfileManager.Instance.CheckRequest();
             Engine.Run(0.2f);
             Assert.Equal(0, ProfileManager.Instance.GetRequestCount());
+            Tests.Boot.Close(map.m_PanelMessage);
             Assert.Empty(Engine.Errors);
         }
 
@@ -214,6 +216,7 @@ namespace Tests
 
             Assert.Single(FB.Shares);
             Assert.Equal(coins + 10, GameManager.Instance.GetCoin());
+            Tests.Boot.Close(panel);
             Assert.Empty(Engine.Errors);
         }
 

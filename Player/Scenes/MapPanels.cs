@@ -46,6 +46,12 @@ namespace Player.Scenes
             return popup.gameObject.AddComponent<T>();
         }
 
+        // A Close button as a scene file wires it: two calls, the panel's close sound, then UIPopup.Hide.
+        public static void Close(UIPopup popup, Action closeSound)
+        {
+            Button("Close", popup.transform, "Close", closeSound).onClick.AddListener(popup.Hide);
+        }
+
         static void Buttons(Transform parent, params (string name, Action onClick)[] buttons)
         {
             foreach ((string name, Action onClick) in buttons)
@@ -113,7 +119,7 @@ namespace Player.Scenes
             shop.m_PriceTexts = new Text[buy.Length];
             for (int i = 0; i < buy.Length; i++)
                 shop.m_PriceTexts[i] = Label("Price", Button("Pack" + (i + 1), p.transform, "Pack " + (i + 1), buy[i]).transform);
-            Buttons(p.transform, ("Close", () => { shop.PlayCloseSound(); p.Hide(); }));
+            Close(p, shop.PlayCloseSound);
             return p;
         }
 
@@ -135,8 +141,8 @@ namespace Player.Scenes
             ask.m_InviteAbleRoot = Add<RectTransform>("Root", ask.m_PanelInviteAble);
             ask.m_CheckIngame = Add<Image>("CheckIngame", p.transform);
             ask.m_CheckInviteAble = Add<Image>("CheckInviteAble", p.transform);
-            Buttons(p.transform, ("IngameFriends", ask.OnIngameFriends), ("AllFriends", ask.OnAllFriends),
-                ("Close", () => { ask.PlayCloseSound(); p.Hide(); }));
+            Buttons(p.transform, ("IngameFriends", ask.OnIngameFriends), ("AllFriends", ask.OnAllFriends));
+            Close(p, ask.PlayCloseSound);
             ask.m_ButtonText = Style("ButtonText", Button("Ask", p.transform, null, ask.OnAsk).transform);
             return ask;
         }
@@ -167,7 +173,7 @@ namespace Player.Scenes
                 r.m_FriendAvatar = Avatar("Avatar", t, true);
                 r.m_ButtonText = Style("ButtonText", Button("Button", t, null, r.OnClick).transform);
             });
-            Buttons(p.transform, ("Close", () => { message.PlayCloseSound(); p.Hide(); }));
+            Close(p, message.PlayCloseSound);
             return p;
         }
 
@@ -187,7 +193,7 @@ namespace Player.Scenes
                 a.m_TextCompleted = Label("Completed", t, "Completed", false).gameObject;
                 a.m_TropyImage = Add<Image>("Trophy", t);
             });
-            Buttons(p.transform, ("Close", () => { panel.PlayCloseSound(); p.Hide(); }));
+            Close(p, panel.PlayCloseSound);
             return p;
         }
 
@@ -224,14 +230,15 @@ namespace Player.Scenes
                 Obj("Prize1", t, false);
                 gifts.m_UIGiftBox[i] = box;
             }
-            Buttons(p.transform, ("Close", () => { gifts.PlayCloseSound(); p.Hide(); }));
+            Close(p, gifts.PlayCloseSound);
             return p;
         }
 
         public static UIPopup FreeStuff(Transform parent)
         {
             UIFreeStuff free = Panel<UIFreeStuff>("PanelFreeStuff", parent, "Free stuff", out UIPopup p);
-            Buttons(p.transform, ("LikeFB", free.OnLikeFB), ("Share", free.OnShare), ("Close", () => { free.PlayCloseSound(); p.Hide(); }));
+            Buttons(p.transform, ("LikeFB", free.OnLikeFB), ("Share", free.OnShare));
+            Close(p, free.PlayCloseSound);
             return p;
         }
 
@@ -359,7 +366,8 @@ namespace Player.Scenes
             booster.m_ShopPopup = shop;
             booster.m_UILevelInfo = info;
             booster.m_FlyCoin = FlyCoin(boosterPopup.transform);
-            Buttons(boosterPopup.transform, ("AddCoin", booster.OnAddCoin), ("Close", () => { booster.PlayCloseSound(); boosterPopup.Hide(); }));
+            Buttons(boosterPopup.transform, ("AddCoin", booster.OnAddCoin));
+            Close(boosterPopup, booster.PlayCloseSound);
 
             info.m_StartBoosts = new UIStartBoost[3];
             for (int i = 0; i < 3; i++)

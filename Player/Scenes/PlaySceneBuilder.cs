@@ -95,7 +95,7 @@ namespace Player.Scenes
             buy.m_UILevelInfo = info;
             buy.m_FlyCoin = FlyCoin(buy.transform);
             Button("AddCoin", buy.transform, "+", buy.OnAddCoin);
-            Button("Close", buy.transform, "Close", () => { buy.PlayCloseSound(); ui.m_UIBuyBooster.Hide(); });
+            MapPanels.Close(ui.m_UIBuyBooster, buy.PlayCloseSound);
 
             ui.m_UIRebuy = Popup("UIContinue", canvas);
             UIContinue cont = ui.m_UIRebuy.gameObject.AddComponent<UIContinue>();

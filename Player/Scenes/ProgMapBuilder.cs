@@ -76,7 +76,10 @@ namespace Player.Scenes
             map.m_WorldMapTransform = worlds;
             map.m_SPLine = spline;
             map.m_PlayerAvatar = avatar;
-            map.m_ScrollPanel = Add<RectTransform>("Panel", Obj("WorldMap", canvas).transform);
+            // The map's scroll view: a finger drags its Panel, which the worlds follow.
+            ScrollRect scroll = Add<ScrollRect>("WorldMap", canvas);
+            map.m_ScrollPanel = Add<RectTransform>("Panel", scroll.transform);
+            scroll.content = map.m_ScrollPanel;
             root.m_PanelRect = map.m_ScrollPanel;
 
             map.m_UILivesBar = MapPanels.LivesBar(canvas, map.OnAddLives);

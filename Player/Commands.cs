@@ -36,12 +36,12 @@ namespace Player
                     case "drag": Drag(int.Parse(w[1]), int.Parse(w[2]), w[3]); break;
                     case "click": Click(int.Parse(w[1]), int.Parse(w[2]), w.Length > 3 ? w[3] : "left"); break;
                     case "clickat" when w.Length == 2: ClickAt(ScreenOf(w[1]), "left"); break;
-                    case "clickat": ClickAt(new Vector3(float.Parse(w[1], CultureInfo.InvariantCulture), float.Parse(w[2], CultureInfo.InvariantCulture)), w.Length > 3 ? w[3] : "left"); break;
+                    case "clickat": ClickAt(new Vector3(Number(w[1]), Number(w[2])), w.Length > 3 ? w[3] : "left"); break;
                     case "swipe": Swipe(new Vector3(Number(w[1]), Number(w[2])), new Vector3(Number(w[3]), Number(w[4]))); break;
                     case "type": Type(FieldOf<InputField>(w[1]), string.Join(' ', w, 2, w.Length - 2)); break;
                     case "pick": FieldOf<Dropdown>(w[1]).value = int.Parse(w[2]); Engine.Step(); break;
                     case "key": Engine.PressKey(Enum.Parse<KeyCode>(w[1])); Engine.Step(); break;
-                    case "wait": Engine.Run(float.Parse(w[1], System.Globalization.CultureInfo.InvariantCulture)); break;
+                    case "wait": Engine.Run(Number(w[1])); break;
                     case "board": m_Out.Write(BoardText()); break;
                     case "show": m_Out.Write(ShowText()); break;
                     case "quit": return false;

@@ -3,19 +3,14 @@ namespace UnityEngine.UI
 {
     public class ScrollRect : MonoBehaviour
     {
-        bool m_Dragging;
         float m_LastY;
 
         public RectTransform content { get; set; }
 
         void Update()
         {
-            if (Input.GetMouseButtonDown(0))
-                m_Dragging = true;
-            else if (m_Dragging && Input.GetMouseButton(0) && content != null)
+            if (Input.GetMouseButton(0) && !Input.GetMouseButtonDown(0))
                 content.anchoredPosition += new Vector2(0, Input.mousePosition.y - m_LastY);
-            else
-                m_Dragging = false;
             m_LastY = Input.mousePosition.y;
         }
     }

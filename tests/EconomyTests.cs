@@ -249,11 +249,12 @@ namespace Tests
         [Fact]
         public void ACompletedAchievementIsClaimedOnceForItsCoinsAndStaysClaimed()
         {
-            UIProgMap map = Boot.ToMap(7, () => PlayerPrefs.SetInt("QuestCollected0", 30));
+            // The second quest, completed, heads the list.
+            UIProgMap map = Boot.ToMap(7, () => PlayerPrefs.SetInt("QuestCollected1", 10));
             Assert.True(map.m_NotifIcon.gameObject.activeSelf);
             Boot.Press(map, "ButtonAchievements");
             Transform row = map.m_PanelAchievements.GetComponent<UIPanelAchievement>().m_Root.GetChild(0);
-            Assert.Equal("Star Collector", row.GetComponent<UIAchievement>().m_TextTitle.text);
+            Assert.Equal("Adventurer", row.GetComponent<UIAchievement>().m_TextTitle.text);
             int coins = GameManager.Instance.GetCoin();
             Boot.Press(row, "Claim");
             Boot.Press(row, "Claim");
@@ -261,9 +262,14 @@ namespace Tests
             Assert.Equal(coins + 50, GameManager.Instance.GetCoin());
             Assert.False(map.m_NotifIcon.gameObject.activeSelf);
             Assert.True(row.Find("Completed").gameObject.activeSelf);
-            Assert.True(new QuestManager().m_QuestList[0].claimed);
+            Assert.True(new QuestManager().m_QuestList[1].claimed);
             Assert.False(new QuestManager().AnyToClaim());
             Boot.Close(map.m_PanelAchievements);
+
+            // Opened again, each row still shows its own quest.
+            Boot.Press(map, "ButtonAchievements");
+            Assert.Equal("Adventurer", row.GetComponent<UIAchievement>().m_TextTitle.text);
+            Assert.True(row.Find("Completed").gameObject.activeSelf);
         }
 
         [Fact]

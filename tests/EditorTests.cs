@@ -201,7 +201,8 @@ namespace Tests
         [Fact]
         public void PlaytestAutoplaysTheLevelAndShowsMovesMinMaxAverage()
         {
-            Write("level/1.json", Level(1, 6, 5));
+            // A cookie goal on a board wider than high.
+            Write("level/1.json", Level(1, 6, 5, Target(2, cookie: 2)));
             Open();
             Boot.Run("tap LevelEditor.OnPlayTest");
             Board board = GameManager.Instance.BoardInstance;

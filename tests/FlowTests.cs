@@ -33,6 +33,20 @@ namespace Tests
             return SceneManager.GetSceneByName(scene).isLoaded;
         }
 
+        // Listeners of the map's events still held for objects that were destroyed.
+        static int StaleListeners()
+        {
+            var events = (System.Collections.Generic.Dictionary<string, UnityEngine.Events.UnityEvent>)typeof(EventManager)
+                .GetField("eventDictionary", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(EventManager.instance);
+            int n = 0;
+            foreach (string e in new[] { "DataSyncComplete", "FriendListUpdated", "FBMessageUpdated", "AchievementChange", "IAPBuySucess" })
+                if (events.ContainsKey(e))
+                    foreach (var call in events[e].Calls)
+                        if (call.Call.Target is Object o && o == null)
+                            n++;
+            return n;
+        }
+
         [Fact]
         public void BootShowsTheMapWithLocksCloudsAndTheAvatarOnTheCurrentLevel()
         {
@@ -97,6 +111,7 @@ namespace Tests
         public void AWinWalksTheAvatarToTheNewLevelAndOpensItsPopup()
         {
             UIProgMap map = Boot.ToMap(2);
+            Boot.Press(map, "ButtonMessage");
             GameManager.Instance.SetCurrentLevel(3);
             ReturnFromLevel("ProgMap", true, true);
             Engine.Run(6f);
@@ -108,6 +123,11 @@ namespace Tests
             Assert.True(map.m_PanelLevelInfo.activeSelf);
             Assert.Equal("Level 3", map.m_PanelLevelInfo.GetComponent<UILevelInfo>().m_LevelText.m_Text);
             Assert.False(map.Lock);
+            Assert.Equal(0, StaleListeners());
+            // The walk is over: the avatar stays where it is put.
+            map.m_PlayerAvatar.SetLevel(0);
+            Engine.Step();
+            Assert.True((map.m_PlayerAvatar.transform.position - Level(map, 1).position).magnitude < 0.01f);
             Assert.Empty(Engine.Errors);
         }
 

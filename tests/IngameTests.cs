@@ -298,5 +298,21 @@ namespace Tests
             Assert.True(Mission.GetScore() > score + 4 * ScoreConfig.MOVE_LEFT);
             Assert.DoesNotContain("W", Commands.BoardText());
         }
+
+        // Fixture 907 (a chicken run) has fewer candies than the 29 moves left here: the later stars
+        // find no candy, and the win still ends with its result.
+        [Fact]
+        public void MoreMovesLeftThanCandiesStillEndsTheWin()
+        {
+            PlayTests.Play(907);
+            for (int i = 0; i < 5; i++)
+                Mission.AddMoves();
+            s_Player.Drag(2, 6, "right");
+            for (int f = 0; f < 3000 && Object.FindObjectOfType<UIPanelResult>() == null; f++)
+                Engine.Step();
+
+            Assert.True(Object.FindObjectOfType<UIPanelResult>().m_WinObject.activeInHierarchy);
+            Assert.Empty(Engine.Errors);
+        }
     }
 }

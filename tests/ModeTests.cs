@@ -100,11 +100,13 @@ namespace Tests
             PlayTests.Play(5);
             UIOrder order = Object.FindObjectOfType<UIOrder>();
             Assert.Equal("3", order.m_NumberText.text);
+            Assert.Equal(0f, Mission.GetProgress());
 
             new Commands(TextWriter.Null).Drag(7, 3, "down");
             Engine.Run(2f);
 
             Assert.Equal("0", order.m_NumberText.text);
+            Assert.Equal(1f, Mission.GetProgress());
             AssertWon(5, 1);
         }
 
@@ -152,6 +154,22 @@ namespace Tests
             Engine.Run(3f);
             Assert.Equal(3, Field<int>(Field<BossMode>(Mission, "m_BossMode"), "m_DisplayCracked"));
             AssertWon(12, moves);
+        }
+
+        // A bomb beside a candy on the bottom row is the Queen's pick, though the row has other swaps.
+        [Fact]
+        public void TheQueenPlaysACombinationFirst()
+        {
+            Board board = PlayTests.Play(12);
+            board.GetCellByRowAndColumn(8, 0).m_Tile.SetTile(TileType.BOMB, 1);
+            board.StartCoroutine((System.Collections.IEnumerator)BoardRuleTests.Call(board, "BossMove"));
+            Engine.Step();
+            for (int i = 0; i < 900 && Field<bool>(board, "m_BossMoving"); i++)
+                Engine.Step();
+            Engine.Run(2f);
+
+            Assert.Equal(0, Count(c => Is(c, TileType.BOMB)));
+            Assert.Empty(Engine.Errors);
         }
 
         [Fact]
@@ -362,6 +380,16 @@ namespace Tests
             Assert.False(Mission.IsInChesireMode());
             Engine.Run(0.6f);
             Assert.True(Mission.IsInChesireMode());
+
+            // A tile the cat accepted lands after the round ended: it still goes to the cat.
+            Vector3 target = Vector3.zero;
+            int orderID = 0, color = Field<int[]>(Mission.m_CheshireMode.m_Order, "m_Color")[0];
+            bool cheshire = false;
+            Assert.True(Mission.WillBeEarn(TileType.COLOR, color, ref target, ref orderID, ref cheshire));
+            Mission.ExitCheshrieMode();
+            int score = Mission.GetScore();
+            Assert.True(Mission.OnTileEarn(TileType.COLOR, color, orderID, cheshire));
+            Assert.Equal(score, Mission.GetScore());
             Assert.Empty(Engine.Errors);
         }
     }

@@ -575,7 +575,7 @@ public partial class Board : MonoBehaviour
 
 	public void SetCanShowEndGame(bool val)
 	{
-		m_CanShowEndGame = true;
+		m_CanShowEndGame = val;
 	}
 
 	public int GetFairyCount()

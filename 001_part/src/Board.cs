@@ -64,6 +64,8 @@ public partial class Board : MonoBehaviour
                             {
                                 saveA = firstCell;
                                 saveB = secondCell;
+                                // Tiles of an earlier best swap are not part of the combo.
+                                selfieList.Clear();
                                 done = true;
                                 // This break leaves the neighbour loop. The checks on done below
                                 // leave the column and row loops.
@@ -133,11 +135,11 @@ public partial class Board : MonoBehaviour
                             // is tested.
                             SwapCellLogic(firstCell, secondCell);
                         }
-
-                        if (done)
-                            break;
                     }
                 }
+
+                if (done)
+                    break;
             }
 
             if (done)

@@ -63,23 +63,23 @@ public class GuestMode : MonoBehaviour
     public IEnumerator SetTarget(List<int> orderType, List<int> orderQuantity)
     {
         yield return Yielders.Get(0.3f);
-        // Counts all orders before any are moved into the box.
+        // Counts all orders and their quantities before any are moved into the box.
         m_OrderLeft = orderType.Count;
         m_OrderType = orderType;
         m_OrderQuantity = orderQuantity;
-
-        while (m_OrderBox.HasFreeSlot() && orderType.Count > 0)
-        {
-            m_OrderBox.InsertOrder(orderType[0], orderQuantity[0]);
-            m_OrderQuantity.RemoveAt(0);
-            m_OrderType.RemoveAt(0);
-        }
 
         m_TotalTarget = 0;
         m_TotalCollected = 0;
         for (int i = 0; i < m_OrderQuantity.Count; i++)
         {
             m_TotalTarget += m_OrderQuantity[i];
+        }
+
+        while (m_OrderBox.HasFreeSlot() && orderType.Count > 0)
+        {
+            m_OrderBox.InsertOrder(orderType[0], orderQuantity[0]);
+            m_OrderQuantity.RemoveAt(0);
+            m_OrderType.RemoveAt(0);
         }
     }
 

@@ -70,6 +70,12 @@ public class LevelButton : MonoBehaviour
         EventManager.StartListening("FriendListUpdated", OnFriendListUpdated);
     }
 
+    void OnDestroy()
+    {
+        EventManager.StopListening("DataSyncComplete", m_OnDataSync);
+        EventManager.StopListening("FriendListUpdated", OnFriendListUpdated);
+    }
+
     // Update is called once per frame
     void Update()
     {

@@ -50,12 +50,12 @@ public class MissionManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Cheshire collection is used only when both the mode is on and the tile was flagged for it in
-    /// WillBeEarn; otherwise it counts toward orders and scores ORDER points.
+    /// Cheshire collection is used when the tile was flagged for it in WillBeEarn, even if the mode
+    /// has ended while the tile flew; otherwise it counts toward orders and scores ORDER points.
     /// </summary>
     public bool OnTileEarn(TileType type, int color, int orderid, bool cheshireMode)
     {
-        if (m_IsCheshireEnabled && cheshireMode)
+        if (cheshireMode)
         {
             return m_CheshireMode.OnTileEarn(type, color);
         }

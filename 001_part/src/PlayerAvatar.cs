@@ -28,7 +28,9 @@ public class PlayerAvatar : MonoBehaviour {
 		if (m_IsMoving) {
 			transform.position = m_Spline.GetPositionOnSpline(current);
 			current = Mathf.SmoothDamp(current, target, ref vec, 0.5f);
-			if (current > target) {
+			// SmoothDamp only approaches the target and settles just short of it, so the move ends
+			// within 0.0001 of it.
+			if (current > target - 0.0001f) {
 				current = target;
 				m_IsMoving = false;
 			}

@@ -35,6 +35,13 @@ public class UIAskForLives : MonoBehaviour
 		EventManager.StartListening("LivesChange", this.Refresh);
 		EventManager.StartListening("OnWatchSuccess", this.OnWatchSuccess);
 	}
+
+	void OnDestroy()
+	{
+		EventManager.StopListening("DataSyncComplete", OnFBLogined);
+		EventManager.StopListening("LivesChange", this.Refresh);
+		EventManager.StopListening("OnWatchSuccess", this.OnWatchSuccess);
+	}
 	
 	public void OnAskFriend()
 	{
@@ -67,7 +74,7 @@ public class UIAskForLives : MonoBehaviour
 		
 		if (GameManager.Instance.GetCoin() >= costCoin)
 		{
-			for (int i = 0; i < 5; ++i) GameManager.Instance.AddLives();
+			for (int i = 0; i < boughtLive; ++i) GameManager.Instance.AddLives();
 			GameManager.Instance.UseCoin(costCoin);
 			
 			StartCoroutine(this.coShowFlyCoin(-costCoin));

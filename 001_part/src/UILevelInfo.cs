@@ -43,6 +43,11 @@ public class UILevelInfo : MonoBehaviour
 
 	}
 
+	void OnDestroy()
+	{
+		EventManager.StopListening("DataSyncComplete", OnFBLogined);
+	}
+
 	public void OnClose()
 	{
 		SoundManager.Instance.PlayButtonClick();

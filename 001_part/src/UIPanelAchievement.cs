@@ -12,6 +12,8 @@ public class UIPanelAchievement : MonoBehaviour {
 	public RectTransform m_Root;
 
 	List<GameObject> m_RequestList = new List<GameObject>();
+	// The quest each row was built for, in row order.
+	List<Quest> m_RowQuestList = new List<Quest>();
 
 	// Use this for initialization
 	void Start () {
@@ -43,6 +45,7 @@ public class UIPanelAchievement : MonoBehaviour {
 				// area covers every entry.
 				m_Root.sizeDelta = new Vector2(m_Root.sizeDelta.x, 300 + index * 250);
 				m_RequestList.Add(question);
+				m_RowQuestList.Add(questList[i]);
 
 				index++;
 			}
@@ -63,6 +66,7 @@ public class UIPanelAchievement : MonoBehaviour {
 
 				m_Root.sizeDelta = new Vector2(m_Root.sizeDelta.x, 300 + index * 250);
 				m_RequestList.Add(question);
+				m_RowQuestList.Add(questList[i]);
 
 				index++;
 			}
@@ -83,6 +87,7 @@ public class UIPanelAchievement : MonoBehaviour {
 
 				m_Root.sizeDelta = new Vector2(m_Root.sizeDelta.x, 300 + index * 250);
 				m_RequestList.Add(question);
+				m_RowQuestList.Add(questList[i]);
 
 				index++;
 			}
@@ -90,8 +95,8 @@ public class UIPanelAchievement : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Reuses existing rows by list position, which assumes the quest list has not changed length
-	/// since the rows were built.
+	/// Reuses existing rows, each showing again the quest it was built for, which assumes the quest
+	/// list has not changed length since the rows were built.
 	/// </summary>
 	public void Refresh()
 	{
@@ -101,10 +106,8 @@ public class UIPanelAchievement : MonoBehaviour {
 			List<Quest> questList = ProfileManager.Instance.questManager.m_QuestList;
 			int requestCount = questList.Count;
 
-			// Rows are in band order, not list order, so row i may be handed a different quest
-			// than it was created for.
 			for (int i = 0; i < requestCount; ++i)
-				m_RequestList[i].GetComponent<UIAchievement>().SetQuest(questList[i]);
+				m_RequestList[i].GetComponent<UIAchievement>().SetQuest(m_RowQuestList[i]);
 		}
 		else
 			RefreshQuestList();

@@ -22,6 +22,11 @@ public class UIPanelMessage : MonoBehaviour {
 
 		CreateInGameFriendList();
 	}
+
+	void OnDestroy ()
+	{
+		EventManager.StopListening("FBMessageUpdated", OnFBMessageUdpated);
+	}
 	
 	// Update is called once per frame
 	void Update ()

@@ -406,6 +406,9 @@ public class UIProgMap : MonoBehaviour {
     }
 
     public void OnDestroy() {
+        EventManager.StopListening("DataSyncComplete", m_OnDataSync);
+        EventManager.StopListening("AchievementChange", new UnityAction(RefreshNotif));
+        EventManager.StopListening("IAPBuySucess", new UnityAction(CheckStarterPack));
     }
 
     public void UnlockAfterSeconds(float sec) {

@@ -10,6 +10,10 @@ public class UIShop : MonoBehaviour {
     void Start () {
         EventManager.StartListening("IAPBuySucess", new UnityEngine.Events.UnityAction(OnIAPBuySuccess));
     }
+
+    void OnDestroy() {
+        EventManager.StopListening("IAPBuySucess", new UnityEngine.Events.UnityAction(OnIAPBuySuccess));
+    }
 	
 	// Update is called once per frame
 	void Update () {

@@ -9,6 +9,12 @@ public class UIStarterPack : MonoBehaviour {
         EventManager.StartListening("IAPBuyFail", OnBuyFail);
     }
 
+    void OnDestroy()
+    {
+        EventManager.StopListening("IAPBuySucess", OnBuySuccess);
+        EventManager.StopListening("IAPBuyFail", OnBuyFail);
+    }
+
     public void OnBuy()
     {
         Debug.Log("BUY");

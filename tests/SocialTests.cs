@@ -251,17 +251,26 @@ namespace Tests
         }
 
         [Fact]
-        public void ALifeSentWhenLivesAreFullIsKeptForLaterAndTheRequestFinished()
+        public void ALifeSentWhenLivesAreFullStaysInTheInboxForLater()
         {
             UIProgMap map = LoginToMap(new[] { Friend("f1", 3) }, new[] { Request("r1", "f1", "SendLive") });
             Tests.Boot.Press(map, "ButtonMessage");
             Engine.Run(0.5f);
-            Tests.Boot.Press(map.m_PanelMessage.transform.Find("Scroll/Root").GetChild(0), "Button");
+            Transform root = map.m_PanelMessage.transform.Find("Scroll/Root");
+            Tests.Boot.Press(root.GetChild(0), "Button");
 
             Assert.Equal(10, GameManager.Instance.GetLives());
             UIMessageBox box = map.m_PanelMessage.GetComponent<UIPanelMessage>().m_MessageBox;
             Assert.True(box.gameObject.activeSelf);
             Assert.Equal("Save it for later, you lives is full already.", box.m_MessageText.text);
+            Engine.Run(1f);
+            Assert.Equal(1, ProfileManager.Instance.GetRequestCount());
+            Assert.Equal(1, root.childCount);
+
+            // Once a life is spent, the same row gives it.
+            GameManager.Instance.DeduceLives();
+            Tests.Boot.Press(root.GetChild(0), "Button");
+            Assert.Equal(10, GameManager.Instance.GetLives());
             Assert.Equal(0, ProfileManager.Instance.GetRequestCount());
         }
 

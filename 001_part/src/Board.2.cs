@@ -755,11 +755,11 @@ public partial class Board : MonoBehaviour
                             }
                             SwapCellLogic(c, nextCell);
                         }
-                        if (done)
-                        {
-                            break;
-                        }
                     }
+                }
+                if (done)
+                {
+                    break;
                 }
             }
             if (done)

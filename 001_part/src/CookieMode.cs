@@ -52,6 +52,11 @@ public class CookieMode : MonoBehaviour
         EventManager.StartListening("OrderCompleted", OnOrderCompleted);
     }
 
+    void OnDestroy()
+    {
+        EventManager.StopListening("OrderCompleted", OnOrderCompleted);
+    }
+
     void Setup()
     {
         m_OrderBox = SharedReference.orderBox;

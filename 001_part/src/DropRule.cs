@@ -99,10 +99,9 @@ public class Rule
 		for (var i = 0; i < m_Percentage.Count; i++)
 		{
 			percent += m_Percentage[i];
-			// randomValue runs 0 to 99 and the check is inclusive, so the first entry also catches
-			// one extra value; if the weights total less than the draw, type and color are left
-			// unchanged.
-			if (percent >= randomValue)
+			// randomValue runs 0 to 99, so each entry catches as many values as its weight; if the
+			// weights total no more than the draw, type and color are left unchanged.
+			if (percent > randomValue)
 			{
 				if (m_ID[i] < 6)
 				{

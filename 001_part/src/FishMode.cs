@@ -32,6 +32,11 @@ public class FishMode : MonoBehaviour
         EventManager.StartListening("OrderCompleted", OnOrderCompleted);
     }
 
+    void OnDestroy()
+    {
+        EventManager.StopListening("OrderCompleted", OnOrderCompleted);
+    }
+
 
     void Setup()
     {

@@ -26,8 +26,9 @@ public class FxIceBreak : MonoBehaviour {
         m_Animator.SetInteger("Level", level);
         m_Animator.SetTrigger("Explode");
 
-        StartCoroutine(WaitAnimationEnded());
+        // AvoidGlitching starts first: in playtest WaitAnimationEnded deactivates the object at once.
         StartCoroutine(AvoidGlitching());
+        StartCoroutine(WaitAnimationEnded());
     }
 
     private IEnumerator WaitAnimationEnded()

@@ -457,7 +457,8 @@ public class GameManager : MonoBehaviour {
 		//unlimited time
 		m_UnlimitedTimeCounter.Update();
 		
-		if (Input.GetKeyUp(KeyCode.Space)){
+		// A testing aid of the editor: outside it, a keyboard's space key takes no life.
+		if (Application.isEditor && Input.GetKeyUp(KeyCode.Space)){
 			DeduceLives();
 		}
 	}
@@ -869,7 +870,7 @@ public class GameManager : MonoBehaviour {
 	
 	public bool IsAllowWatchToContinue()
 	{
-		return m_OnlineConfig.allowAds;
+		return m_OnlineConfig.allowWatchToContiue;
 	}
 	
 	public void ShowVideoAds()

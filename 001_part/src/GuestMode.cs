@@ -35,6 +35,11 @@ public class GuestMode : MonoBehaviour
         EventManager.StartListening("OrderCompleted", OnOrderCompleted);
     }
 
+    void OnDestroy()
+    {
+        EventManager.StopListening("OrderCompleted", OnOrderCompleted);
+    }
+
     void Setup()
     {
         m_OrderBox = SharedReference.orderBox;

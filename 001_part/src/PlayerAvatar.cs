@@ -21,6 +21,10 @@ public class PlayerAvatar : MonoBehaviour {
 		EventManager.StartListening("MyAvatarLoaded", OnMyAvatarLoaded);
 		StartCoroutine(RefreshAvatar());
 	} 
+
+	void OnDestroy () {
+		EventManager.StopListening("MyAvatarLoaded", OnMyAvatarLoaded);
+	}
 	
 	// Update is called once per frame
 	void Update () {

@@ -209,7 +209,8 @@ public class SoundManager : MonoBehaviour
             if (IsMusicOn)
             {
                 m_ProgmapBG.volume = progVol * 0.8f;
-                m_PlaySceneBG.volume = ingameVol * 0.8f;
+                // startIngame already holds the 0.8 music level.
+                m_PlaySceneBG.volume = ingameVol;
                 m_WinSound.volume = winVol;
             }
             else
@@ -359,14 +360,11 @@ public class SoundManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Only stops when sound is on; if sound is turned off while rolling, this call leaves the
-	/// source playing.
+	/// Stops whether sound is on or not, so a roll started before sound was turned off ends too.
 	/// </summary>
 	public void StopRollingBall()
 	{
-		if (IsSoundOn) {
-			m_RollingBall.Stop ();
-		}
+		m_RollingBall.Stop ();
 	}
 	public void PlayStarUp()
 	{

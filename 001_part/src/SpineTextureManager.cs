@@ -92,6 +92,9 @@ public class SpineTextureManager : MonoBehaviour
     {
         for (int i = 0; i < m_ProgMapMatList.Length; i++)
         {
+            // A release keeps the texture at index 3, so it is loaded only once.
+            if (i == 3 && m_ProgMapMatList[i].mainTexture != null) continue;
+
             m_ProgMapMatList[i].mainTexture = (Texture2D)LoadTextureFromBytesFile(m_ProgMapTexturePath[i]);
             yield return Yielders.EndOfFrame;
         }
@@ -168,11 +171,10 @@ public class SpineTextureManager : MonoBehaviour
     /// </summary>
     public Texture2D LoadTextureFromBytesFile(string path)
     {
-        Texture2D texture = new Texture2D(0, 0, TextureFormat.RGBA32, false);
-
         TextAsset b = Resources.Load<TextAsset>("Textures/" + path);
         if (b == null)
             return null;
+        Texture2D texture = new Texture2D(0, 0, TextureFormat.RGBA32, false);
         texture.LoadImage(b.bytes);
         
         if(path.Contains("/"))

@@ -108,6 +108,7 @@ public class Tile : MonoBehaviour
     {
         m_IsMoving = false;
         m_RouteList.Clear();
+        m_RouteType.Clear();
         m_IsToBeExplode = false;
         m_IsExploding = false;
         m_IsInComboList = false;
@@ -1351,8 +1352,8 @@ public class Tile : MonoBehaviour
     }
 
     /// <summary>
-    /// EnableMask restores the masked material and order 0 for the image and the cake, but it does
-    /// not change the fairy shader set by DisableMask.
+    /// EnableMask restores the masked material and order 0 for the image, the masked shader and
+    /// order 0 for the cake, but it does not change the fairy shader set by DisableMask.
     /// </summary>
     public void EnableMask()
     {
@@ -1362,6 +1363,7 @@ public class Tile : MonoBehaviour
         if (m_CreamCake != null)
         {
             m_CreamCake.GetComponent<Renderer>().sortingOrder = 0;
+            m_CreamCake.GetComponent<Renderer>().material.shader = m_SkeletonWithMaskShader;
         }
     }
 

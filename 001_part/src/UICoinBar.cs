@@ -17,6 +17,11 @@ public class UICoinBar : MonoBehaviour
 		EventManager.StartListening("CoinChanged", m_CoinChangeListener);
 	}
 
+	void OnDestroy()
+	{
+		EventManager.StopListening("CoinChanged", m_CoinChangeListener);
+	}
+
 	void Start ()
 	{
 	}

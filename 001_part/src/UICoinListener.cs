@@ -20,6 +20,11 @@ public class UICoinListener : MonoBehaviour
 		
 		EventManager.StartListening("CoinChanged", this.Refresh);
 	}
+
+	void OnDestroy()
+	{
+		EventManager.StopListening("CoinChanged", this.Refresh);
+	}
 	
 	void OnEnable()
 	{

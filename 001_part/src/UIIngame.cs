@@ -220,6 +220,7 @@ public class UIIngame : MonoBehaviour {
 
 	public void OnDestroy()
 	{
+		EventManager.StopListening("OnWatchSuccess", OnWatchSuccess);
 		GameManager.Instance.UIIngameInstance = null;
 	}
 

@@ -35,6 +35,12 @@ public class UIPanelAsk : MonoBehaviour {
 		EventManager.StartListening("InvitableLoaded", OnInvitableLoaded);
 		EventManager.StartListening("IngameFriendLoaded", OnIngameFriendLoaded);
 	}
+
+	void OnDestroy()
+	{
+		EventManager.StopListening("InvitableLoaded", OnInvitableLoaded);
+		EventManager.StopListening("IngameFriendLoaded", OnIngameFriendLoaded);
+	}
 	
 	// Update is called once per frame
 	void Update ()

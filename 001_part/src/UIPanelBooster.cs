@@ -35,6 +35,10 @@ public class UIPanelBooster : MonoBehaviour {
 		m_CoinChangeListener = new UnityEngine.Events.UnityAction(OnCoinChange);
 		EventManager.StartListening("CoinChanged", m_CoinChangeListener);
 	}
+
+	void OnDestroy() {
+		EventManager.StopListening("CoinChanged", m_CoinChangeListener);
+	}
 	
 	// Update is called once per frame
 	void Update () {

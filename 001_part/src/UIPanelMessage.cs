@@ -77,15 +77,18 @@ public class UIPanelMessage : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Applies a request: a sent life is added unless lives are at the maximum, and an ask is
-	/// answered by sending a life back to the sender.
+	/// Applies a request: a sent life is added unless lives are at the maximum, when the request
+	/// stays in the inbox for later, and an ask is answered by sending a life back to the sender.
 	/// </summary>
 	public void OnFinishRequest(GameObject go, Request rq)
 	{
 		if (rq.data.Equals("SendLive")) 
 		{
 			if (GameManager.Instance.GetLives() >= GameManager.Instance.m_MaxLIves)
+			{
 				m_MessageBox.Show("Save it for later, you lives is full already.");
+				return;
+			}
 			else
 				GameManager.Instance.AddLives();
 		}
@@ -99,7 +102,6 @@ public class UIPanelMessage : MonoBehaviour {
 			profileManager.SendLives(receivers);
 		}
 
-		// The request is finished even when the life was not added because lives were full.
 		ProfileManager.Instance.FinishRequest(rq);
 
 		for (int i = 0; i < m_RequestList.Count; ++i)

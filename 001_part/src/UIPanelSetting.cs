@@ -32,6 +32,11 @@ public class UIPanelSetting : MonoBehaviour {
         RefreshButtonState();
     }
 
+    void OnDestroy()
+    {
+        EventManager.StopListening("FacebookStatusChanged", m_FacebookStatusListener);
+    }
+
     // Update is called once per frame
     void Update () {
 	

@@ -12,6 +12,7 @@ public class UIPopup : MonoBehaviour {
     private Canvas m_Canvas;
     public static int 			m_PopupCount = 0;
     public bool m_AvoidBackKey = false;
+    private bool m_IsHiding = false;
 
 	void Awake () {
 		m_Animator = GetComponent<Animator>();
@@ -47,6 +48,7 @@ public class UIPopup : MonoBehaviour {
     public void Show()
 	{
         this.gameObject.SetActive(true);
+        m_IsHiding = false;
         m_PopupCount++;
         if(m_Canvas)
         {
@@ -57,10 +59,13 @@ public class UIPopup : MonoBehaviour {
 
 	public void Hide () 
     {
+        // A popup already closing, as by the back key pressed again, is counted down only once.
+        if (m_IsHiding)
+            return;
+        m_IsHiding = true;
         m_Animator.SetTrigger("Hide");
         StartCoroutine(WaitAnimationEnded());
-        // Clamped at zero because Hide can be called more often than Show, as by the back key on a
-        // popup already closing.
+        // Clamped at zero because Hide can be called on a popup that was never shown.
         m_PopupCount--;
         if(m_PopupCount < 0)
             m_PopupCount = 0;
@@ -87,6 +92,7 @@ public class UIPopup : MonoBehaviour {
         while(m_Animator.GetCurrentAnimatorStateInfo(0).IsName("PanelDisappear") && m_Animator.GetCurrentAnimatorStateInfo(0).normalizedTime < 1)
             yield return null;
         
+        m_IsHiding = false;
         this.gameObject.SetActive(false);
     }
     /// <summary>

@@ -328,6 +328,8 @@ public class UIProgMap : MonoBehaviour {
                 !m_UICredits.gameObject.activeInHierarchy &&
                 !m_PanelAskReview.gameObject.activeInHierarchy &&
                 !m_PanelEventPopup.gameObject.activeInHierarchy &&
+                !m_PanelDailyQuest.gameObject.activeInHierarchy &&
+                !m_PanelStarterPack.gameObject.activeInHierarchy &&
                 GameManager.Instance.enterProgMap == result;
         }
         else {

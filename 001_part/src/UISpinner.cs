@@ -54,6 +54,11 @@ public class UISpinner : MonoBehaviour
         EventManager.StartListening("OnWatchSuccess", OnWatchSuccess);
     }
 
+    void OnDestroy()
+    {
+        EventManager.StopListening("OnWatchSuccess", OnWatchSuccess);
+    }
+
 	void Start ()
 	{
 	}

@@ -114,6 +114,7 @@ public class UITutorial : MonoBehaviour
         // Hides the step without HideTutorial, so StartPlay is not called. Step 74 follows one
         // second after the Bomb booster is selected.
         m_ActiveStep.SetActive(false);
+        m_ActiveStep = null;
         GameManager.Instance.UIIngameInstance.OnBoosterSelect((int)BoosterType.Bomb);
         StartCoroutine(DoAfterSeconds(1f, () =>
         {
@@ -125,6 +126,7 @@ public class UITutorial : MonoBehaviour
     {
         SoundManager.Instance.PlayButtonClick();
         m_ActiveStep.SetActive(false);
+        m_ActiveStep = null;
 
         GameManager.Instance.BoardInstance.UseBoostTutorial();
     }
@@ -232,6 +234,7 @@ public class UITutorial : MonoBehaviour
     {
         // Hides the step and starts the level directly, without HideTutorial.
         m_ActiveStep.SetActive(false);
+        m_ActiveStep = null;
         m_UILevelInfo.OnPlay();
     }
 }

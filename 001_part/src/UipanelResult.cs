@@ -46,6 +46,11 @@ public class UIPanelResult : MonoBehaviour
 		EventManager.StartListening("FacebookStatusChanged", new UnityEngine.Events.UnityAction(OnFBLogined));
 	}
 
+	void OnDestroy()
+	{
+		EventManager.StopListening("FacebookStatusChanged", new UnityEngine.Events.UnityAction(OnFBLogined));
+	}
+
 	void Start()
 	{
 	}

@@ -70,6 +70,8 @@ namespace Player.Scenes
             }
             go.AddComponent<Flyer>();
             Add<SpriteRenderer>("TileImage", go);
+            t.m_SkeletonDefaultShader = Shader.Find("Spine/Skeleton");
+            t.m_SkeletonWithMaskShader = Shader.Find("Spine/SkeletonWithMask");
             t.m_ChickenPrefab = Template(Animated<Chicken>("Chicken"));
             t.m_JellySplashPrefab = Template(Spine<JellySplash>("JellySplash"));
             t.m_SpiderPrefab = Template(Animated<Spider>("Spider"));
@@ -82,7 +84,7 @@ namespace Player.Scenes
             t.m_FairyPrefab = Template(fairy);
             GameObject cake = Obj("CreamCake", (Transform)null);
             cake.AddComponent<CreamCake>().m_CreamCakeSpriteRenderer = Add<SpriteRenderer>("Image", cake);
-            cake.AddComponent<MeshRenderer>();
+            cake.AddComponent<MeshRenderer>().material = new Material(t.m_SkeletonWithMaskShader);
             Anim(cake, "idle");
             t.m_CreamCakePrefab = Template(cake);
             t.m_GiftBoxPrefab = Template(Animated<GiftBox>("GiftBox"));

@@ -106,5 +106,39 @@ namespace Tests
             Assert.Null(board.GetCellByPosition(corner + new Vector3(Board.m_CellSize * 0.6f, 0, 0)));
             Assert.Null(board.GetCellByPosition(corner - new Vector3(0, Board.m_CellSize * 0.6f, 0)));
         }
+
+        // A wrapped tile's push moves a tile out from its centre and leaves one right at the centre
+        // where it is.
+        [Fact]
+        public void AForcePushesTilesOutAndLeavesOneAtItsCentre()
+        {
+            Board board = PlayTests.Play(PlayTests.SpecialsLevel, false);
+            Tile at = board.GetCellByRowAndColumn(8, 0).m_Tile;
+            Tile near = board.GetCellByRowAndColumn(8, 1).m_Tile;
+            Vector3 centre = at.transform.position, start = near.transform.position;
+            Force force = new Force(0, 8, centre, 1f, 5f) { state = Force.ForceState.PUSH };
+
+            force.ApplyForceToTile(at);
+            force.ApplyForceToTile(near);
+
+            Assert.Equal(centre, at.transform.position);
+            Assert.True(near.transform.position.x > start.x);
+        }
+
+        // A tile turned into a fairy drops what its old type carried, a butterfly too.
+        [Fact]
+        public void ATileTurnedIntoAFairyDropsItsButterfly()
+        {
+            Board board = PlayTests.Play(PlayTests.SpecialsLevel, false);
+            Tile tile = board.GetCellByRowAndColumn(8, 0).m_Tile;
+            tile.SetTile(TileType.BUTTERFLY);
+            GameObject butterfly = (GameObject)typeof(Tile).GetField("m_Butterfly", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(tile);
+
+            tile.SetAsFairy(false, "", 1);
+            Engine.Step();
+
+            Assert.True(butterfly == null);
+            Assert.True(tile.IsFairy());
+        }
     }
 }

@@ -1,4 +1,6 @@
 using System;
+using System.Collections;
+using System.Globalization;
 using System.Linq;
 using GoogleMobileAds.Api;
 using UnityEngine;
@@ -244,6 +246,37 @@ namespace Tests
             Assert.False(map.m_PanelDailyGift.gameObject.activeSelf);
             Assert.Equal(coins, GameManager.Instance.GetCoin());
             Assert.Equal(7, PlayerPrefs.GetInt("DailyGiftCurrentDay"));
+        }
+
+        // The device's language changes between launches: the gift day, the lives' and the free
+        // spin's refill times saved under the old one still read under the new one.
+        [Fact]
+        public void SavedTimesStillReadAfterTheDeviceLanguageChanges()
+        {
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                Boot.ToMap(7);
+                GameManager.Instance.DeduceLives();
+                GameManager.Instance.ConsumeFreeSpin();
+                string[] keys = { "DailyGiftLastDay", "LastTimeAddLives", "LastTimeAddFreeSpin" };
+                string[] saved = keys.Select(k => PlayerPrefs.GetString(k)).ToArray();
+                Assert.All(saved, Assert.NotEmpty);
+
+                CultureInfo.CurrentCulture = new CultureInfo("en-US");
+                UIProgMap map = Boot.ToMap(7, () =>
+                {
+                    for (int i = 0; i < keys.Length; i++) PlayerPrefs.SetString(keys[i], saved[i]);
+                    PlayerPrefs.SetInt("Lives", 9);
+                    PlayerPrefs.SetInt("FreeSpin", 0);
+                });
+                Assert.Empty(Engine.Errors);
+                Assert.False(map.m_PanelDailyGift.gameObject.activeSelf);
+                Assert.Equal("9", map.m_UILivesBar.m_UITextLives.text);
+                Assert.Equal(0, GameManager.Instance.GetFreeSpin());
+            }
+            finally { CultureInfo.CurrentCulture = culture; }
         }
 
         [Fact]
@@ -496,7 +529,14 @@ namespace Tests
             Assert.InRange(minutes("FullLives"), 34, 36);
 
             Boot.Press(map, "ButtonSpin");
-            Boot.Press(map.m_UISpinner, "ButtonSpin");
+            // The spin is tapped after this frame's updates.
+            IEnumerator SpinAfterUpdates()
+            {
+                yield return null;
+                map.m_UISpinner.transform.Find("ButtonSpin").GetComponent<Button>().Press();
+            }
+            map.StartCoroutine(SpinAfterUpdates());
+            Engine.Run(0.2f);
             Assert.InRange(minutes("FreeSpin"), 12 * 60 - 1, 12 * 60 + 1);
         }
     }

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -232,6 +233,40 @@ namespace Tests
             Assert.True(SoundManager.Instance.m_ProgmapBG.isPlaying);
         }
 
+        // Pictures from Resources/Textures are cached and shared: a loader that never loaded leaves
+        // the one another shows, and one pointed at another picture lets go of the one it held.
+        [Fact]
+        public void ASharedPictureStaysWhileShownAndGoesWhenReleased()
+        {
+            Boot.Start();
+            string root = Path.Combine(Path.GetTempPath(), "textures-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(root, "Textures"));
+            File.WriteAllBytes(Path.Combine(root, "Textures", "picA.bytes"), new byte[1]);
+            File.WriteAllBytes(Path.Combine(root, "Textures", "picB.bytes"), new byte[1]);
+            Engine.ResourcesRoot = root;
+            MyImageLoader Loader(string path)
+            {
+                GameObject go = new GameObject(path, typeof(SpriteRenderer));
+                MyImageLoader loader = go.AddComponent<MyImageLoader>();
+                loader.m_Path = path;
+                return loader;
+            }
+            MyImageLoader first = Loader("picA"), second = Loader("picB");
+            Engine.Step();
+            Texture2D a = first.GetComponent<SpriteRenderer>().sprite.texture;
+
+            Object.DestroyImmediate(Loader("picA").gameObject);
+            Engine.Step();
+            Assert.False(a == null);
+
+            first.m_Path = "picB";
+            first.Refresh();
+            Engine.Step();
+            Assert.True(a == null);
+            Assert.False(second.GetComponent<SpriteRenderer>().sprite.texture == null);
+            Directory.Delete(root, true);
+        }
+
         [Fact]
         public void TheEventPrizeComesAfterLevelEightOnce()
         {
@@ -242,6 +277,10 @@ namespace Tests
             UIProgMap map = Object.FindObjectOfType<UIProgMap>();
             Assert.True(map.m_IsEventMode);
             Assert.Equal("ProgMapEvent1", SceneManager.GetActiveScene().name);
+            // A data sync here keeps the avatar on the event's level.
+            EventManager.TriggerEvent("DataSyncComplete");
+            Engine.Run(1f);
+            Assert.True((map.m_PlayerAvatar.transform.position - Level(map, GameManager.Instance.GetCurrentLevelEvent()).position).magnitude < 0.01f);
             Boot.Run("clickat Level2");
             Assert.False(map.m_PanelLevelInfo.activeSelf);
 
@@ -257,6 +296,10 @@ namespace Tests
             Refrigerator.Instance.LevelToPlay = Refrigerator.Instance.SaveLevelEvent = 8;
             GameManager.Instance.SetCurrentLevelEvent(9);
             ReturnFromLevel("ProgMapEvent1", true, true);
+            for (int i = 0; i < 2000 && !(Object.FindObjectOfType<UIProgMap>()?.m_PrizePopup.gameObject.activeSelf ?? false); i++)
+                Engine.Step();
+            // The space key during the prize grants nothing more.
+            Boot.Run("key Space");
             Engine.Run(20f);
             Assert.Equal(120, GameManager.Instance.GetCoin());
             Assert.Equal(3, GameManager.Instance.GetStartBoostLeft((int)StartBoosterType.Rainbow));

@@ -119,14 +119,16 @@ namespace Tests
             Boot.Close(Ui.m_UIBuyBooster);
         }
 
-        // The coins go at once, the moves after the coin animation.
+        // The coins go at once, the moves after the coin animation; a second tap during it pays
+        // nothing more.
         [Fact]
         public void PayingTwentyCoinsContinuesWithFiveMoves()
         {
-            RunOutOfMoves(25);
+            RunOutOfMoves(45);
 
             Tap("UIContinue.OnYes");
-            Assert.Equal(5, GameManager.Instance.GetCoin());
+            Tap("UIContinue.OnYes");
+            Assert.Equal(25, GameManager.Instance.GetCoin());
             Assert.Equal(0, Mission.GetMovesLeft());
             Engine.Run(1.5f);
 

@@ -166,6 +166,7 @@ namespace Tests
             Engine.Run(0.5f);
             Assert.True(ProfileManager.Instance.IsFacebookLogined());
             Assert.True(ask.gameObject.activeSelf);
+            Tests.Boot.Press(ask, "Ask");
 
             Tests.Boot.Press(ask, "IngameFriends");
             Tests.Boot.Run("tap UIFriendSelector.OnClick@f1");
@@ -173,7 +174,7 @@ namespace Tests
             Tests.Boot.Press(ask, "AllFriends");
             Tests.Boot.Press(ask, "Ask");
             Engine.Step();
-            Assert.Equal(new[] { "AskLive f2", "Invite inv1,inv2" }, FB.Requests.Select(r => r.Data + " " + string.Join(",", r.To)));
+            Assert.Equal(new[] { "AskLive f1,f2", "AskLive f2", "Invite inv1,inv2" }, FB.Requests.Select(r => r.Data + " " + string.Join(",", r.To)));
             Tests.Boot.Close(ask);
             Assert.Empty(Engine.Errors);
         }

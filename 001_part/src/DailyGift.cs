@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 
 /// <summary>
 /// Counts login days in PlayerPrefs and grants a reward on a seven-day cycle.
@@ -29,9 +30,9 @@ public class DailyGift
 	public void SaveInfo()
 	{
 		PlayerPrefs.SetInt("DailyGiftCurrentDay", m_DayCount);
-		// Stored in the current culture's format and parsed back with DateTime.Parse under the
-		// same culture.
-		PlayerPrefs.SetString("DailyGiftLastDay", m_LastDayCounted.ToString());
+		// Stored in the invariant culture, so it reads the same after the device's language or
+		// region changes.
+		PlayerPrefs.SetString("DailyGiftLastDay", m_LastDayCounted.ToString(CultureInfo.InvariantCulture));
 	}    
 
 	public void LoadInfo()
@@ -48,7 +49,7 @@ public class DailyGift
         }
         else
         {
-            m_LastDayCounted = System.DateTime.Parse(dailyGiftLastDayString);
+            m_LastDayCounted = System.DateTime.Parse(dailyGiftLastDayString, CultureInfo.InvariantCulture);
         }
 	}    
 

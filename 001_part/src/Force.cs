@@ -68,7 +68,8 @@ public class Force
 
     public void ApplyForceToTile(Tile tile)
     {
-        if (!tile.IsMoveable())
+        // A tile exactly at the centre has no direction to move in, so it stays where it is.
+        if (!tile.IsMoveable() || (tile.transform.position - position).sqrMagnitude == 0f)
         {
             return;
         }
@@ -77,8 +78,7 @@ public class Force
             Vector3 direction = position - tile.transform.position;
             float distance = direction.magnitude;
             direction = direction.normalized;
-            // Step size falls off as 1/distance, so nearer tiles move faster. A tile exactly at
-            // the centre gives distance 0 and divides by zero.
+            // Step size falls off as 1/distance, so nearer tiles move faster.
             tile.transform.position += direction * size * Time.deltaTime * 0.8f / distance;
         }
         else if (state == ForceState.PUSH)

@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System;
+using System.Globalization;
 
 /// <summary>
 /// Counter that refills one unit every m_TimeForRefill seconds up to m_MaxVlue, with value and
@@ -39,17 +40,17 @@ public class TimeRefillUnit{
 		//load current value
 		m_CurrentValue = PlayerPrefs.GetInt(m_KeyValue, m_DefaultValue);
 		//load time value
-		string defValue = System.DateTime.Now.ToString();
-		// The time is stored with the current culture's DateTime.ToString, so parsing depends on
-		// the device culture staying the same between runs.
-		m_LastTimeChange = DateTime.Parse(PlayerPrefs.GetString(m_KeyTime, defValue));
+		string defValue = System.DateTime.Now.ToString(CultureInfo.InvariantCulture);
+		// The time is stored in the invariant culture, so it reads the same after the device's
+		// language or region changes.
+		m_LastTimeChange = DateTime.Parse(PlayerPrefs.GetString(m_KeyTime, defValue), CultureInfo.InvariantCulture);
 	}
 	
 	public void Save(){
 		//write value
 		PlayerPrefs.SetInt(m_KeyValue,m_CurrentValue);
 		//write time
-		PlayerPrefs.SetString(m_KeyTime, m_LastTimeChange.ToString());
+		PlayerPrefs.SetString(m_KeyTime, m_LastTimeChange.ToString(CultureInfo.InvariantCulture));
 	}
 	
 	void UpdateLastTimeChanged(){
@@ -191,7 +192,7 @@ public class UnlimitedTimeRefill{
 		m_UnlimitedTime = PlayerPrefs.GetInt(m_KeyUnlimitedTime);
 		string loadedStartTime = PlayerPrefs.GetString(m_KeyStartTime);
 		if (!string.IsNullOrEmpty(loadedStartTime))
-			m_StartTime = DateTime.Parse(loadedStartTime);
+			m_StartTime = DateTime.Parse(loadedStartTime, CultureInfo.InvariantCulture);
 		//check if it's still valid
 		if (m_UnlimitedTime > 0){
 			TimeSpan timeChecker = System.DateTime.Now - m_StartTime;
@@ -228,7 +229,7 @@ public class UnlimitedTimeRefill{
 		{
 			m_StartTime = System.DateTime.Now;
 		}
-		PlayerPrefs.SetString(m_KeyStartTime, m_StartTime.ToString());
+		PlayerPrefs.SetString(m_KeyStartTime, m_StartTime.ToString(CultureInfo.InvariantCulture));
 		PlayerPrefs.SetInt(m_KeyUnlimitedTime, m_UnlimitedTime);
 	}
 	
@@ -645,13 +646,13 @@ public class GameManager : MonoBehaviour {
 	{
 		// A fresh install starts with 10 lives and the refill clock at now.
 		m_CurrentLives = PlayerPrefs.GetInt("Lives", 10);
-		string defValue = System.DateTime.Now.ToString();
-		m_LastTimeAddLives = System.DateTime.Parse(PlayerPrefs.GetString("LastTimeAddLives", defValue));
+		string defValue = System.DateTime.Now.ToString(CultureInfo.InvariantCulture);
+		m_LastTimeAddLives = System.DateTime.Parse(PlayerPrefs.GetString("LastTimeAddLives", defValue), CultureInfo.InvariantCulture);
 	}
 	
 	void WriteLivesPref(){
 		PlayerPrefs.SetInt("Lives", m_CurrentLives);
-		PlayerPrefs.SetString("LastTimeAddLives", m_LastTimeAddLives.ToString());
+		PlayerPrefs.SetString("LastTimeAddLives", m_LastTimeAddLives.ToString(CultureInfo.InvariantCulture));
 	}
 	//Booster left
 	public int GetBoostLeft(int id){
@@ -978,7 +979,7 @@ public class GameManager : MonoBehaviour {
 	//start counting remaining time in next frame
 	IEnumerator OnWaitingPlanPushFreeSpin()
 	{
-		yield return Yielders.EndOfFrame;
+		yield return null;
 		int remainingTime = m_FreeSpinCounter.GetRemainingReloadTime();
 		Debug.Log("Remaining Time " + remainingTime);
 		m_PushMgr.ScheduledFreeSpinPush(remainingTime);

@@ -15,6 +15,8 @@ public class MyImageLoader : MonoBehaviour
 	private static List<ExternalTexture> m_TextureList = new List<ExternalTexture>();
 
 	bool m_Loaded = false;
+	// The path whose cached texture this loader holds, which m_Path may no longer name.
+	string m_LoadedPath;
 
 	void Awake()
     {
@@ -151,6 +153,7 @@ public class MyImageLoader : MonoBehaviour
 			}
 
 			m_Loaded = true;
+			m_LoadedPath = path;
 		}
 	}
 
@@ -169,7 +172,11 @@ public class MyImageLoader : MonoBehaviour
 
     public void OnDestroy()
     {
-        // Runs even if loading failed, so a path that never loaded is skipped by RemoveTexture.
-        RemoveTexture(m_Path);
+        // Releases only the texture this loader holds, once, so other holders keep theirs.
+        if (m_Loaded)
+        {
+            RemoveTexture(m_LoadedPath);
+            m_Loaded = false;
+        }
     }
 }

@@ -162,6 +162,11 @@ public class Tile : MonoBehaviour
 			this.RemoveCreamCake();
 		}
 
+        if (IsButterFly())
+        {
+            this.RemoveButterfly();
+        }
+
         if (IsChicken())
         {
             this.RemoveChicken();

@@ -11,6 +11,9 @@ public class UIContinue : MonoBehaviour
 	public GameObject m_WithAds;
 	public GameObject m_NoAds;
 
+	// Set once Yes is paid, until the popup is shown again, so a second tap pays nothing.
+	bool m_IsPaying;
+
 	// Use this for initialization
 	void Start ()
 	{
@@ -28,8 +31,13 @@ public class UIContinue : MonoBehaviour
 	/// </summary>
 	public void OnYes()
 	{
+		if (m_IsPaying)
+		{
+			return;
+		}
 		if (GameManager.Instance.GetCoin() >= GlobalConfig.CONTINUE)
 		{
+			m_IsPaying = true;
 			StartCoroutine(coShowFlyCoin(-GlobalConfig.CONTINUE));
 		}
 		else
@@ -67,6 +75,7 @@ public class UIContinue : MonoBehaviour
 			m_NoAds.gameObject.SetActive(true);
 		}
 		
+		m_IsPaying = false;
 		this.GetComponent<UIPopup>().Show();
 	}
 }

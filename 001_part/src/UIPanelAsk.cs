@@ -28,8 +28,12 @@ public class UIPanelAsk : MonoBehaviour {
 	{
 		CreateInGameFriendList();
 		CreateInviteAbleFriendList();
-		// Starts on the invitable tab with every entry preselected.
-		OnAllFriends();
+		// Keeps the tab the panel was opened on (ShowAsAskLives runs before this on the first
+		// opening), with every entry preselected.
+		if (m_PanelIngame.activeSelf)
+			OnIngameFriends();
+		else
+			OnAllFriends();
 
 		// Either friend list can arrive after Start, so each load event rebuilds its own list.
 		EventManager.StartListening("InvitableLoaded", OnInvitableLoaded);
@@ -206,7 +210,8 @@ public class UIPanelAsk : MonoBehaviour {
 
 	public void ShowAsAskLives ()
 	{
-		Refresh();
+		// Asking for lives opens on the in-game friends' tab, so the button asks them.
+		OnIngameFriends();
 
 		m_Title.SetText("Ask for lives");
 		m_ButtonText.SetText("Ask");

@@ -20,7 +20,8 @@ public class UIPanelPrize : MonoBehaviour
 	// Update is called once per frame
 	void Update ()
     {
-        if (Input.GetKeyDown(KeyCode.Space))
+        // A testing aid of the editor: outside it, a keyboard's space key grants no prize.
+        if (Application.isEditor && Input.GetKeyDown(KeyCode.Space))
         {
             StartCoroutine(coShowPrize());
         }

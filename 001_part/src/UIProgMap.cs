@@ -399,7 +399,7 @@ public class UIProgMap : MonoBehaviour {
     /// Called after a data sync so the avatar and scroll reflect the synced progress.
     /// </summary>
     public void OnDataSync() {
-        StartCoroutine(Refresh());
+        StartCoroutine(m_IsEventMode ? RefreshEventMode() : Refresh());
     }
 
     public void OnFreeStuff() {

@@ -62,11 +62,12 @@ public class BonusStar : MonoBehaviour {
 
         // The middle point is repeated so the four-point LeanTween path forms one bezier through a
         // single control point.
-        Vector3[] p1 = new Vector3[]{start,p,p,end};
+        Vector3[] path = new Vector3[]{start,p,p,end};
 		// Targets within 0.5 units skip the flight and convert at once.
 		if ((end - start).magnitude > 0.5f)
         {
-            LeanTween.move(gameObject,p1,0.4f).setEase(LeanTweenType.easeInQuad).setOnComplete(OnComplete);
+            LeanTween.move(gameObject,path,0.4f)
+.setEase(LeanTweenType.easeInQuad).setOnComplete(OnComplete);
         }
         else
         {

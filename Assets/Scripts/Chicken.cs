@@ -27,7 +27,8 @@ public class Chicken : MonoBehaviour
 
 	public void SetDirection(int direction)
 	{
-		m_Animator.SetFloat("Direction", (float)direction);
+		m_Animator.SetFloat("Direction", direction);
+
 	}
 
 	public void PlayFinish()

@@ -74,10 +74,9 @@ public class Flamingo : MonoBehaviour {
         // tell a fish is still in flight.
         GameManager.Instance.BoardInstance.FishFlying++;
 
-        Vector3 start = fish.transform.position;
         Vector3 end = transform.position + m_Ofsset * transform.localScale.y;
-        float time = 0;
-        float startScale = 1.0f;
+        float startScale
+ = 1.0f;
         float endScale = 1.2f;
         fish.transform.Find("Image").GetComponent<SpriteRenderer>().sortingOrder = 1;
         

@@ -155,18 +155,18 @@ public class Fomation
             for (int i = 0; i < m_CellList.Count; ++i)
             {
                 List<int> undone = new List<int>();
-                List<int> distances = new List<int>();
-                List<int> result = new List<int>();
+                List<int> unreached = new List<int>();
+                List<int> steps = new List<int>();
                 for (int j = 0; j < m_CellList.Count; j++)
                 {
-                    distances.Add(j);
-                    result.Add(1000);
+                    unreached.Add(j);
+                    steps.Add(1000);
                 }
                 undone.Add(i);
-                // distances holds the cells not yet reached. Removing one once it is reached keeps
+                // unreached holds the cells not yet reached. Removing one once it is reached keeps
                 // each cell from being visited twice.
-                distances.RemoveAt(i);
-                result[i] = 0;
+                unreached.RemoveAt(i);
+                steps[i] = 0;
                 int longest = 0;
                 while (undone.Count > 0)
                 {
@@ -175,19 +175,19 @@ public class Fomation
                     var fromCell = m_CellList[cur];
                     // Iterating backwards lets RemoveAt run inside the loop without skipping
                     // entries.
-                    for (int j = distances.Count - 1; j >= 0; --j)
+                    for (int j = unreached.Count - 1; j >= 0; --j)
                     {
-                        int id = distances[j];
+                        int id = unreached[j];
                         var toCell = m_CellList[id];
                         if (Mathf.Abs(fromCell.row - toCell.row) + Mathf.Abs(fromCell.col - toCell.col) == 1)
                         {
-                            undone.Add(distances[j]);
-                            result[distances[j]] = result[cur] + 1;
-                            if (result[distances[j]] > longest)
+                            undone.Add(unreached[j]);
+                            steps[unreached[j]] = steps[cur] + 1;
+                            if (steps[unreached[j]] > longest)
                             {
-                                longest = result[distances[j]];
+                                longest = steps[unreached[j]];
                             }
-                            distances.RemoveAt(j);
+                            unreached.RemoveAt(j);
                         }
                     }
                 }
@@ -211,15 +211,15 @@ public class Fomation
     public void ReCalculateDistance()
     {
         List<int> undone = new List<int>();
-        List<int> distances = new List<int>();
+        List<int> unreached = new List<int>();
         m_Distance = new List<int>();
         for (int j = 0; j < m_CellList.Count; j++)
         {
-            distances.Add(j);
+            unreached.Add(j);
             m_Distance.Add(1000);
         }
         undone.Add(m_SaveIdx);
-        distances.RemoveAt(m_SaveIdx);
+        unreached.RemoveAt(m_SaveIdx);
         m_Distance[m_SaveIdx] = 0;
         int longest = 0;
         while (undone.Count > 0)
@@ -227,19 +227,19 @@ public class Fomation
             int cur = undone[0];
             undone.RemoveAt(0);
             var fromCell = m_CellList[cur];
-            for (int j = distances.Count - 1; j >= 0; --j)
+            for (int j = unreached.Count - 1; j >= 0; --j)
             {
-                int id = distances[j];
+                int id = unreached[j];
                 var toCell = m_CellList[id];
                 if (Mathf.Abs(fromCell.row - toCell.row) + Mathf.Abs(fromCell.col - toCell.col) == 1)
                 {
-                    undone.Add(distances[j]);
-                    m_Distance[distances[j]] = m_Distance[cur] + 1;
-                    if (m_Distance[distances[j]] > longest)
+                    undone.Add(unreached[j]);
+                    m_Distance[unreached[j]] = m_Distance[cur] + 1;
+                    if (m_Distance[unreached[j]] > longest)
                     {
-                        longest = m_Distance[distances[j]];
+                        longest = m_Distance[unreached[j]];
                     }
-                    distances.RemoveAt(j);
+                    unreached.RemoveAt(j);
                 }
             }
         }

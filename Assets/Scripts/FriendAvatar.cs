@@ -58,15 +58,15 @@ public class FriendAvatar : MonoBehaviour {
 
         // Waits with no time limit for the file to appear, so an avatar that never downloads
         // leaves this coroutine running.
-        while (false == File.Exists(path))
+        while (!File.Exists(path))
         {
             yield return Yielders.EndOfFrame;
         }
 
-        // This local hides the m_Texture field, so the field stays null and OnDestroy does not
+        // A local, not the m_Texture field, so the field stays null and OnDestroy does not
         // destroy the shared cached texture.
-        Texture2D m_Texture = AvatarTextureManager.LoadTexture(path);
-        Sprite s = Sprite.Create(m_Texture, new Rect(0, 0, m_Texture.width, m_Texture.height), new Vector2(0.5f,0.5f));
+        Texture2D texture = AvatarTextureManager.LoadTexture(path);
+        Sprite s = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f,0.5f));
 
         if (GetComponent<UnityEngine.UI.Image>())
 		{
@@ -78,7 +78,8 @@ public class FriendAvatar : MonoBehaviour {
             GetComponent<SpriteRenderer>().sprite = s;
             float AvatarSize = 80;
             // Scales the sprite to a width of 80 texture pixels; a 160 px texture gives 0.5.
-            float scale = AvatarSize / m_Texture.width;
+            float scale = AvatarSize / texture.width;
+
             transform.localScale = new Vector3(scale, scale, scale);
 			// Undoes the parent scale for the frame: with scale 0.5 the frame gets 2.5 / 0.5 * 0.4
 			// = 2.

@@ -477,14 +477,12 @@ public class GameManager : MonoBehaviour {
 	//Current level
 	public int GetCurrentLevel()
 	{		
-		int level = PlayerPrefs.GetInt("CurrentLevel", 1);
-		return level;
+		return PlayerPrefs.GetInt("CurrentLevel", 1);
 	}
 	
 	public int GetCurrentLevelEvent()
 	{		
-		int level = PlayerPrefs.GetInt("CurrentLevelEvent", 1);
-		return level;
+		return PlayerPrefs.GetInt("CurrentLevelEvent", 1);
 	}
 	
 	public void SetCurrentLevel(int level)
@@ -1011,8 +1009,8 @@ public class GameManager : MonoBehaviour {
 	/// </summary>
 	public void CheckNewEventAndReset()
 	{
-		int val = PlayerPrefs.GetInt("HasNewEvent", 1);
-		if (val == 1){
+		if (PlayerPrefs.GetInt("HasNewEvent", 1) == 1){
+
 			PlayerPrefs.SetInt("HasNewEvent", 0);
 			//reset current level
 			SetCurrentLevelEvent(1);

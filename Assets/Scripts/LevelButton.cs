@@ -98,7 +98,6 @@ public class LevelButton : MonoBehaviour
             // A release over the UI object named "ButtonEvent" is ignored so that button's tap
             // does not also open this level.
             if (!EventSystem.current || !EventSystem.current.currentSelectedGameObject || !EventSystem.current.currentSelectedGameObject.name.Equals ("ButtonEvent")) {
-                Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition );
                 var pos = new Vector2(Input.mousePosition.x, Input.mousePosition.y);
                 var worldPos = Camera.main.ScreenToWorldPoint(pos);
                 worldPos.z = 0f;
@@ -216,8 +215,7 @@ public class LevelButton : MonoBehaviour
                 if (m_LevelNumber == currentLevel - 1) {
 
                     yield return Yielders.Get(0.5f);
-                    int star = result;
-                    star = Mathf.Clamp(star, 1, 3);
+
 
                 } else if (m_LevelNumber == currentLevel) {
                     yield return Yielders.Get(1.5f);

@@ -124,8 +124,7 @@ public class LevelInfo
 
     public void SaveToJson(string path)
     {
-        string str = JsonMapper.ToJson(this);
-        File.WriteAllText(path, str);
+        File.WriteAllText(path, JsonMapper.ToJson(this));
     }
 
     static public LevelInfo LoadFromJson(string text)
@@ -148,8 +147,8 @@ public class LevelInfo
         TextAsset asset = Resources.Load("level/" + level, typeof(TextAsset)) as TextAsset;
         if (asset != null)
         {
-            LevelInfo li = LevelInfo.LoadFromJson(asset.text);
-            return li;
+            return LevelInfo.LoadFromJson(asset.text);
+
         }
         return null;
     }

@@ -68,7 +68,6 @@ public class MissionManager : MonoBehaviour
 
     public void OnCellEarn(CellType type, int color)
     {
-        bool orderLeft = false;
         if (type == CellType.CELL_COOKIE)
         {
 
@@ -126,31 +125,31 @@ public class MissionManager : MonoBehaviour
             
             // m_GameModePrefab is indexed by goal: 0 orders, 1 ice cream, 2 cookie, 3 boss, 4
             // chicken run.
-            GameObject obj = GameObject.Instantiate(m_GameModePrefab[0], Vector3.zero, Quaternion.identity) as GameObject;
+            GameObject obj = GameObject.Instantiate(m_GameModePrefab[(int)LevelTargetType.ORDER], Vector3.zero, Quaternion.identity);
             m_GuestMode = obj.GetComponent<GuestMode>();
             StartCoroutine(m_GuestMode.SetTarget(typeNeed, quantityNeed));
         }
         else if (li.m_LevelTarget.m_TargetType == LevelTargetType.ICE_CREAM)
         {
-            GameObject obj = GameObject.Instantiate(m_GameModePrefab[1], Vector3.zero, Quaternion.identity) as GameObject;
+            GameObject obj = GameObject.Instantiate(m_GameModePrefab[(int)LevelTargetType.ICE_CREAM], Vector3.zero, Quaternion.identity);
             m_FishMode = obj.GetComponent<FishMode>();
             m_FishMode.SetTarget(li.m_LevelTarget.m_IceCream);
         }
         else if (li.m_LevelTarget.m_TargetType == LevelTargetType.COOKIE)
         {
-            GameObject obj = GameObject.Instantiate(m_GameModePrefab[2], Vector3.zero, Quaternion.identity) as GameObject;
+            GameObject obj = GameObject.Instantiate(m_GameModePrefab[(int)LevelTargetType.COOKIE], Vector3.zero, Quaternion.identity);
             m_CookieMode = obj.GetComponent<CookieMode>();
             m_CookieMode.SetTarget(li.m_LevelTarget.m_Cookie);
         }
         else if (li.m_LevelTarget.m_TargetType == LevelTargetType.BOSS)
         {
-            GameObject obj = GameObject.Instantiate(m_GameModePrefab[3], Vector3.zero, Quaternion.identity) as GameObject;
+            GameObject obj = GameObject.Instantiate(m_GameModePrefab[(int)LevelTargetType.BOSS], Vector3.zero, Quaternion.identity);
             m_BossMode = obj.GetComponent<BossMode>();
             m_BossMode.SetTarget(li.m_LevelTarget.m_Fairies);
         }
         else if (li.m_LevelTarget.m_TargetType == LevelTargetType.CHICKEN_RUN)
         {
-            GameObject obj = GameObject.Instantiate(m_GameModePrefab[4], Vector3.zero, Quaternion.identity) as GameObject;
+            GameObject obj = GameObject.Instantiate(m_GameModePrefab[(int)LevelTargetType.CHICKEN_RUN], Vector3.zero, Quaternion.identity);
             m_ChickenMode = obj.GetComponent<ChickenMode>();
             // Chicken run uses the fairy count as its goal.
             m_ChickenMode.SetTarget(li.m_LevelTarget.m_Fairies);

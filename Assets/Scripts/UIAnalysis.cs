@@ -22,36 +22,36 @@ public class LevelAnalytic
 	public int totalConfirmYes;
 	public int totalConfirmNo;
 	
-	public void LevelPlay(PlayLevelParams ee)
+	public void LevelPlay(PlayLevelParams playParams)
 	{
 		played++;
 		// Grows the list until index tryCount exists. For example, tryCount 3 on an empty list
 		// adds four zeros.
-		while (tryCountList.Count - 1 < ee.tryCount)
+		while (tryCountList.Count - 1 < playParams.tryCount)
 		{
 			tryCountList.Add(0);
 		}
-		tryCountList[ee.tryCount]++;
+		tryCountList[playParams.tryCount]++;
 	}
 	
-	public void LevelEnd(EndLevelParmas ee)
+	public void LevelEnd(EndLevelParmas endParams)
 	{
 		// Result 1 counts as a win, 2 as a loss and 3 as a give-up. Any other value counts toward
 		// none.
-		if (ee.result == 1)
+		if (endParams.result == 1)
 		{
 			win++;
 		}
-		else if (ee.result == 2)
+		else if (endParams.result == 2)
 		{
 			lose++;
 		}
-		else if (ee.result == 3)
+		else if (endParams.result == 3)
 		{
 			giveup++;
 		}
 		
-		if (ee.continued)
+		if (endParams.continued)
 		{
 			rebuy++;
 		}
@@ -63,9 +63,9 @@ public class LevelAnalytic
 			preBoost.Add(0);
 		}
 		
-		for (int i = 0; i < ee.preBoostUsed.Length; ++i)
+		for (int i = 0; i < endParams.preBoostUsed.Length; ++i)
 		{
-			preBoost[i] += ee.preBoostUsed[i];
+			preBoost[i] += endParams.preBoostUsed[i];
 		}
 		
 		// Pads to four slots. boostUsed must have at most four entries.
@@ -74,16 +74,16 @@ public class LevelAnalytic
 			ingameBoost.Add(0);
 		}
 		
-		for (int i = 0; i < ee.boostUsed.Length; ++i)
+		for (int i = 0; i < endParams.boostUsed.Length; ++i)
 		{
-			ingameBoost[i] += ee.boostUsed[i];
+			ingameBoost[i] += endParams.boostUsed[i];
 		}
 	}
 	
-	public void ContinueConfirm(ContinueConfirmParams ee)
+	public void ContinueConfirm(ContinueConfirmParams confirmParams)
 	{
 		totalConfirm++;
-		if (ee.result) totalConfirmYes++;
+		if (confirmParams.result) totalConfirmYes++;
 		else totalConfirmNo++;
 	}
 }
@@ -155,10 +155,10 @@ public class UIAnalysis : MonoBehaviour
 				// 30-character cell it keeps characters 9 to 28. Cells shorter than ten characters
 				// throw.
 				string json = jsonRaw.Substring(9, jsonRaw.Length - 10);
-			 	PlayLevelParams ppp = LitJson.JsonMapper.ToObject<PlayLevelParams>(json);
+			 	PlayLevelParams playParams = LitJson.JsonMapper.ToObject<PlayLevelParams>(json);
 			 	
-			 	int levelIndex = ppp.level;
-			 	levelList[levelIndex - 1].LevelPlay(ppp);
+			 	int levelIndex = playParams.level;
+			 	levelList[levelIndex - 1].LevelPlay(playParams);
 			}
 			
 			if (!string.IsNullOrEmpty(eventName) && eventName.Equals("EndLevel"))
@@ -166,10 +166,10 @@ public class UIAnalysis : MonoBehaviour
 				string jsonRaw = grids[8, i];
 				string json = jsonRaw.Substring(9, jsonRaw.Length - 10);
 				Debug.Log(json);
-			 	EndLevelParmas ee = LitJson.JsonMapper.ToObject<EndLevelParmas>(json);
+			 	EndLevelParmas endParams = LitJson.JsonMapper.ToObject<EndLevelParmas>(json);
 			 	
-			 	int levelIndex = ee.level;
-			 	levelList[levelIndex - 1].LevelEnd(ee);
+			 	int levelIndex = endParams.level;
+			 	levelList[levelIndex - 1].LevelEnd(endParams);
 			}
 			
 			if (!string.IsNullOrEmpty(eventName) && eventName.Equals("ContinueConfirm"))
@@ -177,10 +177,10 @@ public class UIAnalysis : MonoBehaviour
 				string jsonRaw = grids[8, i];
 				string json = jsonRaw.Substring(9, jsonRaw.Length - 10);
 				Debug.Log(json);
-			 	ContinueConfirmParams ee = LitJson.JsonMapper.ToObject<ContinueConfirmParams>(json);
+			 	ContinueConfirmParams confirmParams = LitJson.JsonMapper.ToObject<ContinueConfirmParams>(json);
 			 	
-			 	int levelIndex = ee.level;
-			 	levelList[levelIndex - 1].ContinueConfirm(ee);
+			 	int levelIndex = confirmParams.level;
+			 	levelList[levelIndex - 1].ContinueConfirm(confirmParams);
 			}
 		}
 		

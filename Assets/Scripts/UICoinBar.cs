@@ -38,9 +38,9 @@ public class UICoinBar : MonoBehaviour
 	
 	private void RefreshCoinText()
 	{
-		// The explicit bool uses Unity's object check, so a missing or destroyed manager skips the
-		// update.
-		if ((bool) GameManager.Instance)
+		// The bool uses Unity's object check, so a missing or destroyed manager skips the update.
+		if (GameManager.Instance)
+
 		{
 			m_CoinText.text = GameManager.Instance.GetCoin().ToString();
 		}

@@ -115,24 +115,24 @@ public class UIIngame : MonoBehaviour {
 
 		switch (GameManager.Instance.MissionMgrInstance.GetMode())
 		{
-			case 0:
+			case (int)LevelTargetType.ORDER:
 			m_LevelDescriptionText.text = "Fulfill all orders!!";
 			break;
 
-			case 1:
+			case (int)LevelTargetType.ICE_CREAM:
 			m_LevelDescriptionText.text = "Find all the ice cream!!";
 			break;
 
-			case 2:
+			case (int)LevelTargetType.COOKIE:
 			m_LevelDescriptionText.text = "Crack all cookies!!";
 			break;
 
-			case 3:
+			case (int)LevelTargetType.BOSS:
 			m_LevelDescriptionText.text = "Feed the Big Dog!!";
 			break;
 
 			// Chicken Level
-			case 4:
+			case (int)LevelTargetType.CHICKEN_RUN:
 			m_LevelDescriptionText.text = GlobalConfig.EVENT_MODE_DESCRIPTION;
 			break;
 		}

@@ -144,7 +144,6 @@ public class UIOrderBox : MonoBehaviour {
 	/// </summary>
 	public bool WillBeEarn( TileType type, int color, ref Vector3 targetPos , ref int orderID )
 	{
-		bool flag = false;
 		for ( int i = 0; i < m_UIOrder.Length; i++ )
 		{
 			if ( m_UIOrder[i] != null && m_UIOrder[i].WillTake( type, color ) )
@@ -155,8 +154,9 @@ public class UIOrderBox : MonoBehaviour {
 			}
 		}
 
-		return flag;
+		return false;
 	}
+
 
 	/// <summary>
 	/// Lists only orders still logically open, with counts after reserved tiles.

@@ -94,12 +94,12 @@ public class UIPanelMessage : MonoBehaviour {
 		}
 		else if (rq.data.Equals("AskLive"))
 		{
-			ProfileManager profileManager = ProfileManager.Instance;
 			List<string> receivers = new List<string>();
 
 			receivers.Add(rq.from);
 
-			profileManager.SendLives(receivers);
+			ProfileManager.Instance.SendLives(receivers);
+
 		}
 
 		ProfileManager.Instance.FinishRequest(rq);

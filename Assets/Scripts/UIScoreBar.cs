@@ -27,22 +27,22 @@ public class UIScoreBar : MonoBehaviour {
         if (!Mathf.Approximately(m_Current, m_Target)) {
             m_Current = Mathf.Lerp(m_Current, m_Target, Time.deltaTime*10);
             float t = m_Current / m_Target;
-            float x = 0;
+            float fillScale = 0;
             switch(m_CurrentProgress) {
                 case -1:
-                    x = 0;
+                    fillScale = 0;
                     break;
                 case 0:
-                    x = 0.5f;
+                    fillScale = 0.5f;
                     break;
                 case 1:
-                    x = 1f;
+                    fillScale = 1f;
                     break;
                 case 2:
-                    x = 1f;
+                    fillScale = 1f;
                     break;
             }
-            t = Mathf.Clamp(t * x, 0, 1);
+            t = Mathf.Clamp(t * fillScale, 0, 1);
             m_MidImage.fillAmount = t;
         }
 	}

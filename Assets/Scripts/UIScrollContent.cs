@@ -64,7 +64,6 @@ public class UIScrollContent : MonoBehaviour {
         } else {
             
           
-            int temp = count - 1;
             active = 0;
             makeUpOffset = 0;
             // In reverse the last child is placed on top, with fixed spacing and a viewport test
@@ -84,8 +83,8 @@ public class UIScrollContent : MonoBehaviour {
                 else {
                     t.gameObject.SetActive(false);
                 }
-                temp--;
                 active++;
+
             }
             m_ScrollContent.sizeDelta = new Vector2(x, m_ContentHeight * active + m_StartPosY / 2);
         }

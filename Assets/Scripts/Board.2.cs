@@ -7,8 +7,8 @@ public partial class Board : MonoBehaviour
 {
     public void AddConvayor(int row, int col, int prev, int next)
     {
-        GameObject toInstan = Resources.Load<GameObject>("Prefab/Convayor");
-        GameObject go = Instantiate(toInstan, Vector3.zero, Quaternion.identity) as GameObject;
+        GameObject prefab = Resources.Load<GameObject>("Prefab/Convayor");
+        GameObject go = Instantiate(prefab, Vector3.zero, Quaternion.identity);
         Convayor w = go.GetComponent<Convayor>();
         w.SetConvayor(prev, next);
         w.Position = BoardPosition.GetBoardPosition(row, col);
@@ -23,8 +23,8 @@ public partial class Board : MonoBehaviour
     }
     public void AddSaveZone(int row, int col)
     {
-        GameObject toInstan = Resources.Load<GameObject>("Prefab/SaveZone");
-        GameObject go = Instantiate(toInstan, Vector3.zero, Quaternion.identity) as GameObject;
+        GameObject prefab = Resources.Load<GameObject>("Prefab/SaveZone");
+        GameObject go = Instantiate(prefab, Vector3.zero, Quaternion.identity);
         SaveZone zone = go.GetComponent<SaveZone>();
         zone.Position = BoardPosition.GetBoardPosition(row, col);
         Vector3 pos = GetTopLeftTilePosition();
@@ -37,8 +37,8 @@ public partial class Board : MonoBehaviour
 
     public void AddWay(int row, int col, int id, bool isout, bool visible)
     {
-        GameObject toInstan = Resources.Load<GameObject>("Prefab/Way");
-        GameObject go = Instantiate(toInstan, Vector3.zero, Quaternion.identity) as GameObject;
+        GameObject prefab = Resources.Load<GameObject>("Prefab/Way");
+        GameObject go = Instantiate(prefab, Vector3.zero, Quaternion.identity);
         Way w = go.GetComponent<Way>();
         w.SetID(id, isout,visible);
         w.Position = BoardPosition.GetBoardPosition(row, col);
@@ -75,8 +75,8 @@ public partial class Board : MonoBehaviour
 
     public Spawner AddSpawner(int row, int col, int id)
     {
-        GameObject toInstan = Resources.Load<GameObject>("Prefab/Spawner");
-        GameObject go = Instantiate(toInstan, Vector3.zero, Quaternion.identity) as GameObject;
+        GameObject prefab = Resources.Load<GameObject>("Prefab/Spawner");
+        GameObject go = Instantiate(prefab, Vector3.zero, Quaternion.identity);
         Spawner w = go.GetComponent<Spawner>();
         w.Position = BoardPosition.GetBoardPosition(row, col);
         Vector3 pos = GetTopLeftTilePosition();
@@ -98,8 +98,8 @@ public partial class Board : MonoBehaviour
     }
     public StartBoost AddStartBoost(int row, int col, int type, int direction)
     {
-        GameObject toInstan = Resources.Load<GameObject>("Prefab/StartBoost");
-        GameObject go = Instantiate(toInstan, Vector3.zero, Quaternion.identity) as GameObject;
+        GameObject prefab = Resources.Load<GameObject>("Prefab/StartBoost");
+        GameObject go = Instantiate(prefab, Vector3.zero, Quaternion.identity);
         StartBoost w = go.GetComponent<StartBoost>();
         w.Position = BoardPosition.GetBoardPosition(row, col);
         Vector3 pos = GetTopLeftTilePosition();
@@ -428,11 +428,11 @@ public partial class Board : MonoBehaviour
             }
             else
             {
-                GameObject go2 = SimplePool.Spawn("Tile", Vector3.zero, Quaternion.identity);
-                go2.transform.position = c.transform.position + new Vector3(0, 0, -0.5f);
-                go2.GetComponent<Tile>().m_CellOwner = c;
-                go2.GetComponent<Tile>().SetTile(TileType.JAM, 0);
-                c.m_Tile = go2.GetComponent<Tile>();
+                GameObject tileObject = SimplePool.Spawn("Tile", Vector3.zero, Quaternion.identity);
+                tileObject.transform.position = c.transform.position + GlobalConfig.CELL_TILE_DISTANCE;
+                tileObject.GetComponent<Tile>().m_CellOwner = c;
+                tileObject.GetComponent<Tile>().SetTile(TileType.JAM, 0);
+                c.m_Tile = tileObject.GetComponent<Tile>();
             }
             SoundManager.Instance.PlaySpawnJam();
         }
@@ -463,7 +463,6 @@ public partial class Board : MonoBehaviour
     IEnumerator SpawnJamIfNeeded()
     {
         List<Cell> listCellToSpawnJam = new List<Cell>();
-        bool jamfound = false;
         for (int i = 0; i < m_Height; i++)
         {
             for (int j = 0; j < m_Width; j++)
@@ -519,11 +518,11 @@ public partial class Board : MonoBehaviour
                 go.GetComponent<Spider>().PlayAppearAnimation();
                 yield return Yielders.Get(1.0f);
                 SimplePool.Despawn(go);
-                GameObject go2 = SimplePool.Spawn("Tile", Vector3.zero, Quaternion.identity);
-                go2.transform.position = c.transform.position + new Vector3(0, 0, -0.5f);
-                go2.GetComponent<Tile>().m_CellOwner = c;
-                go2.GetComponent<Tile>().SetTile(TileType.JAM, 0);
-                c.m_Tile = go2.GetComponent<Tile>();
+                GameObject tileObject = SimplePool.Spawn("Tile", Vector3.zero, Quaternion.identity);
+                tileObject.transform.position = c.transform.position + GlobalConfig.CELL_TILE_DISTANCE;
+                tileObject.GetComponent<Tile>().m_CellOwner = c;
+                tileObject.GetComponent<Tile>().SetTile(TileType.JAM, 0);
+                c.m_Tile = tileObject.GetComponent<Tile>();
                 SoundManager.Instance.PlaySpawnJam();
             }
         }
@@ -549,25 +548,25 @@ public partial class Board : MonoBehaviour
                 Cell c = m_CellMat[i, j];
                 if (c.IsInvalid()) continue;
 
-                Cell c2 = m_CellMat[i + 1, j];
-                if (!c2.IsInvalid())
+                Cell down = m_CellMat[i + 1, j];
+                if (!down.IsInvalid())
                 {
-                    c.Down = c2;
+                    c.Down = down;
                 }
                 if (j > 0)
                 {
-                    Cell c3 = m_CellMat[i + 1, j - 1];
-                    if (!c3.IsInvalid())
+                    Cell downLeft = m_CellMat[i + 1, j - 1];
+                    if (!downLeft.IsInvalid())
                     {
-                        c.DownLeft = c3;
+                        c.DownLeft = downLeft;
                     }
                 }
                 if (j < m_Width - 1)
                 {
-                    Cell c4 = m_CellMat[i + 1, j + 1];
-                    if (!c4.IsInvalid())
+                    Cell downRight = m_CellMat[i + 1, j + 1];
+                    if (!downRight.IsInvalid())
                     {
-                        c.DownRight = c4;
+                        c.DownRight = downRight;
                     }
                 }
             }
@@ -614,11 +613,11 @@ public partial class Board : MonoBehaviour
                     GameObject go = SimplePool.Spawn("Tile", Vector3.zero, Quaternion.identity);
                     // The new tile starts at the bag's position and moves to its owner cell, which
                     // gives the spread-out animation.
-                    go.transform.position = m_CellMat[pos.row, pos.col].transform.position + new Vector3(0, 0, -0.5f);
+                    go.transform.position = m_CellMat[pos.row, pos.col].transform.position + GlobalConfig.CELL_TILE_DISTANCE;
                     go.GetComponent<Tile>().m_CellOwner = m_CellMat[newPos.row, newPos.col];
                     go.GetComponent<Tile>().SetTile(TileType.COLOR, color);
-                    m_CellMat[newPos.row, newPos.col].GetComponent<Cell>().m_Tile = go.GetComponent<Tile>();
-                    go.GetComponent<Tile>().AddRoute(m_CellMat[newPos.row, newPos.col].transform.position + new Vector3(0, 0, -0.5f), false);
+                    m_CellMat[newPos.row, newPos.col].m_Tile = go.GetComponent<Tile>();
+                    go.GetComponent<Tile>().AddRoute(m_CellMat[newPos.row, newPos.col].transform.position + GlobalConfig.CELL_TILE_DISTANCE, false);
                     go.GetComponent<Tile>().StartMoveToOwner();
                 }
             }
@@ -642,7 +641,7 @@ public partial class Board : MonoBehaviour
                         if (m_CellMat[i, j].m_Tile.m_Color == 0)
                         {
                             found = true;
-                            m_CellMat[i, j].m_Tile.StartExplode(false, Vector3.zero + new Vector3(0, 7, 0), true, false);
+                            m_CellMat[i, j].m_Tile.StartExplode(false, new Vector3(0, 7, 0), true, false);
                         }
                     }
                 }
@@ -778,8 +777,8 @@ public partial class Board : MonoBehaviour
     {
         // set the suggest move last time to say the player he can do something.
         lastTimeSuggest = Time.time;
-        a.m_Tile.transform.position = a.transform.position + new Vector3(0, 0, -0.5f);
-        b.m_Tile.transform.position = b.transform.position + new Vector3(0, 0, -0.5f);
+        a.m_Tile.transform.position = a.transform.position + GlobalConfig.CELL_TILE_DISTANCE;
+        b.m_Tile.transform.position = b.transform.position + GlobalConfig.CELL_TILE_DISTANCE;
         if (a.m_Pos.row == b.m_Pos.row)
         {
             if (a.m_Pos.col > b.m_Pos.col)  // Move left effect
@@ -900,8 +899,6 @@ public partial class Board : MonoBehaviour
         int moveMax = 0;
         int scoreMin = 100000000;
         int scoreMax = 0;
-        int moveAverage = 0;
-        int socreAverage = 0;
         int moveSum = 0;
         int scoreSum = 0;
         // Auto-plays the level 100 times and shows the minimum, maximum and average moves; the
@@ -1059,8 +1056,7 @@ public partial class Board : MonoBehaviour
 
     int GetFormationScore(Fomation fm)
     {
-        int val = GameManager.Instance.MissionMgrInstance.GetFomationScore(fm);
-        return val;
+        return GameManager.Instance.MissionMgrInstance.GetFomationScore(fm);
     }
 
     /// <summary>

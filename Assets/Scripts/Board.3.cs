@@ -6,7 +6,7 @@ using UnityEngine.SceneManagement;
 
 public partial class Board : MonoBehaviour
 {
-	#region int
+	#region Boosters
     /// <summary>
     /// Counts the cookie cells on the board that also appear in the formation's cell list. A cell
     /// listed twice is counted twice.
@@ -226,7 +226,6 @@ public partial class Board : MonoBehaviour
 		SoundManager.Instance.PlayUseBoost();
 		int color = c.m_Tile.m_Color;
 		float step = 0.2f;
-		float delay = 0.0f;
 		// Each matching tile is started 0.2 s after the previous one, so the whole colour clears
 		// in sequence. The colour is read once from the tapped tile, which must therefore have a
 		// tile.
@@ -237,7 +236,6 @@ public partial class Board : MonoBehaviour
 				if (m_CellMat[i, j].m_Tile && m_CellMat[i, j].m_Tile.m_Color == color)
 				{
 					StartCoroutine(DoBoostSingleNoFill(m_CellMat[i, j]));
-					delay += step;
 					yield return Yielders.Get(step);
 				}
 			}
@@ -368,40 +366,40 @@ public partial class Board : MonoBehaviour
 		// Using m_lastSpawn
 		List<int> demandColors = new List<int>();
 		List<int> demandCount = new List<int>();
-		List<int> excessCount = new List<int>();
+		List<int> shortfalls = new List<int>();
 
 		GameManager.Instance.MissionMgrInstance.GetCurrentDemand(ref demandColors, ref demandCount);
-		int maxExcessCount = 0;
-		int maxExcessColor = -1;
+		int maxShortfall = 0;
+		int maxShortfallIndex = -1;
 		for (int i = 0; i < demandColors.Count; i++)
 		{
 			int count = GetCountOfTile(demandColors[i]);
 			if (count < demandCount[i])
 			{
-				excessCount.Add(demandCount[i] - count);
+				shortfalls.Add(demandCount[i] - count);
 			}
 			else
 			{
-				excessCount.Add(0);
+				shortfalls.Add(0);
 			}
 			// Uses strict less-than, so on equal shortfalls the first listed demand wins. A
 			// shortfall of zero never selects anything.
-			if (maxExcessCount < excessCount[excessCount.Count - 1])
+			if (maxShortfall < shortfalls[shortfalls.Count - 1])
 			{
-				maxExcessCount = excessCount[excessCount.Count - 1];
-				maxExcessColor = i;
+				maxShortfall = shortfalls[shortfalls.Count - 1];
+				maxShortfallIndex = i;
 			}
 		}
 
 		int spawn = 0;
-		if (maxExcessColor >= 0 && UnityEngine.Random.Range(0, 5) <= 3)
+		if (maxShortfallIndex >= 0 && UnityEngine.Random.Range(0, 5) <= 3)
 		{
-			if (demandColors[maxExcessColor] <= 5)
+			if (demandColors[maxShortfallIndex] <= 5)
 			{
 				type = TileType.COLOR;
-				color = demandColors[maxExcessColor];
+				color = demandColors[maxShortfallIndex];
 			}
-			else if (demandColors[maxExcessColor] == 6)
+			else if (demandColors[maxShortfallIndex] == 6)
 			{
 				if (UnityEngine.Random.Range(0, 10) == 0)
 				{
@@ -414,12 +412,12 @@ public partial class Board : MonoBehaviour
 					color = UnityEngine.Random.Range(0, 6);
 				}
 			}
-			else if (demandColors[maxExcessColor] == 7)
+			else if (demandColors[maxShortfallIndex] == 7)
 			{
 				type = TileType.CREAMCAKE_3;
 				color = 0;
 			}
-			spawn = demandColors[maxExcessColor];
+			spawn = demandColors[maxShortfallIndex];
 		}
 		else
 		{
@@ -906,15 +904,15 @@ public partial class Board : MonoBehaviour
 		int[] dc = {0, -1, 0, 1};
 		// The visited grid is fixed at 9 by 9, so row and col must stay below 9 whatever m_Width
 		// and m_Height are.
-		bool[,] flag = new bool[9, 9];
+		bool[,] unvisited = new bool[9, 9];
 		for (int i = 0; i < 9; i++)
 		{
 			for (int j = 0; j < 9; j++)
 			{
-				flag[i, j] = true;
+				unvisited[i, j] = true;
 			}
 		}
-		flag[row, col] = false;
+		unvisited[row, col] = false;
 		while (qr.Count > 0)
 		{
 			int cr = qr[0];
@@ -925,13 +923,13 @@ public partial class Board : MonoBehaviour
 			{
 				int sr = cr + dr[i];
 				int sc = cc + dc[i];
-				if (IsBoardPositionValid(sr, sc) && flag[sr, sc])
+				if (IsBoardPositionValid(sr, sc) && unvisited[sr, sc])
 				{
 					if (m_CellMat[sr, sc].cellType == CellType.CELL_CHICKEN_PATH)
 					{
 						qr.Add(sr);
 						qc.Add(sc);
-						flag[sr, sc] = false;
+						unvisited[sr, sc] = false;
 					}
 
 					if (!m_CellMat[sr, sc].IsEmpty() && m_CellMat[sr, sc].m_Tile.IsChickenTarget())
@@ -959,15 +957,15 @@ public partial class Board : MonoBehaviour
 		int[] dr = {-1, 0, 1, 0};
 		int[] dc = {0, -1, 0, 1};
 
-		bool[,] flag = new bool[9, 9];
+		bool[,] unvisited = new bool[9, 9];
 		for (int i = 0; i < 9; i++)
 		{
 			for (int j = 0; j < 9; j++)
 			{
-				flag[i, j] = true;
+				unvisited[i, j] = true;
 			}
 		}
-		flag[row, col] = false;
+		unvisited[row, col] = false;
 		BoardPosition[,] prev = new BoardPosition[9, 9];
 		bool found = false;
 		int er = row;
@@ -982,13 +980,13 @@ public partial class Board : MonoBehaviour
 			{
 				int sr = cr + dr[i];
 				int sc = cc + dc[i];
-				if (IsBoardPositionValid(sr, sc) && flag[sr, sc])
+				if (IsBoardPositionValid(sr, sc) && unvisited[sr, sc])
 				{
 					if (m_CellMat[sr, sc].cellType == CellType.CELL_CHICKEN_PATH)
 					{
 						lr.Add(sr);
 						lc.Add(sc);
-						flag[sr, sc] = false;
+						unvisited[sr, sc] = false;
 						prev[sr, sc] = BoardPosition.GetBoardPosition(cr, cc);
 					}
 
@@ -998,8 +996,7 @@ public partial class Board : MonoBehaviour
 						prev[sr, sc] = BoardPosition.GetBoardPosition(cr, cc);
 						er = sr;
 						ec = sc;
-						flag[sr, sc] = false;
-						found = true;
+						unvisited[sr, sc] = false;
 						break;
 					}
 				}
@@ -1079,14 +1076,13 @@ public partial class Board : MonoBehaviour
 
 			if (i == 0)     //Target
 			{
-				Vector3 middle = (c.transform.position + chickTile.transform.position) / 2.0f + new Vector3(0, 0, -0.5f);
-				LeanTween.move(chickTile.gameObject, c.transform.position + new Vector3(0, 0, -0.5f), 0.5f);
+				LeanTween.move(chickTile.gameObject, c.transform.position + GlobalConfig.CELL_TILE_DISTANCE, 0.5f);
 				chick.PlayFinish();
 				yield return Yielders.Get(0.5f);
 			}
 			else
 			{
-				LeanTween.move(chickTile.gameObject, c.transform.position + new Vector3(0, 0, -0.5f), 0.2f);
+				LeanTween.move(chickTile.gameObject, c.transform.position + GlobalConfig.CELL_TILE_DISTANCE, 0.2f);
 				chick.SetDirection(direction);
 				// The current position is advanced only on path steps, so each direction is
 				// measured against the cell the chicken just left.
@@ -1099,7 +1095,7 @@ public partial class Board : MonoBehaviour
 				// On reaching the target, a separate CHICKEN_FLY tile is spawned and reported to
 				// the mission manager. The running chicken's own object is despawned after the
 				// loop.
-				GameObject go = SimplePool.Spawn("Tile", c.transform.position + new Vector3(0, 0, -0.5f), Quaternion.identity);
+				GameObject go = SimplePool.Spawn("Tile", c.transform.position + GlobalConfig.CELL_TILE_DISTANCE, Quaternion.identity);
 				go.GetComponent<Tile>().SetTile(TileType.CHICKEN_FLY, 0);
 				go.name = "Chicken Fly";
 				GameManager.Instance.MissionMgrInstance.OnChickenRelease(go.GetComponent<Tile>());
@@ -1182,8 +1178,8 @@ public partial class Board : MonoBehaviour
 		Tile tileB = b.m_Tile;
 		tileA.IsMoving = true;
 		tileB.IsMoving = true;
-		tileA.transform.position = a.transform.position + new Vector3(0, 0, -0.5f);
-		tileB.transform.position = b.transform.position + new Vector3(0, 0, -0.5f);
+		tileA.transform.position = a.transform.position + GlobalConfig.CELL_TILE_DISTANCE;
+		tileB.transform.position = b.transform.position + GlobalConfig.CELL_TILE_DISTANCE;
 		Vector3 startA = tileA.transform.position;
 		Vector3 targetA = tileB.transform.position;
 		Vector3 startB = tileB.transform.position;

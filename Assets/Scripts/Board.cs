@@ -204,7 +204,7 @@ public partial class Board : MonoBehaviour
     public void AddColor0TileToCell( Cell c)
     {
         GameObject go = (GameObject)Instantiate(m_TilePrefab);
-        go.transform.position = c.transform.position + new Vector3(0, 0, -0.5f);
+        go.transform.position = c.transform.position + GlobalConfig.CELL_TILE_DISTANCE;
         go.GetComponent<Tile>().m_CellOwner = c;
         go.GetComponent<Tile>().SetTile(TileType.COLOR, 0);
         c.m_Tile = go.GetComponent<Tile>();

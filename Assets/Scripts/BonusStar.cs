@@ -66,8 +66,7 @@ public class BonusStar : MonoBehaviour {
 		// Targets within 0.5 units skip the flight and convert at once.
 		if ((end - start).magnitude > 0.5f)
         {
-            LeanTween.move(gameObject,path,0.4f)
-.setEase(LeanTweenType.easeInQuad).setOnComplete(OnComplete);
+            LeanTween.move(gameObject,path,0.4f).setEase(LeanTweenType.easeInQuad).setOnComplete(OnComplete);
         }
         else
         {

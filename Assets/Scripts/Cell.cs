@@ -247,7 +247,7 @@ public class Cell : MonoBehaviour
             if (send)
             {
                 GameObject tileObject = SimplePool.Spawn("Tile", Vector3.zero, Quaternion.identity);
-                tileObject.transform.position = transform.position + new Vector3(0,0,-0.5f);
+                tileObject.transform.position = transform.position + GlobalConfig.CELL_TILE_DISTANCE;
                 tileObject.GetComponent<Tile>().m_CellOwner = null;
                 tileObject.GetComponent<Tile>().SetTile(TileType.CHOCOLATE, 0);
                 tileObject.GetComponent<Tile>().StartFlyToTarget(pos, 0.0f, target, true);

@@ -28,7 +28,6 @@ public class Chicken : MonoBehaviour
 	public void SetDirection(int direction)
 	{
 		m_Animator.SetFloat("Direction", direction);
-
 	}
 
 	public void PlayFinish()

@@ -75,8 +75,7 @@ public class Flamingo : MonoBehaviour {
         GameManager.Instance.BoardInstance.FishFlying++;
 
         Vector3 end = transform.position + m_Ofsset * transform.localScale.y;
-        float startScale
- = 1.0f;
+        float startScale = 1.0f;
         float endScale = 1.2f;
         fish.transform.Find("Image").GetComponent<SpriteRenderer>().sortingOrder = 1;
         

@@ -23,7 +23,6 @@ public class Flyer : MonoBehaviour
         // A sixth of the distance: v1, v2 and v3 sit at one, three and five sixths of the way.
         Vector3 up = (end - start).normalized * length / 6;
         Vector3 v1 = start + up;
-
         Vector3 v2 = v1 + up * 2;
         Vector3 v3 = v2 + up * 2;
         v1 += new Vector3(Random.Range(-length / 5, length / 5), Random.Range(-length / 8, length / 8), 0);

@@ -79,7 +79,6 @@ public class FriendAvatar : MonoBehaviour {
             float AvatarSize = 80;
             // Scales the sprite to a width of 80 texture pixels; a 160 px texture gives 0.5.
             float scale = AvatarSize / texture.width;
-
             transform.localScale = new Vector3(scale, scale, scale);
 			// Undoes the parent scale for the frame: with scale 0.5 the frame gets 2.5 / 0.5 * 0.4
 			// = 2.

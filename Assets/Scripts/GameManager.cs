@@ -1010,7 +1010,6 @@ public class GameManager : MonoBehaviour {
 	public void CheckNewEventAndReset()
 	{
 		if (PlayerPrefs.GetInt("HasNewEvent", 1) == 1){
-
 			PlayerPrefs.SetInt("HasNewEvent", 0);
 			//reset current level
 			SetCurrentLevelEvent(1);

@@ -90,8 +90,6 @@ public class GuestMode : MonoBehaviour
 
     public bool IsCompletedBothLogicAndAnimation()
     {
-        bool ret = true;
-
         // Finished only when the box reports finished and no queued orders remain.
         return m_OrderBox.IsFinish() && m_OrderQuantity.Count == 0;
         

@@ -216,7 +216,6 @@ public class LevelButton : MonoBehaviour
 
                     yield return Yielders.Get(0.5f);
 
-
                 } else if (m_LevelNumber == currentLevel) {
                     yield return Yielders.Get(1.5f);
 

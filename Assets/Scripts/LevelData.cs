@@ -148,7 +148,6 @@ public class LevelInfo
         if (asset != null)
         {
             return LevelInfo.LoadFromJson(asset.text);
-
         }
         return null;
     }

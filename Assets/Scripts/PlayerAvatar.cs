@@ -15,7 +15,7 @@ public class PlayerAvatar : MonoBehaviour {
 	float start;
 	float current;
 	float moveTime;
-	float vec;
+	float velocity;
 	// Use this for initialization
 	void Start () {
 		EventManager.StartListening("MyAvatarLoaded", OnMyAvatarLoaded);
@@ -31,7 +31,7 @@ public class PlayerAvatar : MonoBehaviour {
 		
 		if (m_IsMoving) {
 			transform.position = m_Spline.GetPositionOnSpline(current);
-			current = Mathf.SmoothDamp(current, target, ref vec, 0.5f);
+			current = Mathf.SmoothDamp(current, target, ref velocity, 0.5f);
 			// SmoothDamp only approaches the target and settles just short of it, so the move ends
 			// within 0.0001 of it.
 			if (current > target - 0.0001f) {
@@ -57,9 +57,6 @@ public class PlayerAvatar : MonoBehaviour {
 	public void MoveToNextLevel() {
 		
 		m_IsMoving = true;
-		
-		for (int i = 0; i < m_Spline.SegmentNodes.Length; i++) {
-		}
 		
 		start = m_Spline.SegmentNodes[m_CurrentLevel].Parameters[m_Spline].PosInSpline;
 		
@@ -135,7 +132,7 @@ public class PlayerAvatar : MonoBehaviour {
 		
 		while (current > target) {
 			transform.position = m_Spline.GetPositionOnSpline(current);
-			current = Mathf.SmoothDamp(current, target, ref vec, 0.5f);
+			current = Mathf.SmoothDamp(current, target, ref velocity, 0.5f);
 			yield return Yielders.EndOfFrame;
 		}
 		
@@ -162,7 +159,7 @@ public class PlayerAvatar : MonoBehaviour {
 		// The loop stops 0.05 short of the target because SmoothDamp only approaches it gradually.
 		while (current  < target -0.05f) {
 			transform.position = m_Spline.GetPositionOnSpline(current);
-			current = Mathf.SmoothDamp(current, target, ref vec, 0.5f);
+			current = Mathf.SmoothDamp(current, target, ref velocity, 0.5f);
 			yield return Yielders.EndOfFrame;
 		}
 		

@@ -49,7 +49,7 @@ public class SpineTextureManager : MonoBehaviour
             {
                 try
                 {
-                    m_IngameMatList[i].mainTexture = (Texture2D)LoadTextureFromBytesFile(m_IngameTexturePath[i]);
+                    m_IngameMatList[i].mainTexture = LoadTextureFromBytesFile(m_IngameTexturePath[i]);
                 }
                 catch (System.Exception e)
                 {
@@ -95,7 +95,7 @@ public class SpineTextureManager : MonoBehaviour
             // A release keeps the texture at index 3, so it is loaded only once.
             if (i == 3 && m_ProgMapMatList[i].mainTexture != null) continue;
 
-            m_ProgMapMatList[i].mainTexture = (Texture2D)LoadTextureFromBytesFile(m_ProgMapTexturePath[i]);
+            m_ProgMapMatList[i].mainTexture = LoadTextureFromBytesFile(m_ProgMapTexturePath[i]);
             yield return Yielders.EndOfFrame;
         }
 
@@ -136,7 +136,7 @@ public class SpineTextureManager : MonoBehaviour
         m_LevelInfo = LevelInfo.GetLevelInfo(Refrigerator.Instance.LevelToPlay);
         for (int i = 0; i < m_IngameMatList.Length; i++)
         {
-            m_IngameMatList[i].mainTexture = (Texture2D)LoadTextureFromBytesFile(m_IngameTexturePath[i]);
+            m_IngameMatList[i].mainTexture = LoadTextureFromBytesFile(m_IngameTexturePath[i]);
             yield return Yielders.EndOfFrame;
         }
 
@@ -171,16 +171,16 @@ public class SpineTextureManager : MonoBehaviour
     /// </summary>
     public Texture2D LoadTextureFromBytesFile(string path)
     {
-        TextAsset b = Resources.Load<TextAsset>("Textures/" + path);
-        if (b == null)
+        TextAsset asset = Resources.Load<TextAsset>("Textures/" + path);
+        if (asset == null)
             return null;
         Texture2D texture = new Texture2D(0, 0, TextureFormat.RGBA32, false);
-        texture.LoadImage(b.bytes);
+        texture.LoadImage(asset.bytes);
         
         if(path.Contains("/"))
         {
-            string[] vs = path.Split('/');
-            texture.name = vs[vs.Length-1];
+            string[] pathParts = path.Split('/');
+            texture.name = pathParts[pathParts.Length-1];
 
         }
         else

@@ -40,7 +40,6 @@ public class UICoinBar : MonoBehaviour
 	{
 		// The bool uses Unity's object check, so a missing or destroyed manager skips the update.
 		if (GameManager.Instance)
-
 		{
 			m_CoinText.text = GameManager.Instance.GetCoin().ToString();
 		}

@@ -59,7 +59,6 @@ public class UILoadingScene : MonoBehaviour {
 			// Unity load progress stops at 0.9 while activation is held, so adding 0.1 lets it
 			// reach 100.
 			float progress = (task.progress + 0.1f) * 100;
-
 			m_LoadingBar.SetProgress( progress );
 
 			// Activation waits for the load, at least 2 seconds of screen time, and both texture

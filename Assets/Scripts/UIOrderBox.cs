@@ -157,7 +157,6 @@ public class UIOrderBox : MonoBehaviour {
 		return false;
 	}
 
-
 	/// <summary>
 	/// Lists only orders still logically open, with counts after reserved tiles.
 	/// </summary>

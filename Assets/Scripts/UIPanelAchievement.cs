@@ -11,7 +11,7 @@ public class UIPanelAchievement : MonoBehaviour {
 	public GameObject m_AchievementPrefab;
 	public RectTransform m_Root;
 
-	List<GameObject> m_RequestList = new List<GameObject>();
+	List<GameObject> m_RowList = new List<GameObject>();
 	// The quest each row was built for, in row order.
 	List<Quest> m_RowQuestList = new List<Quest>();
 
@@ -24,69 +24,69 @@ public class UIPanelAchievement : MonoBehaviour {
 	{
 		QuestManager questManager = ProfileManager.Instance.questManager;
 		List<Quest> questList = ProfileManager.Instance.questManager.m_QuestList;
-		int requestCount = questList.Count;
+		int questCount = questList.Count;
 
 		int index = 0;
-		for (int i = 0; i < requestCount; ++i)
+		for (int i = 0; i < questCount; ++i)
 		{
 			if (questList[i].IsCompleted() && !questList[i].claimed)
 			{
-				GameObject question = GameObject.Instantiate(m_AchievementPrefab, Vector3.zero, Quaternion.identity) as GameObject;
-				question.name = "Achievement " + index;
-				RectTransform rect = question.GetComponent<RectTransform>();
+				GameObject row = GameObject.Instantiate(m_AchievementPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+				row.name = "Achievement " + index;
+				RectTransform rect = row.GetComponent<RectTransform>();
 				rect.SetParent (m_Root);
 				rect.localScale = new Vector3(1, 1, 1);
 				// Rows are 250 apart starting at -150; the third row (index 2) sits at y = -650.
 				rect.anchoredPosition = new Vector2(0, -150 - index * 250);
 
-				question.GetComponent<UIAchievement>().SetQuest(questList[i]);
+				row.GetComponent<UIAchievement>().SetQuest(questList[i]);
 
 				// Content height grows with each row, e.g. 800 after the third row, so the scroll
 				// area covers every entry.
 				m_Root.sizeDelta = new Vector2(m_Root.sizeDelta.x, 300 + index * 250);
-				m_RequestList.Add(question);
+				m_RowList.Add(row);
 				m_RowQuestList.Add(questList[i]);
 
 				index++;
 			}
 		}
 
-		for (int i = 0; i < requestCount; ++i)
+		for (int i = 0; i < questCount; ++i)
 		{
 			if (!questList[i].IsCompleted())
 			{
-				GameObject question = GameObject.Instantiate(m_AchievementPrefab, Vector3.zero, Quaternion.identity) as GameObject;
-				question.name = "Achievement " + index;
-				RectTransform rect = question.GetComponent<RectTransform>();
+				GameObject row = GameObject.Instantiate(m_AchievementPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+				row.name = "Achievement " + index;
+				RectTransform rect = row.GetComponent<RectTransform>();
 				rect.SetParent (m_Root);
 				rect.localScale = new Vector3(1, 1, 1);
 				rect.anchoredPosition = new Vector2(0, -150 - index * 250);
 
-				question.GetComponent<UIAchievement>().SetQuest(questList[i]);
+				row.GetComponent<UIAchievement>().SetQuest(questList[i]);
 
 				m_Root.sizeDelta = new Vector2(m_Root.sizeDelta.x, 300 + index * 250);
-				m_RequestList.Add(question);
+				m_RowList.Add(row);
 				m_RowQuestList.Add(questList[i]);
 
 				index++;
 			}
 		}
 
-		for (int i = 0; i < requestCount; ++i)
+		for (int i = 0; i < questCount; ++i)
 		{
 			if (questList[i].IsCompleted() && questList[i].claimed)
 			{
-				GameObject question = GameObject.Instantiate(m_AchievementPrefab, Vector3.zero, Quaternion.identity) as GameObject;
-				question.name = "Achievement " + index;
-				RectTransform rect = question.GetComponent<RectTransform>();
+				GameObject row = GameObject.Instantiate(m_AchievementPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+				row.name = "Achievement " + index;
+				RectTransform rect = row.GetComponent<RectTransform>();
 				rect.SetParent (m_Root);
 				rect.localScale = new Vector3(1, 1, 1);
 				rect.anchoredPosition = new Vector2(0, -150 - index * 250);
 
-				question.GetComponent<UIAchievement>().SetQuest(questList[i]);
+				row.GetComponent<UIAchievement>().SetQuest(questList[i]);
 
 				m_Root.sizeDelta = new Vector2(m_Root.sizeDelta.x, 300 + index * 250);
-				m_RequestList.Add(question);
+				m_RowList.Add(row);
 				m_RowQuestList.Add(questList[i]);
 
 				index++;
@@ -100,14 +100,14 @@ public class UIPanelAchievement : MonoBehaviour {
 	/// </summary>
 	public void Refresh()
 	{
-		if (m_RequestList.Count > 0)
+		if (m_RowList.Count > 0)
 		{
 			QuestManager questManager = ProfileManager.Instance.questManager;
 			List<Quest> questList = ProfileManager.Instance.questManager.m_QuestList;
-			int requestCount = questList.Count;
+			int questCount = questList.Count;
 
-			for (int i = 0; i < requestCount; ++i)
-				m_RequestList[i].GetComponent<UIAchievement>().SetQuest(m_RowQuestList[i]);
+			for (int i = 0; i < questCount; ++i)
+				m_RowList[i].GetComponent<UIAchievement>().SetQuest(m_RowQuestList[i]);
 		}
 		else
 			RefreshQuestList();

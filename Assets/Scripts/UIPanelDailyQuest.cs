@@ -10,7 +10,7 @@ public class UIPanelDailyQuest : MonoBehaviour {
 	public GameObject m_QuestPrefab;
 	public RectTransform m_Root;
 	
-	List<GameObject> m_RequestList = new List<GameObject>();
+	List<GameObject> m_RowList = new List<GameObject>();
 
 	// Use this for initialization
 	void Start () {
@@ -29,19 +29,19 @@ public class UIPanelDailyQuest : MonoBehaviour {
 	void RefreshQuestList()
 	{
 		QuestManager questManager = ProfileManager.Instance.questManager;
-		int requestCount = questManager.m_QuestList.Count;
+		int questCount = questManager.m_QuestList.Count;
 		
-		for (int i = 0; i < requestCount; ++i)
+		for (int i = 0; i < questCount; ++i)
 		{
-			GameObject question = GameObject.Instantiate(m_QuestPrefab, Vector3.zero, Quaternion.identity) as GameObject;
-			RectTransform rect = question.GetComponent<RectTransform>();
+			GameObject row = GameObject.Instantiate(m_QuestPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+			RectTransform rect = row.GetComponent<RectTransform>();
 			rect.SetParent (m_Root);
 			rect.localScale = new Vector3(1, 1, 1);
 			// Rows are 180 apart from y = -100, so quest 3 sits at -640 and content height is 840.
 			rect.anchoredPosition = new Vector2(0, -100 - i * 180);
-			question.GetComponent<UIQuest>().SetQuest(questManager.m_QuestList[i]);
+			row.GetComponent<UIQuest>().SetQuest(questManager.m_QuestList[i]);
 			m_Root.sizeDelta = new Vector2(m_Root.sizeDelta.x, 300 + i * 180);
-			m_RequestList.Add(question);
+			m_RowList.Add(row);
 		}
 	}
 }

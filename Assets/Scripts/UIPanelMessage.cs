@@ -99,7 +99,6 @@ public class UIPanelMessage : MonoBehaviour {
 			receivers.Add(rq.from);
 
 			ProfileManager.Instance.SendLives(receivers);
-
 		}
 
 		ProfileManager.Instance.FinishRequest(rq);

@@ -84,7 +84,6 @@ public class UIScrollContent : MonoBehaviour {
                     t.gameObject.SetActive(false);
                 }
                 active++;
-
             }
             m_ScrollContent.sizeDelta = new Vector2(x, m_ContentHeight * active + m_StartPosY / 2);
         }

@@ -743,7 +743,7 @@ public partial class Board : MonoBehaviour
 			{
 				v = new Vector3(UnityEngine.Random.Range(-hw + 1.0f, hw + 1.0f), UnityEngine.Random.Range(0, hh - 2.0f), 0);
 			}
-			GameObject go = Instantiate(m_FxStarPrefab, v, Quaternion.identity) as	GameObject;
+			GameObject go = Instantiate(m_FxStarPrefab, v, Quaternion.identity);
 			Destroy(go, 3);
 			// Random.Range(3,4) with ints always returns 3, so the interval is 0.9 s.
 			yield return Yielders.Get(0.3f * UnityEngine.Random.Range(3, 4));

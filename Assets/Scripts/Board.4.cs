@@ -6,9 +6,9 @@ public partial class Board : MonoBehaviour {
 
 	public static float m_CellSize = 1.168f;
 
-	private static Row r = new Row();
+	private static Row m_Row = new Row();
 
-	private static Column c = new Column();
+	private static Column m_Column = new Column();
 
 	/// <summary>
 	/// Each turn, every idle gift box moves one step into a random neighbouring movable tile; a

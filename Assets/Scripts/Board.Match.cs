@@ -58,32 +58,32 @@ public partial class Board : MonoBehaviour
             return;
         }
 
-        r.row = row;
-        r.col = col;
-        while (IsMatchableAt(row, r.col - 1, color))
+        m_Row.row = row;
+        m_Row.col = col;
+        while (IsMatchableAt(row, m_Row.col - 1, color))
         {
-            r.col--;
+            m_Row.col--;
         }
-        r.count = 1;
-        while (IsMatchableAt(row, r.col + r.count, color))
+        m_Row.count = 1;
+        while (IsMatchableAt(row, m_Row.col + m_Row.count, color))
         {
-            r.count++;
-        }
-
-        c.row = row;
-        c.col = col;
-        while (IsMatchableAt(c.row - 1, col, color))
-        {
-            c.row--;
-        }
-        c.count = 1;
-        while (IsMatchableAt(c.row + c.count, col, color))
-        {
-            c.count++;
+            m_Row.count++;
         }
 
-        bool horizontal = r.count >= 3;
-        bool vertical = c.count >= 3;
+        m_Column.row = row;
+        m_Column.col = col;
+        while (IsMatchableAt(m_Column.row - 1, col, color))
+        {
+            m_Column.row--;
+        }
+        m_Column.count = 1;
+        while (IsMatchableAt(m_Column.row + m_Column.count, col, color))
+        {
+            m_Column.count++;
+        }
+
+        bool horizontal = m_Row.count >= 3;
+        bool vertical = m_Column.count >= 3;
         if (!horizontal && !vertical)
         {
             return;
@@ -93,24 +93,24 @@ public partial class Board : MonoBehaviour
         fm.m_Color = color;
         if (horizontal)
         {
-            for (int j = 0; j < r.count; j++)
+            for (int j = 0; j < m_Row.count; j++)
             {
-                fm.m_CellList.Add(BoardPosition.GetBoardPosition(row, r.col + j));
+                fm.m_CellList.Add(BoardPosition.GetBoardPosition(row, m_Row.col + j));
             }
         }
         if (vertical)
         {
-            for (int i = 0; i < c.count; i++)
+            for (int i = 0; i < m_Column.count; i++)
             {
-                if (c.row + i == row && horizontal)
+                if (m_Column.row + i == row && horizontal)
                 {
                     continue;
                 }
-                fm.m_CellList.Add(BoardPosition.GetBoardPosition(c.row + i, col));
+                fm.m_CellList.Add(BoardPosition.GetBoardPosition(m_Column.row + i, col));
             }
         }
 
-        if ((horizontal && r.count >= 5) || (vertical && c.count >= 5))
+        if ((horizontal && m_Row.count >= 5) || (vertical && m_Column.count >= 5))
         {
             fm.m_CreateType = TileType.BOMB;
         }
@@ -120,12 +120,12 @@ public partial class Board : MonoBehaviour
             fm.m_ForceCenter = true;
             fm.m_CreatePos = BoardPosition.GetBoardPosition(row, col);
         }
-        else if (horizontal && r.count == 4)
+        else if (horizontal && m_Row.count == 4)
         {
             // Four across make a tile that clears a column; four down one that clears a row.
             fm.m_CreateType = TileType.VERTICAL;
         }
-        else if (vertical && c.count == 4)
+        else if (vertical && m_Column.count == 4)
         {
             fm.m_CreateType = TileType.HORIZONAL;
         }

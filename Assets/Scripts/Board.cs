@@ -47,7 +47,7 @@ public partial class Board : MonoBehaviour
             for (int j = 0; j < m_Width; j++)
             {
                 // Only cells that hold a tile and are not blocked can start a swap.
-                if (m_CellMat[i, j].m_Tile && false == m_CellMat[i, j].IsBlock())
+                if (m_CellMat[i, j].m_Tile && !m_CellMat[i, j].IsBlock())
                 {
                     Cell firstCell = m_CellMat[i, j];
                     for (int neighbor = 0; neighbor < 4; neighbor++)
@@ -55,7 +55,7 @@ public partial class Board : MonoBehaviour
                         int score = 0;
                         BoardPosition bneighbor = BoardPosition.GetBoardPosition(firstCell.m_Pos.row + di[neighbor], firstCell.m_Pos.col + dj[neighbor]);
                         // The neighbour must also be on the board, hold a tile and not be blocked.
-                        if (IsBoardPositionValidAndContainTile(bneighbor) && false == m_CellMat[bneighbor.row, bneighbor.col].IsBlock())
+                        if (IsBoardPositionValidAndContainTile(bneighbor) && !m_CellMat[bneighbor.row, bneighbor.col].IsBlock())
                         {
                             Cell secondCell = m_CellMat[bneighbor.row, bneighbor.col];
 
@@ -166,7 +166,7 @@ public partial class Board : MonoBehaviour
                 selfieList[i].StopSelfieLoop();
             }
 
-            if (false == isMoveA)
+            if (!isMoveA)
             {
                 // The swap order follows which cell held the formation, isMoveA, and is passed to
                 // SwapCell in that order.
@@ -203,7 +203,7 @@ public partial class Board : MonoBehaviour
     /// </summary>
     public void AddColor0TileToCell( Cell c)
     {
-        GameObject go = (GameObject)Instantiate(m_TilePrefab);
+        GameObject go = Instantiate(m_TilePrefab);
         go.transform.position = c.transform.position + GlobalConfig.CELL_TILE_DISTANCE;
         go.GetComponent<Tile>().m_CellOwner = c;
         go.GetComponent<Tile>().SetTile(TileType.COLOR, 0);
@@ -228,7 +228,7 @@ public partial class Board : MonoBehaviour
                 {
                     Destroy(border.GetChild(k).gameObject);
                 }
-                if (false == m_CellMat[i, j].IsInvalid())
+                if (!m_CellMat[i, j].IsInvalid())
                 {
                     bool leftUp = IsBoardPositionValid(i - 1, j - 1);
                     bool left = IsBoardPositionValid(i, j - 1);
@@ -236,9 +236,9 @@ public partial class Board : MonoBehaviour
                     bool upRight = IsBoardPositionValid(i - 1, j + 1);
                     bool right = IsBoardPositionValid(i, j + 1);
                
-                    if (false == up)
+                    if (!up)
                     {
-                        GameObject go = (GameObject)Instantiate(m_CellBorderPrefab, m_CellMat[i, j].transform.position, Quaternion.identity);
+                        GameObject go = Instantiate(m_CellBorderPrefab, m_CellMat[i, j].transform.position, Quaternion.identity);
                         
                         go.transform.parent = m_CellMat[i, j].transform.Find("Border");
                         int firstBorder = 0;
@@ -254,7 +254,7 @@ public partial class Board : MonoBehaviour
                         go.GetComponent<CellBorder>().SetSprite(firstBorder, secondBorder);
                     }
                 }
-                if (false == m_CellMat[i, j].IsInvalid())
+                if (!m_CellMat[i, j].IsInvalid())
                 {
                     bool rightTop = IsBoardPositionValid(i + 1, j - 1);
                     bool right = IsBoardPositionValid(i + 1, j);
@@ -264,9 +264,9 @@ public partial class Board : MonoBehaviour
                     bool leftdown = IsBoardPositionValid(i - 1, j - 1);
                     bool left = IsBoardPositionValid(i - 1, j);
 
-                    if (false == down)
+                    if (!down)
                     {
-                        GameObject go = (GameObject)Instantiate(m_CellBorderPrefab, m_CellMat[i, j].transform.position, Quaternion.identity);
+                        GameObject go = Instantiate(m_CellBorderPrefab, m_CellMat[i, j].transform.position, Quaternion.identity);
                         go.transform.parent = m_CellMat[i, j].transform.Find("Border");
 
                         int firstBorder = 0;
@@ -283,7 +283,7 @@ public partial class Board : MonoBehaviour
                         go.transform.localRotation = Quaternion.Euler(0, 0, 90);
                     }
                 }
-                if (false == m_CellMat[i, j].IsInvalid())
+                if (!m_CellMat[i, j].IsInvalid())
                 {
                     bool leftbottom = IsBoardPositionValid(i - 1, j + 1);
                     bool left = IsBoardPositionValid(i - 1, j);
@@ -292,9 +292,9 @@ public partial class Board : MonoBehaviour
                     bool right = IsBoardPositionValid(i + 1, j);
                     // Right side, turned 270 degrees. The piece appears when (i, j+1) is not a
                     // valid position.
-                    if (false == rightBottom)
+                    if (!rightBottom)
                     {
-                        GameObject go = (GameObject)Instantiate(m_CellBorderPrefab, m_CellMat[i, j].transform.position, Quaternion.identity);
+                        GameObject go = Instantiate(m_CellBorderPrefab, m_CellMat[i, j].transform.position, Quaternion.identity);
                         go.transform.parent = m_CellMat[i, j].transform.Find("Border");
 
                         int firstBorder = 0;
@@ -311,7 +311,7 @@ public partial class Board : MonoBehaviour
                         go.transform.localRotation = Quaternion.Euler(0, 0, 270);
                     }
                 }
-                if (false == m_CellMat[i, j].IsInvalid())
+                if (!m_CellMat[i, j].IsInvalid())
                 {
                     bool bottomRight = IsBoardPositionValid(i + 1, j + 1);
                     bool bottom = IsBoardPositionValid(i, j + 1);
@@ -321,9 +321,9 @@ public partial class Board : MonoBehaviour
 
                     // Bottom side, turned 180 degrees. The piece appears when (i+1, j) is not a
                     // valid position.
-                    if (false == right)
+                    if (!right)
                     {
-                        GameObject go = (GameObject)Instantiate(m_CellBorderPrefab, m_CellMat[i, j].transform.position, Quaternion.identity);
+                        GameObject go = Instantiate(m_CellBorderPrefab, m_CellMat[i, j].transform.position, Quaternion.identity);
                         go.transform.parent = m_CellMat[i, j].transform.Find("Border");
 
                         int firstBorder = 0;
@@ -621,7 +621,7 @@ public partial class Board : MonoBehaviour
     {
         // After moves are added, the board may have no good move. It shuffles and refills until
         // one exists or no moves are left.
-        while (false == IsThereGoodMove() && GameManager.Instance.MissionMgrInstance.IsMovesLeft())
+        while (!IsThereGoodMove() && GameManager.Instance.MissionMgrInstance.IsMovesLeft())
         {
             yield return StartCoroutine(ShuffleBoard());
             yield return StartCoroutine(MatchEndFill());
@@ -717,7 +717,7 @@ public partial class Board : MonoBehaviour
     {
         for (int i = row - 1; i >= 0; i--)
         {
-            if (false == m_CellMat[i, col].IsEmpty() && false == m_CellMat[i, col].IsBlock())
+            if (!m_CellMat[i, col].IsEmpty() && !m_CellMat[i, col].IsBlock())
                 return false;
 
             if (m_CellMat[i, col].IsBlock())
@@ -854,7 +854,7 @@ public partial class Board : MonoBehaviour
             {
                 // Only colour tiles can be star targets. The list shrinks by one each move, so two
                 // stars never pick the same tile.
-                if (false == m_CellMat[i, j].IsEmpty() && (m_CellMat[i, j].m_Tile.IsColor()))
+                if (!m_CellMat[i, j].IsEmpty() && (m_CellMat[i, j].m_Tile.IsColor()))
                 {
                     tileList.Add(m_CellMat[i, j].m_Pos);
                 }
@@ -980,8 +980,8 @@ public partial class Board : MonoBehaviour
 
     public void AddFish(int row, int col, int width, int height)
     {
-        Object go = Resources.Load<GameObject>("Prefab/Fish");
-        GameObject fishgo = (GameObject)Instantiate(go, Vector3.zero, Quaternion.identity);
+        GameObject fishPrefab = Resources.Load<GameObject>("Prefab/Fish");
+        GameObject fishgo = Instantiate(fishPrefab, Vector3.zero, Quaternion.identity);
 
         Fish f = fishgo.GetComponent<Fish>();
 

@@ -44,9 +44,9 @@ public class BoostFX : MonoBehaviour {
 		StartCoroutine (AvoidGlitching());
 		StartCoroutine (WaitAnimationEnded ());
 
-		GameObject bom = Resources.Load <GameObject>("Effect/FxBoost");
-		GameObject obj = GameObject.Instantiate (bom, m_BallTransform.position, Quaternion.identity);
-		obj.transform.parent = m_BallTransform;
+		GameObject fxPrefab = Resources.Load <GameObject>("Effect/FxBoost");
+		GameObject fx = GameObject.Instantiate (fxPrefab, m_BallTransform.position, Quaternion.identity);
+		fx.transform.parent = m_BallTransform;
 	}
 
     /// <summary>

@@ -48,21 +48,21 @@ public class ButterFly : MonoBehaviour {
     {
         Vector3 start = transform.position;
         Vector3 end = m_TargetPos;
-        Vector3 vector = end - start;
-        float length = vector.magnitude / 5;
-        vector = vector.normalized;
+        Vector3 direction = end - start;
+        float length = direction.magnitude / 5;
+        direction = direction.normalized;
 
-        Vector3 vector90 = Quaternion.Euler(0,0,-90) * vector;
+        Vector3 sideways = Quaternion.Euler(0,0,-90) * direction;
 
         vectorData = new Vector3[8];
         vectorData[0] = start;
-        vectorData[1] = start + vector * length;
-        vectorData[2] = start + vector * 3 * length + vector90 * length * 0.2f;
-        vectorData[3] = start + vector * 3 * length + vector90 * length * 0.8f;
-        vectorData[4] = start + vector * 2 * length + vector90 * length * 0.8f;
-        vectorData[5] = start + vector * 2 * length + vector90 * length * 0.2f;
-        vectorData[6] = start + vector * 4 * length;
-        vectorData[7] = start + vector * 5 * length;
+        vectorData[1] = start + direction * length;
+        vectorData[2] = start + direction * 3 * length + sideways * length * 0.2f;
+        vectorData[3] = start + direction * 3 * length + sideways * length * 0.8f;
+        vectorData[4] = start + direction * 2 * length + sideways * length * 0.8f;
+        vectorData[5] = start + direction * 2 * length + sideways * length * 0.2f;
+        vectorData[6] = start + direction * 4 * length;
+        vectorData[7] = start + direction * 5 * length;
 
         m_IsFlying = true;
         flyTime = 0;
@@ -78,11 +78,11 @@ public class ButterFly : MonoBehaviour {
 
             float time = flyTime;
             // With 8 points, time 0.5 gives segment 3 and a local fraction of 0.5 within it.
-            int lock1 = Mathf.FloorToInt((vectorData.Length - 1) * time);
-            float diff = 1.0f / (vectorData.Length - 1);
-            float diff2 = (float)(time - lock1 * diff)/diff;
+            int segment = Mathf.FloorToInt((vectorData.Length - 1) * time);
+            float segmentSpan = 1.0f / (vectorData.Length - 1);
+            float segmentTime = (time - segment * segmentSpan)/segmentSpan;
             SplineInterpolator interpolator = new HermiteInterpolator();
-            Vector3 position = interpolator.InterpolateVector(diff2,(int)lock1,false,vectorData,0);
+            Vector3 position = interpolator.InterpolateVector(segmentTime,segment,false,vectorData,0);
             transform.position = position;
 
             // On arrival the tile becomes a horizontal or vertical line piece with even odds and
@@ -106,10 +106,6 @@ public class ButterFly : MonoBehaviour {
 
                 StartCoroutine(ScaleBackAndDestroy());
             }
-        }
-        else
-        {
-
         }
 	}
 

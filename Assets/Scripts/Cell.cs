@@ -342,8 +342,8 @@ public class Cell : MonoBehaviour
         }
         else
         {
-            GameObject obj1 = GameObject.Instantiate(Resources.Load<GameObject>("Prefab/UpperTile"), transform.position + new Vector3(0, 0, -0.6f), Quaternion.identity) as GameObject;
-            m_UpperTile = obj1.GetComponent<UpperTile>();
+            GameObject upperTileObject = GameObject.Instantiate(Resources.Load<GameObject>("Prefab/UpperTile"), transform.position + new Vector3(0, 0, -0.6f), Quaternion.identity);
+            m_UpperTile = upperTileObject.GetComponent<UpperTile>();
             m_UpperTile.m_CellOwner = this;
             m_UpperTile.SetUpperTile(type);
         }

@@ -83,9 +83,6 @@ public class CookieMode : MonoBehaviour
     private IEnumerator MoveCookieToDish(Cookie cookie)
     {
         float maxVelocity = 13;
-        float maxMass = 20;
-        float distanceToReduceMass = 8;
-        float mass = maxMass;
         Vector3 velocity = Vector3.up * maxVelocity * Random.Range(0.5f, 1.5f);
         float angle = -90;
         velocity = Quaternion.Euler(0, 0, angle) * velocity;

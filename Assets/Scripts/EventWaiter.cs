@@ -61,7 +61,7 @@ public class EventWaiter : MonoBehaviour {
 		int index = 0;
 		while (index < m_EventList.Count)
 		{
-			bool bStepOn = false;
+			bool removed = false;
 			
 			EventCounter counter = m_EventList[index];
 			if (counter.m_Type == EventCounterType.FRAME)
@@ -74,7 +74,7 @@ public class EventWaiter : MonoBehaviour {
 					EventManager.TriggerEvent(counter.eventName);
 					
 					m_EventList.RemoveAt(index);
-					bStepOn = true;
+					removed = true;
 				}
 			}
 			else
@@ -85,13 +85,13 @@ public class EventWaiter : MonoBehaviour {
 				{
 					EventManager.TriggerEvent(counter.eventName);
 					m_EventList.RemoveAt(index); 
-					bStepOn = true;	
+					removed = true;	
 				}
 			}
 			
 			// After RemoveAt the next item has moved into this index, so the index moves on only
 			// when nothing was removed.
-			if (!bStepOn)
+			if (!removed)
 				index++;
 		}
 	}

@@ -59,7 +59,6 @@ public class Fish : MonoBehaviour
 		m_Width = width;
 		m_Height = height;
 
-		float CellSize = Board.m_CellSize;
 		// Every square that is not 1x1 is treated as 2x2.
 		if( width == height )
 		{

@@ -87,7 +87,6 @@ public class FishMode : MonoBehaviour
 
         Vector3 start = fish.transform.position;
         Vector3 end = m_OrderBox.GetPositionForFishFlyTo();
-        float time = 0.0f;
         float startScale = 1f, endScale = 1.2f;
 
         fish.transform.Find("Image").GetComponent<SpriteRenderer>().sortingOrder = 1;

@@ -58,7 +58,7 @@ public class MyImageLoader : MonoBehaviour
 			}
 		}
 
-		TextAsset ta = (TextAsset)Resources.Load<TextAsset>("Textures/" + path);
+		TextAsset ta = Resources.Load<TextAsset>("Textures/" + path);
 
 		if (ta != null)
 		{
@@ -69,8 +69,8 @@ public class MyImageLoader : MonoBehaviour
 
 			if (path.Contains("/"))
 			{
-				string[] p_tNameArray = path.Split('/');
-				temp.name = p_tNameArray[p_tNameArray.Length - 1];
+				string[] pathParts = path.Split('/');
+				temp.name = pathParts[pathParts.Length - 1];
 			}
 			else
 			{
@@ -86,8 +86,8 @@ public class MyImageLoader : MonoBehaviour
 
 			if (path.Contains("/"))
 			{
-				string[] p_tNameArray = path.Split('/');
-				sticher.name = p_tNameArray[p_tNameArray.Length - 1];
+				string[] pathParts = path.Split('/');
+				sticher.name = pathParts[pathParts.Length - 1];
 			}
 			else
 			{
@@ -131,20 +131,20 @@ public class MyImageLoader : MonoBehaviour
 
 	public void LoadTextureFromBytesFile(string path)
 	{
-		Texture2D temp = GetTextureFromCache(path);
+		Texture2D texture = GetTextureFromCache(path);
 
-		if (temp != null)
+		if (texture != null)
 		{
 			if(m_Type == LoaderType.SPRITE)
 			{
-				Sprite dummy = Sprite.Create(temp, new Rect(0, 0, temp.width, temp.height), new Vector2(0.5f, 0.5f));
-				GetComponent<SpriteRenderer >().sprite = dummy;
+				Sprite sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
+				GetComponent<SpriteRenderer >().sprite = sprite;
 			} 
 			else
 			if (m_Type == LoaderType.IMAGE)
 			{
-				Sprite dummy = Sprite.Create(temp, new Rect(0, 0, temp.width, temp.height), new Vector2(0.5f, 0.5f));
-				GetComponent<Image>().sprite = dummy;
+				Sprite sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
+				GetComponent<Image>().sprite = sprite;
 
 				if (m_NativeSize)
 				{

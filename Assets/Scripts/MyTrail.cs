@@ -38,8 +38,6 @@ public class MyTrail : MonoBehaviour {
 		m_TargetTile = targetTile;
 		m_OnReachTarget = onReachTarget;
 		
-		Vector3 pos = transform.position;
-		
 		m_TargetPos = m_TargetTile.transform.position;
 		// The target keeps a fixed depth so the trail stays at z = -6 whatever the tile's own z
 		// is.
@@ -63,13 +61,13 @@ public class MyTrail : MonoBehaviour {
 		
 		// pos1 is repeated so the array has the four points LeanTween needs for one bezier
 		// segment: start, two controls and end.
-		Vector3[] v = new []{firstPos, pos1, 
+		Vector3[] path = new []{firstPos, pos1, 
 			pos2, m_TargetPos};
 		
 		// Targets within 0.5 units skip the tween and complete at once.
 		if ((endPos - firstPos).magnitude > 0.5f) {
 
-		    LeanTween.move(gameObject, v, 0.8f).setEase(LeanTweenType.easeInQuad).setOnComplete(OnComplete);
+		    LeanTween.move(gameObject, path, 0.8f).setEase(LeanTweenType.easeInQuad).setOnComplete(OnComplete);
 		}
 		else {
 			OnComplete();

@@ -94,7 +94,7 @@ public class SoundManager : MonoBehaviour
 	{
 		get
 		{
-			return (GameManager.Instance.GetSoundState() == 1) ? true : false;
+			return GameManager.Instance.GetSoundState() == 1;
 		}
 	}
 
@@ -102,7 +102,7 @@ public class SoundManager : MonoBehaviour
 	{
 		get
 		{
-			return (GameManager.Instance.GetMusicState() == 1) ? true : false;
+			return GameManager.Instance.GetMusicState() == 1;
 		}
 	}
 

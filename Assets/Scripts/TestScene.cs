@@ -3,10 +3,7 @@ using UnityEngine.SceneManagement;
 
 public class TestScene : MonoBehaviour 
 {
-	GameObject m_GO;
-
-	public TestScene()
-	{}
+	GameObject m_Prefab;
 
 	// Use this for initialization
 	void Start () 
@@ -24,10 +21,10 @@ public class TestScene : MonoBehaviour
 	{
 		for(int i = 0; i < 1000; i ++)
 		{
-			// Loads the prefab and keeps it in m_GO, which Instantiate() relies on having been
+			// Loads the prefab and keeps it in m_Prefab, which Instantiate() relies on having been
 			// set.
-			m_GO = Resources.Load<GameObject>("Prefab/FxCookie");
-			Instantiate(m_GO,Vector3.zero, Quaternion.identity);
+			m_Prefab = Resources.Load<GameObject>("Prefab/FxCookie");
+			Instantiate(m_Prefab,Vector3.zero, Quaternion.identity);
 		}
 	}
 
@@ -35,7 +32,7 @@ public class TestScene : MonoBehaviour
 	{
 		for(int i = 0; i < 1000; i ++)
 		{
-			Instantiate(m_GO,Vector3.zero, Quaternion.identity);
+			Instantiate(m_Prefab,Vector3.zero, Quaternion.identity);
 		}
 	}
 

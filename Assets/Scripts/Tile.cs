@@ -46,7 +46,7 @@ public class Tile : MonoBehaviour
     float m_Accelerator = 20f;
 
     List<Vector3> m_RouteList = new List<Vector3>();
-    List<bool> m_RouteType = new List<bool>();
+    List<bool> m_RouteShadow = new List<bool>();
 
     int m_StunStatus = 0;
 
@@ -108,7 +108,7 @@ public class Tile : MonoBehaviour
     {
         m_IsMoving = false;
         m_RouteList.Clear();
-        m_RouteType.Clear();
+        m_RouteShadow.Clear();
         m_IsToBeExplode = false;
         m_IsExploding = false;
         m_IsInComboList = false;
@@ -182,9 +182,9 @@ public class Tile : MonoBehaviour
         transform.Find("TileImage").GetComponent<SpriteRenderer>().sprite = null;
         if (m_Fairy == null)
         {
-            GameObject temp = Instantiate(m_FairyPrefab, transform.position, Quaternion.identity);
-            temp.transform.parent = this.transform;
-            m_Fairy = temp.GetComponent<Fairy>();
+            GameObject go = Instantiate(m_FairyPrefab, transform.position, Quaternion.identity);
+            go.transform.parent = this.transform;
+            m_Fairy = go.GetComponent<Fairy>();
             m_Fairy.SetVirtualFriend(type);
         }
     }
@@ -842,8 +842,8 @@ public class Tile : MonoBehaviour
     {
         if (m_CellOwner != null)
         {
-            Vector3 tempVec = (m_CellOwner.transform.position + GlobalConfig.CELL_TILE_DISTANCE) - transform.position;
-            float remainingDistance = tempVec.magnitude;
+            Vector3 toOwner = (m_CellOwner.transform.position + GlobalConfig.CELL_TILE_DISTANCE) - transform.position;
+            float remainingDistance = toOwner.magnitude;
             if (remainingDistance <= 0.5f)
             {
                 Vector3 newLocalScale = transform.localScale;
@@ -855,7 +855,7 @@ public class Tile : MonoBehaviour
 
     /// <summary>
     /// Drops the tile along the queued route, then hands control back to LateUpdate's anchor lerp.
-    /// m_RouteList and m_RouteType are parallel lists and must always be added and removed
+    /// m_RouteList and m_RouteShadow are parallel lists and must always be added and removed
     /// together.
     /// </summary>
     IEnumerator MoveToOwner(float delay = 0.0f, RoutineWaiter.TaskCompleteDelegate onReachTarget = null)
@@ -872,7 +872,7 @@ public class Tile : MonoBehaviour
             float len = (m_RouteList[last] - m_RouteList[last-1]).magnitude;
             if (len < 0.1f) {
                 m_RouteList.RemoveAt(last);
-                m_RouteType.RemoveAt(last);
+                m_RouteShadow.RemoveAt(last);
             } else {
                 break;
             }
@@ -881,7 +881,7 @@ public class Tile : MonoBehaviour
         var route = new List<PathNode>();
 
         for (int i = 0; i < m_RouteList.Count; ++i) {
-            bool hasShadow = m_RouteType[i];
+            bool hasShadow = m_RouteShadow[i];
             int delayCount = 0;
             // A run of points closer than 0.1 together (or the first point sitting on the current
             // position) becomes one node with a delay count. For example, three stacked points
@@ -889,16 +889,16 @@ public class Tile : MonoBehaviour
             if (i == 0 && (transform.position - m_RouteList[i]).magnitude < 0.1f ||
                 i > 0 && (m_RouteList[i] - m_RouteList[i-1]).magnitude < 0.1f) {
                 ++delayCount;
-                int start_j = i;
+                int lastStacked = i;
                 for (int j = i; j < m_RouteList.Count - 1; ++j) {
                     if ((m_RouteList[j+1] - m_RouteList[j]).magnitude < 0.1f) {
                         ++delayCount;
-                        start_j = j+1;
+                        lastStacked = j+1;
                     } else {
                         break;
                     }
                 }
-                i = start_j;
+                i = lastStacked;
             }
             route.Add(new PathNode(m_RouteList[i], delayCount, hasShadow));
         }
@@ -1011,7 +1011,7 @@ public class Tile : MonoBehaviour
         }
 
         m_RouteList.Clear();
-        m_RouteType.Clear();
+        m_RouteShadow.Clear();
         ScaleBackToNormal();
         GetComponent<Animator>().enabled = true;
         // Tiles already marked to explode skip the landing animation and sound.
@@ -1162,8 +1162,8 @@ public class Tile : MonoBehaviour
         }
         if (this.IsChesire()) {
             transform.Find("TileImage").GetComponent<SpriteRenderer>().enabled = false;
-            var preb = Resources.Load<GameObject>("Effect/FxCheshireExplosion");
-            GameObject go = GameObject.Instantiate(preb, this.transform.position, Quaternion.identity);
+            var prefab = Resources.Load<GameObject>("Effect/FxCheshireExplosion");
+            GameObject go = GameObject.Instantiate(prefab, this.transform.position, Quaternion.identity);
             yield return Yielders.Get(0.2f);
             GameManager.Instance.MissionMgrInstance.EnterCheshrieMode();
             if (ProfileManager.Instance)
@@ -1309,10 +1309,10 @@ public class Tile : MonoBehaviour
     /// Route points and their shadow flags are added together, so the two lists stay the same
     /// length.
     /// </summary>
-    public void AddRoute(Vector3 pos, bool type)
+    public void AddRoute(Vector3 pos, bool hasShadow)
     {
         m_RouteList.Add(pos);
-        m_RouteType.Add(type);
+        m_RouteShadow.Add(hasShadow);
     }
 
     public int GetRouteNodeCount()
@@ -1381,9 +1381,9 @@ public class Tile : MonoBehaviour
 
     public void PlayButterflyFX()
     {
-        Vector3 k = transform.position;
-        k.z = -6f;
-        GameObject go = GameObject.Instantiate(m_FxButterFly, k, Quaternion.identity);
+        Vector3 pos = transform.position;
+        pos.z = -6f;
+        GameObject go = GameObject.Instantiate(m_FxButterFly, pos, Quaternion.identity);
         Destroy(go, 0.5f);
     }
 
@@ -1897,7 +1897,7 @@ public class Tile : MonoBehaviour
 
     public GiftBox GetGiftBox()
     {
-        return m_GiftBox.GetComponent<GiftBox>();
+        return m_GiftBox;
     }
 
     /// <summary>

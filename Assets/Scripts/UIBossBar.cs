@@ -51,14 +51,14 @@ public class UIBossBar : MonoBehaviour
 	{
 		// The full bar is 984 wide. At 0.25 the split sits at 246 - 492 = -246, green is 246 wide
 		// and red 738.
-		float width = 984 / 2f;
-		float actual_width = width * 2f;
-		float offsetDistance = percent * actual_width - width;
+		float halfWidth = 984 / 2f;
+		float fullWidth = halfWidth * 2f;
+		float offsetDistance = percent * fullWidth - halfWidth;
 		
 		m_Green.anchoredPosition = new Vector2(offsetDistance, 0);
 		m_Red.anchoredPosition = new Vector2(offsetDistance, 0);
 		
-		m_Green.sizeDelta = new Vector2(percent * actual_width, 100);
-		m_Red.sizeDelta = new Vector2(actual_width - percent * actual_width, 100);
+		m_Green.sizeDelta = new Vector2(percent * fullWidth, 100);
+		m_Red.sizeDelta = new Vector2(fullWidth - percent * fullWidth, 100);
 	}
 }

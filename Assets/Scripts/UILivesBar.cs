@@ -33,15 +33,15 @@ public class UILivesBar : MonoBehaviour {
 			m_UnlimitedLife.SetActive(false);
 			m_UITextLives.gameObject.SetActive(true);
 			string currentLives = GameManager.Instance.GetCurrentLives();
-			string getNextLive = GameManager.Instance.GetTimeToNextLive();
+			string timeToNextLife = GameManager.Instance.GetTimeToNextLive();
 
 			if (currentLives != m_UITextLives.text)
 				m_UITextLives.text =  currentLives;
-			if (getNextLive != m_UITextTimer.text)
-				m_UITextTimer.text =  getNextLive;
+			if (timeToNextLife != m_UITextTimer.text)
+				m_UITextTimer.text =  timeToNextLife;
 
 			// The add button hides only when the next-life text is exactly "FULL".
-			if ( string.Compare( getNextLive, "FULL" ) == 0 )
+			if ( string.Compare( timeToNextLife, "FULL" ) == 0 )
 				m_ButtonAdd.gameObject.SetActive(false);
 			else
 				m_ButtonAdd.gameObject.SetActive(true);

@@ -22,7 +22,6 @@ public class UIPanelAchievement : MonoBehaviour {
 
 	void RefreshQuestList()
 	{
-		QuestManager questManager = ProfileManager.Instance.questManager;
 		List<Quest> questList = ProfileManager.Instance.questManager.m_QuestList;
 		int questCount = questList.Count;
 
@@ -31,7 +30,7 @@ public class UIPanelAchievement : MonoBehaviour {
 		{
 			if (questList[i].IsCompleted() && !questList[i].claimed)
 			{
-				GameObject row = GameObject.Instantiate(m_AchievementPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+				GameObject row = GameObject.Instantiate(m_AchievementPrefab, Vector3.zero, Quaternion.identity);
 				row.name = "Achievement " + index;
 				RectTransform rect = row.GetComponent<RectTransform>();
 				rect.SetParent (m_Root);
@@ -55,7 +54,7 @@ public class UIPanelAchievement : MonoBehaviour {
 		{
 			if (!questList[i].IsCompleted())
 			{
-				GameObject row = GameObject.Instantiate(m_AchievementPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+				GameObject row = GameObject.Instantiate(m_AchievementPrefab, Vector3.zero, Quaternion.identity);
 				row.name = "Achievement " + index;
 				RectTransform rect = row.GetComponent<RectTransform>();
 				rect.SetParent (m_Root);
@@ -76,7 +75,7 @@ public class UIPanelAchievement : MonoBehaviour {
 		{
 			if (questList[i].IsCompleted() && questList[i].claimed)
 			{
-				GameObject row = GameObject.Instantiate(m_AchievementPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+				GameObject row = GameObject.Instantiate(m_AchievementPrefab, Vector3.zero, Quaternion.identity);
 				row.name = "Achievement " + index;
 				RectTransform rect = row.GetComponent<RectTransform>();
 				rect.SetParent (m_Root);
@@ -102,7 +101,6 @@ public class UIPanelAchievement : MonoBehaviour {
 	{
 		if (m_RowList.Count > 0)
 		{
-			QuestManager questManager = ProfileManager.Instance.questManager;
 			List<Quest> questList = ProfileManager.Instance.questManager.m_QuestList;
 			int questCount = questList.Count;
 

@@ -141,7 +141,7 @@ public class UIPanelAsk : MonoBehaviour {
 		for (int i = 0; i < friendNum; ++i)
 		{
 			Friend friend = ProfileManager.Instance.GetFriendByIndex(i);
-			GameObject go = GameObject.Instantiate(m_FriendPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+			GameObject go = GameObject.Instantiate(m_FriendPrefab, Vector3.zero, Quaternion.identity);
 			RectTransform rect = go.GetComponent<RectTransform>();
 			rect.SetParent (m_IngameRoot);
 			rect.localScale = new Vector3(1, 1, 1);
@@ -174,7 +174,7 @@ public class UIPanelAsk : MonoBehaviour {
 		for (int i = 0; i < friendNum; ++i)
 		{
 			InviteAbleFriend friend = ProfileManager.Instance.GetInviteAbleFriendByIndex(i);
-			GameObject go = GameObject.Instantiate(m_FriendPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+			GameObject go = GameObject.Instantiate(m_FriendPrefab, Vector3.zero, Quaternion.identity);
 			RectTransform rect = go.GetComponent<RectTransform>();
 			rect.SetParent (m_InviteAbleRoot);
 			rect.localScale = new Vector3(1, 1, 1);

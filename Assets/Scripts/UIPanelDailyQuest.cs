@@ -33,7 +33,7 @@ public class UIPanelDailyQuest : MonoBehaviour {
 		
 		for (int i = 0; i < questCount; ++i)
 		{
-			GameObject row = GameObject.Instantiate(m_QuestPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+			GameObject row = GameObject.Instantiate(m_QuestPrefab, Vector3.zero, Quaternion.identity);
 			RectTransform rect = row.GetComponent<RectTransform>();
 			rect.SetParent (m_Root);
 			rect.localScale = new Vector3(1, 1, 1);

@@ -52,7 +52,7 @@ public class UIPanelMessage : MonoBehaviour {
 		for (int i = 0; i < requestCount; ++i)
 		{
 			Request request = ProfileManager.Instance.GetRequestByIndex(i);
-			GameObject go = GameObject.Instantiate(m_RequestPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+			GameObject go = GameObject.Instantiate(m_RequestPrefab, Vector3.zero, Quaternion.identity);
 			RectTransform rect = go.GetComponent<RectTransform>();
 			go.transform.SetParent (m_Root.transform);
 			rect.localScale = new Vector3(1, 1, 1);

@@ -216,7 +216,7 @@ public class UISpinner : MonoBehaviour
         float minAngle = (8 - target - 1) * 45;
         float maxAngle = (8 - target) * 45;
 
-        float x = (float)UnityEngine.Random.Range(minAngle, maxAngle) - 58 - delta;
+        float extraAngle = UnityEngine.Random.Range(minAngle, maxAngle) - 58 - delta;
 
         m_PrizeObject.gameObject.SetActive(false);
         m_Effect.gameObject.SetActive(false);
@@ -246,9 +246,9 @@ public class UISpinner : MonoBehaviour
 
         time = 0;
 
-        // The wheel cruises at constant speed for one second plus the time needed to cover x
-        // degrees.
-        float stayTime = 1f + (x / velocity);
+        // The wheel cruises at constant speed for one second plus the time needed to cover
+        // extraAngle degrees.
+        float stayTime = 1f + (extraAngle / velocity);
 
         while (time <= stayTime)
         {
@@ -305,19 +305,19 @@ public class UISpinner : MonoBehaviour
         // booster.
         if(m_CurretSlotImage == 5)
         {
-            int r1 = UnityEngine.Random.Range(0, 3);
-            m_PrizeImage.sprite = m_LuckySprite[r1];
+            int luckyPrize = UnityEngine.Random.Range(0, 3);
+            m_PrizeImage.sprite = m_LuckySprite[luckyPrize];
 
-            if(r1 == 2)
+            if(luckyPrize == 2)
             {
                 m_AmountText.text = "100";
                 m_AmountText.gameObject.SetActive(true);
                 GameManager.Instance.AddCoin(100);
-            }else if(r1 == 1)
+            }else if(luckyPrize == 1)
             {
                 GameManager.Instance.AddBoost((int)BoosterType.ColorShuffer, 1);
             }
-            else if (r1 == 0)
+            else if (luckyPrize == 0)
             {
                 GameManager.Instance.AddStartBoost((int)StartBoosterType.Bomb, 1);
             }

@@ -130,7 +130,7 @@ namespace Player.Scenes
             return Prefab(path, go);
         }
 
-        // What Board.InitPooling, Board.2 (AddWay ...), Cell and Tile load by path.
+        // What Board.InitPooling, Board.Pieces (AddWay ...), Cell and Tile load by path.
         static void RegisterResources()
         {
             ScoreText score = Obj("Score", (Transform)null).AddComponent<ScoreText>();
